@@ -1,0 +1,23 @@
+namespace _3S.ElreVia.DeviceEditorSoftMotion
+{
+	partial class RotaryDrive
+	{
+		#region Component Designer generated code
+
+		/// <summary> 
+		/// Required method for Designer support - do not modify 
+		/// the contents of this method with the code editor.
+		/// </summary>
+		private void InitializeComponent()
+		{
+			((System.ComponentModel.ISupportInitialize)(this)).BeginInit();
+			this.SuspendLayout();
+
+			((System.ComponentModel.ISupportInitialize)(this)).EndInit();
+			this.ResumeLayout(false);
+
+		}
+
+		#endregion
+	}
+}

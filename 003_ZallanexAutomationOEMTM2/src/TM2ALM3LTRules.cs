@@ -6,11 +6,10 @@ using _3S.ElreVia.DeviceEditor;
 using Zallanex.Automation.OEM.MSDDeviceEditorInterfaces;
 using _3S.ElreVia.Core.Components;
 using _3S.ElreVia.Core.SystemEvents;
-using _3S.ElreVia.Core.SystemInstances;
+using static _3S.ElreVia.Core.SystemInstances;
 using _3S.ElreVia.Core.Objects;
 using _3S.ElreVia.Core.Device;
 using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.Controls.TreeTable;
 
 namespace Zallanex.Automation.OEM.TM2
 {
@@ -20,7 +19,7 @@ namespace Zallanex.Automation.OEM.TM2
     /// selects the output channel.
     /// </summary>
     [TypeGuid("{1E2CC771-A3AD-431c-A803-925B1E6A4491}")]
-    class TM2ALM3LTRules : IExpansionParameterRules
+    class TM2ALM3LTRules : IExpansionParameterRules, IDeviceParameterFiltering, IDeviceParameterFilterStrings
     {
         private int _connectorId = -1;
         private IConnectorEditorFrame _connectorEditorFrame;

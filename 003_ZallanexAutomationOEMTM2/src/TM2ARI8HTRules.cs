@@ -5,7 +5,7 @@ using _3S.ElreVia;
 using _3S.ElreVia.Core.Components;
 using _3S.ElreVia.DeviceObject;
 using Zallanex.Automation.OEM.MSDDeviceEditorInterfaces;
-using Zallanex.Automation.OEM.MXXXServicesInterface;
+using Zallanex.Automation.OEM.ServicesInterface;
 using _3S.ElreVia.DeviceEditor;
 using _3S.ElreVia.Controls.Controls;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using _3S.ElreVia.Core.Components;
 using _3S.ElreVia.Core.Objects;
 using _3S.ElreVia.Core.SystemEvents;
-using _3S.ElreVia.Core.SystemInstances;
+using static _3S.ElreVia.Core.SystemInstances;
 using _3S.ElreVia.DeviceObject;
 using Zallanex.Automation.OEM.ServicesInterface;
 using System.Diagnostics;

@@ -1,0 +1,210 @@
+// Stand-in for the host's device model: device objects with identification, info and connectors;
+// each connector has a role, an interface, a module type and its host parameter set. The module
+// iterator walks the I/O module tree that the connectors and the device tree form.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using _3S.ElreVia.Core;
+using _3S.ElreVia.Core.Components;
+using _3S.ElreVia.Core.Device;
+using _3S.ElreVia.Core.Objects;
+
+namespace _3S.ElreVia.Core.Device
+{
+    public interface IModuleIdentification : DeviceObject.IDeviceIdentification
+    {
+        string ModuleId { get; }
+    }
+}
+
+namespace _3S.ElreVia.DeviceObject
+{
+    public enum ConnectorRole { Parent, Child }
+
+    public interface IDeviceIdentification
+    {
+        int Type { get; }
+        string Id { get; }
+    }
+
+    public interface IDeviceInfo
+    {
+        string Name { get; }
+    }
+
+    public interface IDeviceObject : IObject
+    {
+        IDeviceIdentification DeviceIdentification { get; }
+        IDeviceInfo DeviceInfo { get; }
+        IList<IConnector> Connectors { get; }
+    }
+
+    public interface IConnector
+    {
+        int ConnectorId { get; }
+        string Interface { get; }
+        IParameterSet HostParameterSet { get; }
+    }
+
+    public interface IConnector5 : IConnector
+    {
+        IIoModuleIterator CreateModuleIterator();
+    }
+
+    public interface IIoModuleReference
+    {
+        bool IsConnector { get; }
+    }
+
+    public interface IIoModuleIterator : IDisposable
+    {
+        IIoModuleReference Current { get; }
+        bool MoveToFirstChild();
+        bool MoveToNextSibling();
+    }
+
+    public class DeviceIdentification : IDeviceIdentification
+    {
+        public DeviceIdentification(int type, string id) { Type = type; Id = id; }
+        public int Type { get; }
+        public string Id { get; }
+    }
+
+    public class ModuleIdentification : DeviceIdentification, IModuleIdentification
+    {
+        public ModuleIdentification(int type, string id, string moduleId) : base(type, id) { ModuleId = moduleId; }
+        public string ModuleId { get; }
+    }
+
+    public class DeviceInfo : IDeviceInfo
+    {
+        public string Name { get; set; }
+    }
+
+    public class DeviceObject : ObjectBase, IDeviceObject
+    {
+        public DeviceObject(IDeviceIdentification identification, string name, params Connector[] connectors)
+        {
+            DeviceIdentification = identification;
+            DeviceInfo = new DeviceInfo { Name = name };
+            foreach (Connector connector in connectors)
+            {
+                connector.Device = this;
+                Connectors.Add(connector);
+            }
+        }
+
+        public IDeviceIdentification DeviceIdentification { get; }
+        public IDeviceInfo DeviceInfo { get; }
+        public IList<IConnector> Connectors { get; } = new List<IConnector>();
+    }
+
+    public class Connector : IConnector5
+    {
+        public Connector(int connectorId, ConnectorRole role, string interfaceName, int moduleType = 0, int hostPath = -1)
+        {
+            ConnectorId = connectorId;
+            ConnectorRole = role;
+            Interface = interfaceName;
+            ModuleType = moduleType;
+            HostPath = hostPath;
+        }
+
+        public int ConnectorId { get; }
+        public ConnectorRole ConnectorRole { get; }
+        public string Interface { get; }
+        public int ModuleType { get; }
+        /// <summary>Id of the connector of the same device this one hangs under, -1 for none.</summary>
+        public int HostPath { get; }
+        public ParameterSet Parameters { get; } = new ParameterSet();
+        public IParameterSet HostParameterSet => Parameters;
+        public DeviceObject Device { get; internal set; }
+
+        public IIoModuleIterator CreateModuleIterator() { return new IoModuleIterator(new IoModuleReference(Device, this)); }
+    }
+
+    /// <summary>A node of the I/O module tree: a device, or one connector of a device.</summary>
+    public class IoModuleReference : IIoModuleReference
+    {
+        public IoModuleReference(DeviceObject device, Connector connector)
+        {
+            Device = device;
+            Connector = connector;
+        }
+
+        public DeviceObject Device { get; }
+        public Connector Connector { get; }
+        public bool IsConnector => Connector != null;
+
+        private IEnumerable<Connector> Own => Device.Connectors.Cast<Connector>();
+
+        internal List<IoModuleReference> Children()
+        {
+            List<IoModuleReference> children = new List<IoModuleReference>();
+            if (Connector == null || (Connector.ConnectorRole == ConnectorRole.Child && Connector.HostPath == -1))
+                children.AddRange(Own.Where(c => c.HostPath == -1 && c.ConnectorRole == ConnectorRole.Parent).Select(c => new IoModuleReference(Device, c)));
+            if (Connector != null)
+                children.AddRange(Own.Where(c => c.HostPath == Connector.ConnectorId).Select(c => new IoModuleReference(Device, c)));
+            if (Connector != null && Connector.ConnectorRole == ConnectorRole.Parent)
+            {
+                foreach (Guid guid in Device.MetaObject.SubObjectGuids)
+                {
+                    DeviceObject sub = SystemInstances.ObjectMgr.GetObjectToRead(Device.MetaObject.ProjectHandle, guid).Object as DeviceObject;
+                    Connector up = sub?.Connectors.Cast<Connector>().FirstOrDefault(c => c.ConnectorRole == ConnectorRole.Child && c.HostPath == -1);
+                    if (up != null && up.Interface == Connector.Interface)
+                        children.Add(new IoModuleReference(sub, up));
+                }
+            }
+            return children;
+        }
+
+        internal IoModuleReference Parent()
+        {
+            if (Connector == null)
+                return null;
+            if (Connector.HostPath != -1)
+                return new IoModuleReference(Device, Own.First(c => c.ConnectorId == Connector.HostPath));
+            if (Connector.ConnectorRole == ConnectorRole.Parent)
+                return new IoModuleReference(Device, null);
+            IMetaObject parentMeta = SystemInstances.ObjectMgr.GetObjectToRead(Device.MetaObject.ProjectHandle, Device.MetaObject.ParentObjectGuid);
+            DeviceObject parent = parentMeta?.Object as DeviceObject;
+            Connector host = parent?.Connectors.Cast<Connector>().FirstOrDefault(c => c.ConnectorRole == ConnectorRole.Parent && c.Interface == Connector.Interface);
+            return host == null ? null : new IoModuleReference(parent, host);
+        }
+
+        internal bool Same(IoModuleReference other) { return other.Device == Device && other.Connector == Connector; }
+    }
+
+    public class IoModuleIterator : IIoModuleIterator
+    {
+        public IoModuleIterator(IoModuleReference start) { _current = start; }
+
+        private IoModuleReference _current;
+
+        public IIoModuleReference Current => _current;
+
+        public bool MoveToFirstChild()
+        {
+            IoModuleReference child = _current.Children().FirstOrDefault();
+            if (child == null)
+                return false;
+            _current = child;
+            return true;
+        }
+
+        public bool MoveToNextSibling()
+        {
+            IoModuleReference parent = _current.Parent();
+            if (parent == null)
+                return false;
+            List<IoModuleReference> siblings = parent.Children();
+            int index = siblings.FindIndex(s => s.Same(_current));
+            if (index < 0 || index + 1 >= siblings.Count)
+                return false;
+            _current = siblings[index + 1];
+            return true;
+        }
+
+        public void Dispose() { }
+    }
+}

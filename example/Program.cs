@@ -7,12 +7,14 @@ using _3S.ElreVia.Core;
 using _3S.ElreVia.Core.Components;
 using _3S.ElreVia.Core.Engine;
 using _3S.ElreVia.Core.Objects;
+using _3S.ElreVia.DeviceObject;
 using Zallanex.Automation.OEM.ServicesInterface;
 
 namespace ExampleHost
 {
     public static class Program
     {
+        [STAThread]
         public static int Main(string[] args)
         {
             switch (args.Length > 0 ? args[0] : "")
@@ -20,8 +22,11 @@ namespace ExampleHost
                 case "tm2":
                     Start();
                     return Tm2Command.Run(Console.In, Console.Out, args.Length > 1 ? args[1] : "TM2AMI4LT");
+                case "editor":
+                    Start();
+                    return EditorCommand.Run(args.Length > 1 ? args[1] : "");
                 default:
-                    Console.Error.WriteLine("usage: ExampleHost tm2 [module]");
+                    Console.Error.WriteLine("usage: ExampleHost tm2 [module] | editor [encoder]");
                     return 2;
             }
         }
@@ -35,7 +40,10 @@ namespace ExampleHost
                 return;
             _started = true;
             ComponentManager components = ComponentManager.Singleton;
+            // The host's own instance that the editors look up by its interface name.
+            IDeviceController deviceController = SystemInstances.DeviceController;
             components.RegisterAssembly(Assembly.Load("Zallanex.Automation.OEM.TM2"));
+            components.RegisterAssembly(Assembly.Load("DeviceEditorSoftMotion"));
             Guid[] services = components.GetTypeGuids(typeof(IMXXXServices));
             IMXXXServices[] started = Array.ConvertAll(services, g => (IMXXXServices)components.CreateInstance(g));
             foreach (IMXXXServices service in started)

@@ -48,6 +48,7 @@ namespace _3S.ElreVia.Core.Objects
         IMetaObject GetObjectToRead(int projectHandle, Guid objectGuid);
         IMetaObject GetObjectToModify(int projectHandle, Guid objectGuid);
         void SetObject(IMetaObject metaObject, bool notify, object hint);
+        IMetaObjectStub GetMetaObjectStub(int projectHandle, Guid objectGuid);
     }
 
     /// <summary>Base of the objects the stand-in keeps; the object manager sets the meta object.</summary>
@@ -56,7 +57,7 @@ namespace _3S.ElreVia.Core.Objects
         public IMetaObject MetaObject { get; internal set; }
     }
 
-    public class MetaObject : IMetaObject
+    public class MetaObject : IMetaObject, IMetaObjectStub
     {
         internal readonly List<Guid> SubObjects = new List<Guid>();
 
@@ -68,6 +69,7 @@ namespace _3S.ElreVia.Core.Objects
         public int Index { get; internal set; }
         public object[] Properties { get; set; } = new object[0];
         public IObject Object { get; internal set; }
+        public Type ObjectType => Object.GetType();
     }
 
     public class ObjectManager : IObjectManager
@@ -140,6 +142,11 @@ namespace _3S.ElreVia.Core.Objects
         {
             if (!_objects.ContainsKey(metaObject.ObjectGuid))
                 throw new ArgumentException("Object does not exist: " + metaObject.ObjectGuid);
+        }
+
+        public IMetaObjectStub GetMetaObjectStub(int projectHandle, Guid objectGuid)
+        {
+            return (MetaObject)GetObjectToRead(projectHandle, objectGuid);
         }
     }
 }

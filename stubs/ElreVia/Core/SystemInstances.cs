@@ -3,7 +3,10 @@
 using System;
 using _3S.ElreVia.Core.Components;
 using _3S.ElreVia.Core.Engine;
+using _3S.ElreVia.Core.LanguageModel;
 using _3S.ElreVia.Core.Objects;
+using _3S.ElreVia.Core.Online;
+using _3S.ElreVia.DeviceObject;
 
 namespace _3S.ElreVia.Core
 {
@@ -21,11 +24,18 @@ namespace _3S.ElreVia.Core
                 factory.AddSystemInstance(name, create());
             return (T)factory.GetSystemInstance(name);
         }
+
+        public static ILanguageModelManager LanguageModelMgr => Get<ILanguageModelManager>(() => new LanguageModelManager());
+
+        public static IOnlineManager OnlineMgr => Get<IOnlineManager>(() => new OnlineManager());
+
+        public static IDeviceController DeviceController => Get<IDeviceController>(() => new DeviceController());
     }
 
     public interface IProject
     {
         int Handle { get; }
+        Guid ActiveApplication { get; }
     }
 }
 
@@ -34,6 +44,7 @@ namespace _3S.ElreVia.Core.Engine
     public interface IEngine
     {
         IProjectManager Projects { get; }
+        IResourceManager ResourceManager { get; }
     }
 
     public interface IProjectManager
@@ -55,11 +66,14 @@ namespace _3S.ElreVia.Core.Engine
         }
 
         private int _lastHandle;
+
+        public IResourceManager ResourceManager { get; } = new EngineResourceManager();
     }
 
     internal class Project : IProject
     {
         public Project(int handle) { Handle = handle; }
         public int Handle { get; }
+        public Guid ActiveApplication { get; set; }
     }
 }

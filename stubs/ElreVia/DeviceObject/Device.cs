@@ -44,6 +44,9 @@ namespace _3S.ElreVia.DeviceObject
         int ConnectorId { get; }
         string Interface { get; }
         IParameterSet HostParameterSet { get; }
+        int ModuleType { get; }
+        ConnectorRole ConnectorRole { get; }
+        IDeviceObject GetDeviceObject();
     }
 
     public interface IConnector5 : IConnector
@@ -54,6 +57,7 @@ namespace _3S.ElreVia.DeviceObject
     public interface IIoModuleReference
     {
         bool IsConnector { get; }
+        IIoModuleEditorHelper CreateEditorHelper();
     }
 
     public interface IIoModuleIterator : IDisposable
@@ -61,6 +65,7 @@ namespace _3S.ElreVia.DeviceObject
         IIoModuleReference Current { get; }
         bool MoveToFirstChild();
         bool MoveToNextSibling();
+        bool MoveToParent();
     }
 
     public class DeviceIdentification : IDeviceIdentification
@@ -81,7 +86,7 @@ namespace _3S.ElreVia.DeviceObject
         public string Name { get; set; }
     }
 
-    public class DeviceObject : ObjectBase, IDeviceObject
+    public class DeviceObject : ObjectBase, IDeviceObject3
     {
         public DeviceObject(IDeviceIdentification identification, string name, params Connector[] connectors)
         {
@@ -97,9 +102,11 @@ namespace _3S.ElreVia.DeviceObject
         public IDeviceIdentification DeviceIdentification { get; }
         public IDeviceInfo DeviceInfo { get; }
         public IList<IConnector> Connectors { get; } = new List<IConnector>();
+
+        public IIoModuleIterator CreateModuleIterator() { return new IoModuleIterator(new IoModuleReference(this, null)); }
     }
 
-    public class Connector : IConnector5
+    public class Connector : IConnector5, IConnector3
     {
         public Connector(int connectorId, ConnectorRole role, string interfaceName, int moduleType = 0, int hostPath = -1)
         {
@@ -121,6 +128,8 @@ namespace _3S.ElreVia.DeviceObject
         public DeviceObject Device { get; internal set; }
 
         public IIoModuleIterator CreateModuleIterator() { return new IoModuleIterator(new IoModuleReference(Device, this)); }
+
+        public IDeviceObject GetDeviceObject() { return Device; }
     }
 
     /// <summary>A node of the I/O module tree: a device, or one connector of a device.</summary>
@@ -173,6 +182,8 @@ namespace _3S.ElreVia.DeviceObject
         }
 
         internal bool Same(IoModuleReference other) { return other.Device == Device && other.Connector == Connector; }
+
+        public IIoModuleEditorHelper CreateEditorHelper() { return new IoModuleEditorHelper(this); }
     }
 
     public class IoModuleIterator : IIoModuleIterator
@@ -206,5 +217,14 @@ namespace _3S.ElreVia.DeviceObject
         }
 
         public void Dispose() { }
+
+        public bool MoveToParent()
+        {
+            IoModuleReference parent = _current.Parent();
+            if (parent == null)
+                return false;
+            _current = parent;
+            return true;
+        }
     }
 }

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace _3S.ElreVia.DeviceObject
 {
-    public enum ChannelType { None, Input, Output }
+    public enum ChannelType { None, Input, Output, Unspecified }
 
     public enum DiagType { None, Diag }
 
@@ -18,6 +18,7 @@ namespace _3S.ElreVia.DeviceObject
         string DefaultValue { get; }
         bool HasSubElements { get; }
         IDataElementCollection SubElements { get; }
+        IIoMapping IoMapping { get; }
     }
 
     public interface IDataElementCollection : IEnumerable
@@ -31,6 +32,10 @@ namespace _3S.ElreVia.DeviceObject
     {
         long Id { get; }
         ChannelType ChannelType { get; }
+        AccessRight GetAccessRight(bool online);
+        IList<ICustomItem> CustomItems { get; }
+        string VisibleName { get; }
+        string GetTypeString();
     }
 
     public interface IParameter2 : IParameter
@@ -42,6 +47,8 @@ namespace _3S.ElreVia.DeviceObject
     {
         int Count { get; }
         IParameter GetParameter(long id);
+        IParameter AddParameter(long id, string name, AccessRight onlineAccess, AccessRight offlineAccess, ChannelType channelType, string type);
+        bool Contains(long id);
     }
 
     public class DataElement : IDataElement, IDataElementCollection
@@ -62,6 +69,8 @@ namespace _3S.ElreVia.DeviceObject
         public IDataElementCollection SubElements => this;
 
         public void Add(DataElement subElement) { _subElements.Add(subElement); }
+
+        public IIoMapping IoMapping { get; } = new IoMapping();
 
         int IDataElementCollection.Count => _subElements.Count;
         IDataElement IDataElementCollection.this[int index] => _subElements[index];
@@ -85,6 +94,22 @@ namespace _3S.ElreVia.DeviceObject
         public long Id { get; }
         public ChannelType ChannelType { get; }
         public DiagType DiagType { get; }
+
+        public AccessRight OnlineAccess { get; set; } = AccessRight.ReadWrite;
+        public AccessRight OfflineAccess { get; set; } = AccessRight.ReadWrite;
+        public AccessRight GetAccessRight(bool online) { return online ? OnlineAccess : OfflineAccess; }
+
+        public IList<ICustomItem> CustomItems { get; } = new List<ICustomItem>();
+
+        private string _visibleName;
+        /// <summary>The name shown to the user; the identifier unless set.</summary>
+        public string VisibleName { get { return _visibleName ?? Identifier; } set { _visibleName = value; } }
+
+        /// <summary>Data type as the device description writes it, e.g. "std:INT".</summary>
+        public string Type { get; set; } = "";
+
+        /// <summary>The IEC type name, without the "std:" namespace of the device description.</summary>
+        public string GetTypeString() { return Type.StartsWith("std:") ? Type.Substring(4) : Type; }
     }
 
     public class ParameterSet : IParameterSet
@@ -96,6 +121,34 @@ namespace _3S.ElreVia.DeviceObject
         public IParameter GetParameter(long id) { return _parameters.FirstOrDefault(p => p.Id == id); }
 
         public void Add(IParameter parameter) { _parameters.Add(parameter); }
+
+        public bool Contains(long id) { return GetParameter(id) != null; }
+
+        /// <summary>Adds a parameter holding the default value of its type; null when the id is taken.</summary>
+        public IParameter AddParameter(long id, string name, AccessRight onlineAccess, AccessRight offlineAccess, ChannelType channelType, string type)
+        {
+            if (Contains(id))
+                return null;
+            Parameter parameter = new Parameter(id, name, DefaultValue(type), channelType)
+            {
+                OnlineAccess = onlineAccess,
+                OfflineAccess = offlineAccess,
+                Type = type
+            };
+            _parameters.Add(parameter);
+            return parameter;
+        }
+
+        private static string DefaultValue(string type)
+        {
+            switch (type.StartsWith("std:") ? type.Substring(4) : type)
+            {
+                case "BOOL": return "FALSE";
+                case "STRING": case "WSTRING": return "''";
+                case "REAL": case "LREAL": return "0.0";
+                default: return "0";
+            }
+        }
 
         public IEnumerator GetEnumerator() { return _parameters.GetEnumerator(); }
     }

@@ -3,14 +3,14 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Globalization;
 
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.LanguageModel;
+using _3S.ElreVia.Core;
+using _3S.ElreVia.Core.LanguageModel;
 
-using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.DeviceEditor;
+using _3S.ElreVia.DeviceObject;
+using _3S.ElreVia.DeviceEditor;
 
 
-namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
+namespace _3S.ElreVia.DeviceEditorSoftMotion
 {
 	/// <summary>
 	/// This usercontrol is a page in the global devicesettings. It is viewed when
@@ -230,7 +230,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 				this.epCAVelocity = new System.Windows.Forms.ErrorProvider(this.components);
 				this.epCAAcceleration = new System.Windows.Forms.ErrorProvider(this.components);
 				this.epCADeceleration = new System.Windows.Forms.ErrorProvider(this.components);
-				this.oc = new PELTELOR.ElreVia.DeviceEditorSoftMotion.OnlineControl();
+				this.oc = new _3S.ElreVia.DeviceEditorSoftMotion.OnlineControl();
 				this.toolTip1 = new System.Windows.Forms.ToolTip(this.components);
 				this.epMaxPosLag = new System.Windows.Forms.ErrorProvider(this.components);
 				this.gbIdentification.SuspendLayout();
@@ -622,7 +622,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 						// show the correct axis type
 						tbID.Text                  = ((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.DRIVEID)).Value;
 				
-						conv.GetInteger(((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.MOVEMENTTYPE)).Value, ref oValue, ref tClass);
+						conv.GetInteger(((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.MOVEMENTTYPE)).Value, out oValue, out tClass);
 						long lValue                = Int64.Parse(oValue.ToString());
 					
 						// 0 means rotary and 1 means linear. Any other value leaves both
@@ -640,7 +640,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 
 						tbJerk.Text                = ((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.RAMPJERK)).Value;
 					
-						conv.GetInteger(((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.RAMPTYPE)).Value, ref oValue, ref tClass);
+						conv.GetInteger(((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.RAMPTYPE)).Value, out oValue, out tClass);
 						lValue                     = Int64.Parse(oValue.ToString());
 					
 						// 0 is trapezoid, 1 is sin², 2 is parabolic. Value 2 checks rbVelParabolic
@@ -664,7 +664,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 					try
 					{
                         // position lag:
-                        conv.GetInteger(((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.ECHECKPOSITIONLAG)).Value, ref oValue, ref tClass);
+                        conv.GetInteger(((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.ECHECKPOSITIONLAG)).Value, out oValue, out tClass);
                         // A stored value outside 0..3 throws here. tbMaxPosLag is then not filled.
                         cbPositionLagModes.SelectedIndex = Int32.Parse(oValue.ToString());
 
@@ -734,7 +734,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 				{
 					// The ID is valid when the IEC converter reads it as an integer. Any exception
 					// marks it as wrong.
-					conv.GetInteger(tbID.Text, ref o, ref tclass);
+					conv.GetInteger(tbID.Text, out o, out tclass);
 					epID.SetError(tbID, null);
 				}
 				catch

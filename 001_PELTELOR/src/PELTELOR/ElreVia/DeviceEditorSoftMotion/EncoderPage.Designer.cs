@@ -1,4 +1,4 @@
-namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
+namespace _3S.ElreVia.DeviceEditorSoftMotion
 {
     partial class EncoderPage
     {

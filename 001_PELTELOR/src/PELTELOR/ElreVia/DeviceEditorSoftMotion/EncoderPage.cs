@@ -4,15 +4,14 @@ using System.Data;
 using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.SystemInstances;
-using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.DeviceEditor;
-using PELTELOR.ElreVia.DeviceEditor.PropertyEditorControls;
+using _3S.ElreVia.Core.Components;
+using static _3S.ElreVia.Core.SystemInstances;
+using _3S.ElreVia.DeviceObject;
+using _3S.ElreVia.Core.LanguageModel;
+using _3S.ElreVia.DeviceEditor;
 using Microsoft.Win32;
 
-namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
+namespace _3S.ElreVia.DeviceEditorSoftMotion
 {
     public partial class EncoderPage : UserControl, IEditorPage, IEditorPageAppearance
     {
@@ -255,16 +254,16 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
                             conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGENCODERTURNS2).Value = tbEncoderTurns2.Text;
                             conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGUNITS).Value = tbUnits.Text;
 
-                            converter.GetInteger(tbUnits.Text, ref val, ref tc);
+                            converter.GetInteger(tbUnits.Text, out val, out tc);
                             long iUnits = long.Parse(val.ToString());
                             
-                            converter.GetInteger(tbEncoderTurns1.Text, ref val, ref tc);
+                            converter.GetInteger(tbEncoderTurns1.Text, out val, out tc);
                             long iEncoderTurns1 = long.Parse(val.ToString());
 
-                            converter.GetInteger(tbInc.Text, ref val, ref tc);
+                            converter.GetInteger(tbInc.Text, out val, out tc);
                             long iInc = long.Parse(val.ToString());
 
-                            converter.GetInteger(tbEncoderTurns2.Text, ref val, ref tc);
+                            converter.GetInteger(tbEncoderTurns2.Text, out val, out tc);
                             long iEncoderTurns2 = long.Parse(val.ToString());
 
                             // The ratio is (units × turns1) / (incs × turns2). For example, units
@@ -391,10 +390,10 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 
             try
             {
-                converter.GetInteger(conn.HostParameterSet.GetParameter((long)DeviceParameter.RATIOTECHUNITSNUM).Value, ref val, ref tc);
+                converter.GetInteger(conn.HostParameterSet.GetParameter((long)DeviceParameter.RATIOTECHUNITSNUM).Value, out val, out tc);
                 long iRatioTechUnitsNum = long.Parse(val.ToString());
 
-                converter.GetInteger(conn.HostParameterSet.GetParameter((long)DeviceParameter.RATIOTECHUNITSDENOM).Value, ref val, ref tc);
+                converter.GetInteger(conn.HostParameterSet.GetParameter((long)DeviceParameter.RATIOTECHUNITSDENOM).Value, out val, out tc);
                 long iRatioTechUnitsDenom = long.Parse(val.ToString());
 
                 // The ratio is accepted only when |numerator| ≤ 32767 and the denominator is below
@@ -418,7 +417,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 
             try
             {
-                converter.GetInteger(conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGINCS).Value, ref val, ref tc);
+                converter.GetInteger(conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGINCS).Value, out val, out tc);
                 long iInc = long.Parse(val.ToString());
 
                 if (iInc > 0)
@@ -437,7 +436,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 
             try
             {
-                converter.GetInteger(conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGENCODERTURNS1).Value, ref val, ref tc);
+                converter.GetInteger(conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGENCODERTURNS1).Value, out val, out tc);
                 long iEncoderTurns1 = long.Parse(val.ToString());
 
                 if (iEncoderTurns1 > 0)
@@ -456,7 +455,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 
             try
             {
-                converter.GetInteger(conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGENCODERTURNS2).Value, ref val, ref tc);
+                converter.GetInteger(conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGENCODERTURNS2).Value, out val, out tc);
                 long iEncoderTurns2 = long.Parse(val.ToString());
 
                 if (iEncoderTurns2 > 0)
@@ -475,7 +474,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 
             try
             {
-                converter.GetInteger(conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGUNITS).Value, ref val, ref tc);
+                converter.GetInteger(conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGUNITS).Value, out val, out tc);
                 long iUnits = long.Parse(val.ToString());
 
                 if (iUnits > 0)
@@ -589,7 +588,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 
                     if (parm != null)
                     {
-                        converter.GetInteger(parm.Value, ref val, ref tc);
+                        converter.GetInteger(parm.Value, out val, out tc);
                         long iMovementType = long.Parse(val.ToString());
                         rbRotary.Checked = iMovementType == (int)MovementType.ROTARY;
                         rbLinear.Checked = iMovementType == (int)MovementType.LINEAR;
@@ -613,7 +612,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 
                     if (parm != null)
                     {
-                        converter.GetInteger(parm.Value, ref val, ref tc);
+                        converter.GetInteger(parm.Value, out val, out tc);
                         iScalingIncs = long.Parse(val.ToString());
                     }
 
@@ -621,7 +620,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 
                     if (parm != null)
                     {
-                        converter.GetInteger(parm.Value, ref val, ref tc);
+                        converter.GetInteger(parm.Value, out val, out tc);
                         iScalingEncoderTurns1 = long.Parse(val.ToString());
                     }
 
@@ -629,7 +628,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 
                     if (parm != null)
                     {
-                        converter.GetInteger(parm.Value, ref val, ref tc);
+                        converter.GetInteger(parm.Value, out val, out tc);
                         iScalingEncoderTurns2 = long.Parse(val.ToString());
                     }
 
@@ -637,7 +636,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 
                     if (parm != null)
                     {
-                        converter.GetInteger(parm.Value, ref val, ref tc);
+                        converter.GetInteger(parm.Value, out val, out tc);
                         iScalingUnits = long.Parse(val.ToString());
                     }
 
@@ -659,10 +658,10 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 
                     if ((conn.HostParameterSet.GetParameter((long)DeviceParameter.RATIOTECHUNITSNUM) != null) && (conn.HostParameterSet.GetParameter((long)DeviceParameter.RATIOTECHUNITSDENOM) != null))
                     {
-                        converter.GetInteger(conn.HostParameterSet.GetParameter((long)DeviceParameter.RATIOTECHUNITSNUM).Value, ref val, ref tc);
+                        converter.GetInteger(conn.HostParameterSet.GetParameter((long)DeviceParameter.RATIOTECHUNITSNUM).Value, out val, out tc);
                         long iRatioTechUnitsNum = long.Parse(val.ToString());
 
-                        converter.GetInteger(conn.HostParameterSet.GetParameter((long)DeviceParameter.RATIOTECHUNITSDENOM).Value, ref val, ref tc);
+                        converter.GetInteger(conn.HostParameterSet.GetParameter((long)DeviceParameter.RATIOTECHUNITSDENOM).Value, out val, out tc);
                         long iRatioTechUnitsDen = long.Parse(val.ToString());
 
                         // If the stored ratio differs from the one recomputed from the scaling

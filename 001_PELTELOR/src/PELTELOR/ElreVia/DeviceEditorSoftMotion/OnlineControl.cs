@@ -4,15 +4,15 @@ using System.Drawing;
 using System.Data;
 using System.Windows.Forms;
 
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.DeviceEditor;
-using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.DeviceEditor.Util;
+using _3S.ElreVia.Core;
+using _3S.ElreVia.Core.Online;
+using _3S.ElreVia.Core.Objects;
+using _3S.ElreVia.Core.LanguageModel;
+using _3S.ElreVia.DeviceEditor;
+using _3S.ElreVia.DeviceObject;
+using _3S.ElreVia.DeviceEditor.Util;
 
-namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
+namespace _3S.ElreVia.DeviceEditorSoftMotion
 {
 	public class OnlineControl : System.Windows.Forms.UserControl
 	{
@@ -409,8 +409,8 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(OnlineControl));
             this.gbOnline = new System.Windows.Forms.GroupBox();
-            this.pbLinearDrive = new PELTELOR.ElreVia.DeviceEditorSoftMotion.LinearDrive();
-            this.pbRotaryDrive = new PELTELOR.ElreVia.DeviceEditorSoftMotion.RotaryDrive();
+            this.pbLinearDrive = new _3S.ElreVia.DeviceEditorSoftMotion.LinearDrive();
+            this.pbRotaryDrive = new _3S.ElreVia.DeviceEditorSoftMotion.RotaryDrive();
             this.tbCommunicationState = new System.Windows.Forms.TextBox();
             this.label10 = new System.Windows.Forms.Label();
             this.gbErrors = new System.Windows.Forms.GroupBox();

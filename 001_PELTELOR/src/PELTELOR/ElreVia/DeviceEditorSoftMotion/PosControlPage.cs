@@ -1,16 +1,15 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Devices;
-using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.DeviceEditor.Util;
-using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.DeviceEditor;
+using _3S.ElreVia.Core.LanguageModel;
+using _3S.ElreVia.Core;
+using _3S.ElreVia.Core.Objects;
+using _3S.ElreVia.DeviceEditor.Util;
+using _3S.ElreVia.DeviceObject;
+using _3S.ElreVia.DeviceEditor;
 using System.Globalization;
 
-namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
+namespace _3S.ElreVia.DeviceEditorSoftMotion
 {
     public class PosControlPage : System.Windows.Forms.UserControl, IEditorPage, IEditorPageAppearance
     {

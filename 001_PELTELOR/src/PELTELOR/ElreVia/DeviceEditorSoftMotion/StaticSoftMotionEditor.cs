@@ -1,14 +1,14 @@
 using System;
-using PELTELOR.ElreVia.DeviceObject;
+using _3S.ElreVia.DeviceObject;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.DeviceEditor;
-using PELTELOR.ElreVia.ApplicationObject;
-using PELTELOR.ElreVia.Core;
+using _3S.ElreVia.Core.Components;
+using _3S.ElreVia.Core.Objects;
+using _3S.ElreVia.Core.LanguageModel;
+using _3S.ElreVia.DeviceEditor;
+using _3S.ElreVia.ApplicationObject;
+using _3S.ElreVia.Core;
 
-namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
+namespace _3S.ElreVia.DeviceEditorSoftMotion
 {
 	/// <summary>
     /// Summary description for StaticSoftMotionEditor.

@@ -1,6 +1,6 @@
 using System;
 
-namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
+namespace _3S.ElreVia.DeviceEditorSoftMotion
 {
     /// <summary>
     /// Globale Konstanten für DeviceSoftMotion

@@ -5,8 +5,6 @@ using System.Windows.Forms;
 using _3S.ElreVia.Core;
 using _3S.ElreVia.Core.Engine;
 using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Compile;
-using _3S.ElreVia.Core.Devices;
 using _3S.ElreVia.Core.Online;
 using _3S.ElreVia.Core.Views;
 

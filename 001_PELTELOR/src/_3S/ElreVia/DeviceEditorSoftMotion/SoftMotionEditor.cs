@@ -7,8 +7,6 @@ using _3S.ElreVia.Core;
 using _3S.ElreVia.Core.Engine;
 using _3S.ElreVia.Core.Components;
 using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Controls;
-using _3S.ElreVia.Core.Documents;
 
 using _3S.ElreVia.DeviceObject;
 using _3S.ElreVia.DeviceEditor;

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using _3S.ElreVia.Core;
 using _3S.ElreVia.Core.Engine;
 using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Core.Devices;
 
 namespace _3S.ElreVia.DeviceEditor.Util
 {

@@ -20,8 +20,11 @@ namespace ExampleHost
                 case "tm2":
                     Start();
                     return Tm2Command.Run(Console.In, Console.Out, args.Length > 1 ? args[1] : "TM2AMI4LT");
+                case "build":
+                    Start();
+                    return BuildCommand.Run(Console.Out);
                 default:
-                    Console.Error.WriteLine("usage: ExampleHost tm2 [module]");
+                    Console.Error.WriteLine("usage: ExampleHost tm2 [module] | build");
                     return 2;
             }
         }
@@ -36,6 +39,7 @@ namespace ExampleHost
             _started = true;
             ComponentManager components = ComponentManager.Singleton;
             components.RegisterAssembly(Assembly.Load("Zallanex.Automation.OEM.TM2"));
+            components.RegisterAssembly(Assembly.Load("Zallanex.Automation.OEM.BuildConfiguration"));
             Guid[] services = components.GetTypeGuids(typeof(IMXXXServices));
             IMXXXServices[] started = Array.ConvertAll(services, g => (IMXXXServices)components.CreateInstance(g));
             foreach (IMXXXServices service in started)

@@ -4,18 +4,15 @@ using System.Linq;
 using _3S.ElreVia.Core;
 using _3S.ElreVia.Core.Components;
 using _3S.ElreVia.Core.Device;
-using _3S.ElreVia.Core.LanguageModel;
 using _3S.ElreVia.Core.Objects;
 using _3S.ElreVia.DeviceObject;
 
 using Zallanex.Automation.OEM.MxxxErrorProviderInterfaces;
-using Zallanex.Automation.OEM.MxxxCommon;
+using Zallanex.Automation.OEM.M258Common;
 using Zallanex.Automation.OEM.MxxxCustomParameterValidation;
-using Zallanex.Automation.OEM.MxxxBusCycleTime;
 
 namespace Zallanex.Automation.OEM.BuildConfiguration
 {
-	using Resources = BuildConfiguration.Resources.M258BuildConfiguration;
 
     [TypeGuid("{4400981E-0A30-414c-9FDB-79D54DCF7F52}")]
     class ProfibusDPRules : IBuildAnalyserRule
@@ -135,7 +132,7 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
                         // slot.
                         if (InputBytes > MaxSizeData || OutputBytes > MaxSizeData)
                         {
-                            analyser.AddMessage(devGuid, 0, string.Format(Resources.PCIProfibusLimit, MaxSizeData), CompilerMessage.Warning, CompilerMessageWhen.Always);
+                            analyser.AddMessage(devGuid, 0, string.Format(Resources.M258BuildConfiguration.PCIProfibusLimit, Math.Max(InputBytes, OutputBytes), MaxSizeData), CompilerMessage.Warning, CompilerMessageWhen.Always);
                             break;
                         }
                     }

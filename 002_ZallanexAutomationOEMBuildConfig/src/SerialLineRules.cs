@@ -2,7 +2,6 @@ using System;
 using _3S.ElreVia.Core;
 using _3S.ElreVia.Core.Components;
 using _3S.ElreVia.Core.Device;
-using _3S.ElreVia.Core.LanguageModel;
 using _3S.ElreVia.DeviceObject;
 using _3S.ElreVia.Core.Objects;
 using Zallanex.Automation.OEM.MxxxCustomParameterValidation;
@@ -10,7 +9,6 @@ using Zallanex.Automation.OEM.MxxxErrorProviderInterfaces;
 
 namespace Zallanex.Automation.OEM.BuildConfiguration
 {
-	using Resources = BuildConfiguration.Resources.M258BuildConfiguration;
 
     [TypeGuid("{874BFAE3-2615-40f1-B9E9-25290E772659}")]
     partial class SerialLineRules : IBuildAnalyserRule
@@ -46,7 +44,7 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
         public const string CharFrameEnd1 = "CharFrameEnd1";
         public const string CharFrameEnd2 = "CharFrameEnd2";
 
-        private const int BIT_NUMBER = 11; // see Mxxx_SerialLine_TN252_2.doc
+        internal const int BIT_NUMBER = 11; // see Mxxx_SerialLine_TN252_2.doc
 
         //Parameters Modbus ASCII
         public const string Mode = "Mode";
@@ -110,7 +108,7 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
             // per build.
             if (soMachineManagerCnt > 2)
             {
-                analyser.AddMessage(Guid.Empty, 0, Resources.SerialLineSoMachineProtocolLimitation, CompilerMessage.Warning, CompilerMessageWhen.Always);
+                analyser.AddMessage(Guid.Empty, 0, string.Format(Resources.M258BuildConfiguration.SerialLineSoMachineProtocolLimitation, deviceMeta.Name), CompilerMessage.Warning, CompilerMessageWhen.Always);
             }
         }
 
@@ -229,7 +227,7 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
 					// which draws a warning.
 					if (timeout != 0 && frameLengthReceived != 0)
 					{
-						string message = Resources.SerialLineWithTooStopMode;
+						string message = string.Format(Resources.M258BuildConfiguration.SerialLineWithTooStopMode, deviceManager.DeviceInfo.Name);
 						analyser.AddMessage(deviceManager.MetaObject.ObjectGuid, 0, message, CompilerMessage.Warning, CompilerMessageWhen.Always);
 					}
 
@@ -237,7 +235,7 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
 					// frame. A second end character alone does not count.
 					if (timeout == 0 && frameLengthReceived == 0 && charFrameEnd1 == 0)
 					{
-						string message = Resources.SerialLineWithoutStopMode;
+						string message = string.Format(Resources.M258BuildConfiguration.SerialLineWithoutStopMode, deviceManager.DeviceInfo.Name);
 						analyser.AddMessage(deviceManager.MetaObject.ObjectGuid, 0, message, CompilerMessage.Warning, CompilerMessageWhen.Always);
 					}
 
@@ -245,7 +243,7 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
 					// end1 = 0 with end2 = 10 warns.
 					if (charFrameEnd1 == 0 && charFrameEnd2 != 0)
 					{
-						string message = Resources.SerialLineWithoutFirstEndCharacter;
+						string message = string.Format(Resources.M258BuildConfiguration.SerialLineWithoutFirstEndCharacter, deviceManager.DeviceInfo.Name);
 						analyser.AddMessage(deviceManager.MetaObject.ObjectGuid, 0, message, CompilerMessage.Warning, CompilerMessageWhen.Always);
 					}
 
@@ -253,7 +251,7 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
 					// This means char parameters must be < 128
 					if (DataBits == 7 && (charFrameStart > 127 || charFrameEnd1 > 127 || charFrameEnd2 > 127))
 					{
-						string message = Resources.SerialLineDataFormat;
+						string message = string.Format(Resources.M258BuildConfiguration.SerialLineDataFormat, deviceManager.DeviceInfo.Name);
 						analyser.AddMessage(deviceManager.MetaObject.ObjectGuid, 0, message, CompilerMessage.Warning, CompilerMessageWhen.Always);
 					}
 
@@ -300,14 +298,14 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
 						case EnumASCII:
 							if (DataBits != 7)
 							{
-								string message = String.Format(Resources.ModbusMode, "ASCII", "7");
+								string message = String.Format(Resources.M258BuildConfiguration.ModbusMode, "ASCII", "7");
 								analyser.AddMessage(deviceManager.MetaObject.ObjectGuid, 0, message, CompilerMessage.Warning, CompilerMessageWhen.Always);
 							}
 							break;
 						case EnumRTU:
 							if (DataBits != 8)
 							{
-								string message = String.Format(Resources.ModbusMode, "RTU", "8");
+								string message = String.Format(Resources.M258BuildConfiguration.ModbusMode, "RTU", "8");
 								analyser.AddMessage(deviceManager.MetaObject.ObjectGuid, 0, message, CompilerMessage.Warning, CompilerMessageWhen.Always);
 							}
 							break;
@@ -394,11 +392,11 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
                                         // see TN252 2.2/2.6
                                         if (isSerialLine1OnFirstSlot && isSerialLine2OnSecondSlot != false)
                                         {
-                                            analyser.AddMessage(deviceManagerIO.MetaObject.ObjectGuid, 0, Resources.PCITooManyIOScanner, CompilerMessage.Warning, CompilerMessageWhen.Always);
+                                            analyser.AddMessage(deviceManagerIO.MetaObject.ObjectGuid, 0, string.Format(Resources.M258BuildConfiguration.PCITooManyIOScanner, 2), CompilerMessage.Warning, CompilerMessageWhen.Always);
                                         }
                                         else if (isSerialLine2OnSecondSlot) 
                                         {
-                                            analyser.AddMessage(deviceManagerIO.MetaObject.ObjectGuid, 0, Resources.PCIIOScannerOnSecondSlot, CompilerMessage.Warning, CompilerMessageWhen.Always);
+                                            analyser.AddMessage(deviceManagerIO.MetaObject.ObjectGuid, 0, Resources.M258BuildConfiguration.PCIIOScannerOnSecondSlot, CompilerMessage.Warning, CompilerMessageWhen.Always);
                                         }
                                     }
 
@@ -435,14 +433,14 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
                             case ModbusIOScanner.MODE_ASCII:
                                 if (dataBits != 7)
                                 {
-                                    string message = string.Format(Resources.ModbusMode, ModbusIOScanner.MODE_ASCII, "7");
+                                    string message = string.Format(Resources.M258BuildConfiguration.ModbusMode, ModbusIOScanner.MODE_ASCII, "7");
                                     analyser.AddMessage(deviceManager.MetaObject.ObjectGuid, 0, message, CompilerMessage.Warning, CompilerMessageWhen.Always);
                                 }
                                 break;
                             case ModbusIOScanner.MODE_RTU:
                                 if (dataBits != 8)
                                 {
-                                    string message = string.Format(Resources.ModbusMode, ModbusIOScanner.MODE_RTU, "8");
+                                    string message = string.Format(Resources.M258BuildConfiguration.ModbusMode, ModbusIOScanner.MODE_RTU, "8");
                                     analyser.AddMessage(deviceManager.MetaObject.ObjectGuid, 0, message, CompilerMessage.Warning, CompilerMessageWhen.Always);
                                 }
                                 break;

@@ -13,8 +13,6 @@ using _3S.ElreVia.Core.Objects;
 using _3S.ElreVia.DeviceObject;
 using Zallanex.Automation.OEM.BuildConfiguration.Resources;
 using Zallanex.Automation.OEM.M258Common;
-using Zallanex.Automation.OEM.M258IOSummary;
-using Zallanex.Automation.OEM.MSDPOUsAnalyserInterfaces;
 using Zallanex.Automation.OEM.MxxxErrorProviderInterfaces;
 
 

@@ -3,17 +3,13 @@ using System;
 using _3S.ElreVia.Core.Objects;
 
 using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Settings;
 
 using Zallanex.Automation.OEM.M258Common;
-using Zallanex.Automation.OEM.Common;
 using _3S.ElreVia.Core.Components;
 using Zallanex.Automation.OEM.MxxxErrorProviderInterfaces;
 using Zallanex.Automation.OEM.BuildConfiguration.Resources;
 using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.Core.DynamicTypes;
 
-using _3S.ElreVia.LogicObject;
 using _3S.ElreVia.TaskConfig;
 using _3S.ElreVia.PlcLogicObject;
 namespace Zallanex.Automation.OEM.BuildConfiguration

@@ -48,6 +48,7 @@ namespace _3S.ElreVia.Core.Objects
         IMetaObject GetObjectToRead(int projectHandle, Guid objectGuid);
         IMetaObject GetObjectToModify(int projectHandle, Guid objectGuid);
         void SetObject(IMetaObject metaObject, bool notify, object hint);
+        IStructuredView GetStructuredView(int projectHandle, Guid viewGuid);
     }
 
     /// <summary>Base of the objects the stand-in keeps; the object manager sets the meta object.</summary>
@@ -102,6 +103,9 @@ namespace _3S.ElreVia.Core.Objects
             ObjectBase baseObject = obj as ObjectBase;
             if (baseObject != null)
                 baseObject.MetaObject = meta;
+            _3S.ElreVia.DeviceObject.ExplicitConnector explicitConnector = obj as _3S.ElreVia.DeviceObject.ExplicitConnector;
+            if (explicitConnector != null)
+                explicitConnector.MetaObject = meta;
             _objects.Add(meta.ObjectGuid, meta);
             ObjectAdded?.Invoke(this, new ObjectEventArgs(projectHandle, meta.ObjectGuid));
             return meta;
@@ -140,6 +144,12 @@ namespace _3S.ElreVia.Core.Objects
         {
             if (!_objects.ContainsKey(metaObject.ObjectGuid))
                 throw new ArgumentException("Object does not exist: " + metaObject.ObjectGuid);
+        }
+
+        /// <summary>The stand-in has one tree per project, which every view (device view, POU view) shows.</summary>
+        public IStructuredView GetStructuredView(int projectHandle, Guid viewGuid)
+        {
+            return new StructuredView(this, projectHandle);
         }
     }
 }

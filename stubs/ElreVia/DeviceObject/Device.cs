@@ -30,6 +30,7 @@ namespace _3S.ElreVia.DeviceObject
     public interface IDeviceInfo
     {
         string Name { get; }
+        string OrderNumber { get; }
     }
 
     public interface IDeviceObject : IObject
@@ -37,6 +38,7 @@ namespace _3S.ElreVia.DeviceObject
         IDeviceIdentification DeviceIdentification { get; }
         IDeviceInfo DeviceInfo { get; }
         IList<IConnector> Connectors { get; }
+        bool Disable { get; }
     }
 
     public interface IConnector
@@ -44,6 +46,8 @@ namespace _3S.ElreVia.DeviceObject
         int ConnectorId { get; }
         string Interface { get; }
         IParameterSet HostParameterSet { get; }
+        IDeviceObject GetDeviceObject();
+        IList<ICustomItem> CustomItems { get; }
     }
 
     public interface IConnector5 : IConnector
@@ -79,6 +83,7 @@ namespace _3S.ElreVia.DeviceObject
     public class DeviceInfo : IDeviceInfo
     {
         public string Name { get; set; }
+        public string OrderNumber { get; set; }
     }
 
     public class DeviceObject : ObjectBase, IDeviceObject
@@ -97,6 +102,7 @@ namespace _3S.ElreVia.DeviceObject
         public IDeviceIdentification DeviceIdentification { get; }
         public IDeviceInfo DeviceInfo { get; }
         public IList<IConnector> Connectors { get; } = new List<IConnector>();
+        public bool Disable { get; set; }
     }
 
     public class Connector : IConnector5
@@ -121,6 +127,11 @@ namespace _3S.ElreVia.DeviceObject
         public DeviceObject Device { get; internal set; }
 
         public IIoModuleIterator CreateModuleIterator() { return new IoModuleIterator(new IoModuleReference(Device, this)); }
+
+        public IDeviceObject GetDeviceObject() { return Device; }
+
+        /// <summary>Items of the device description that the host does not interpret (XML text).</summary>
+        public IList<ICustomItem> CustomItems { get; } = new List<ICustomItem>();
     }
 
     /// <summary>A node of the I/O module tree: a device, or one connector of a device.</summary>

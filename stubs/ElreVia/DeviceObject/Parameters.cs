@@ -18,6 +18,7 @@ namespace _3S.ElreVia.DeviceObject
         string DefaultValue { get; }
         bool HasSubElements { get; }
         IDataElementCollection SubElements { get; }
+        IIoMapping IoMapping { get; }
     }
 
     public interface IDataElementCollection : IEnumerable
@@ -31,6 +32,8 @@ namespace _3S.ElreVia.DeviceObject
     {
         long Id { get; }
         ChannelType ChannelType { get; }
+        string VisibleName { get; }
+        IEnumerationValue EnumerationValue { get; }
     }
 
     public interface IParameter2 : IParameter
@@ -70,6 +73,9 @@ namespace _3S.ElreVia.DeviceObject
             ?? throw new ArgumentException("No sub element " + identifier + " in " + Identifier);
 
         public IEnumerator GetEnumerator() { return _subElements.GetEnumerator(); }
+
+        /// <summary>The I/O channel's address and mapped variables; null for an element that is no channel.</summary>
+        public IIoMapping IoMapping { get; set; }
     }
 
     public class Parameter : DataElement, IParameter2
@@ -85,6 +91,21 @@ namespace _3S.ElreVia.DeviceObject
         public long Id { get; }
         public ChannelType ChannelType { get; }
         public DiagType DiagType { get; }
+
+        private string _visibleName;
+
+        /// <summary>The name the device description shows; the identifier when it gives none.</summary>
+        public string VisibleName
+        {
+            get { return _visibleName ?? Identifier; }
+            set { _visibleName = value; }
+        }
+
+        /// <summary>The values an enumeration parameter can take.</summary>
+        public List<EnumerationValue> Enumeration { get; } = new List<EnumerationValue>();
+
+        /// <summary>The enumeration value the parameter's value selects, null when none does.</summary>
+        public IEnumerationValue EnumerationValue => Enumeration.FirstOrDefault(e => e.Value == Value);
     }
 
     public class ParameterSet : IParameterSet

@@ -1,0 +1,156 @@
+using System.Collections.Generic;
+using System.Linq;
+using _3S.ElreVia.Core.Components;
+using _3S.ElreVia.TaskConfig;
+using ExampleHost;
+using Xunit;
+using Zallanex.Automation.OEM.BuildConfiguration;
+using Zallanex.Automation.OEM.MxxxErrorProviderInterfaces;
+
+namespace Tests
+{
+    /// <summary>The build configuration rules, run by the host's build on projects of the example's builders.</summary>
+    public class BuildRulesTests
+    {
+        private M258Project _project;
+
+        private M258Project New()
+        {
+            Program.Start();
+            return _project = new M258Project();
+        }
+
+        private List<BuildMessage> Messages(string rule) { return _project.Build().Where(m => m.Rule == rule).ToList(); }
+
+        private static void AssertMessage(BuildMessage message, IMetaObject target, CompilerMessage type, string text)
+        {
+            Assert.Equal((target.ObjectGuid, type), (message.ObjectGuid, message.MessageType));
+            Assert.StartsWith(text, message.Text);
+        }
+
+        [Fact]
+        public void ExampleBreaksFiveRulesAndAnExcludedControllerNone()
+        {
+            _project = BuildCommand.Example();
+            Assert.Equal(new[] { "CANSyncEventsRules", "ProfibusDPRules", "RunStopAlarmRules", "SerialLineRules", "SuccessorRules" },
+                _project.Build().Select(m => m.Rule));
+            Assert.Empty(New().Build());
+            M258Project.Exclude((_project = BuildCommand.Example()).Controller);
+            Assert.Empty(_project.Build());
+        }
+
+        [Fact]
+        public void ApplicationUniqueness_SecondApplicationUnderThePlcLogic()
+        {
+            IMetaObject second = New().AddApplication("Application2");
+            AssertMessage(Assert.Single(Messages("ApplicationUniquenessRules")), second, CompilerMessage.ErrorMessage,
+                "An associated object has been found. Remove the PLC Logic Object.");
+        }
+
+        [Fact]
+        public void CANSync_SyncWithoutTaskIsAnErrorTaskWithoutSyncAWarningOnlyWithADevice()
+        {
+            IMetaObject device = New().AddCanDevice(_project.Can0, true);
+            AssertMessage(Assert.Single(Messages("CANSyncEventsRules")), device, CompilerMessage.Error1, "The CANmotion task must be");
+
+            New().AddCanDevice(_project.Can1, false);
+            IMetaObject task = _project.AddTask("CanTask", KindOfTask.ExternalEvent, "CAN1_SYNC");
+            AssertMessage(Assert.Single(Messages("CANSyncEventsRules")), task, CompilerMessage.Warning1, "The programming device configuration");
+
+            task = New().AddTask("CanTask", KindOfTask.ExternalEvent, "CAN1_SYNC");
+            AssertMessage(Assert.Single(Messages("CANSyncEventsRules")), task, CompilerMessage.Error1, "The programming device configuration");
+        }
+
+        [Fact]
+        public void MaxNumberModules_MoreModulesThanTheBusLength()
+        {
+            New();
+            for (int i = 0; i < 7; i++)
+                _project.AddModule("TM5-DI8");
+            Assert.Empty(Messages("MaxNumberModulesRules"));
+            _project.AddModule("TM5-DO8");
+            BuildMessage message = Assert.Single(Messages("MaxNumberModulesRules"));
+            AssertMessage(message, _project.Controller, CompilerMessage.Error1, "The hardware configuration defines more than 7 modules.");
+            Assert.Equal(Constants.BusLengthParameterId, message.Position);
+        }
+
+        [Fact]
+        public void ProfibusDP_FourInputModulesOf64BytesWarnOnceOnTheFourth()
+        {
+            IMetaObject master = New().AddProfibus("70", "70", "70", "70", "70");
+            _project.AddProfibus("72", "72", "72", "70", "70", "70");
+            IMetaObject fourth = Program.Objects.GetObjectToRead(_project.Handle, master.SubObjectGuids[3]);
+            AssertMessage(Assert.Single(Messages("ProfibusDPRules")), fourth, CompilerMessage.Warning,
+                "There are 256 Profibus master PCI modules. You can have a maximum of 244.");
+        }
+
+        [Fact]
+        public void RunStopAlarm_OutputOnADisabledOrExcludedDM72FModule()
+        {
+            var dm72f0 = New().AddModule("DM72F0");
+            var dm72f1 = _project.AddModule("DM72F1");
+            _project.ExpertIOParameter(M258Project.RunStopOutputId).Value = "1";
+            _project.ExpertIOParameter(M258Project.AlarmOutputId).Value = "2";
+            Assert.Empty(Messages("RunStopAlarmRules"));
+            M258Project.Disable(dm72f0);
+            AssertMessage(Assert.Single(Messages("RunStopAlarmRules")), _project.ExpertIO, CompilerMessage.ErrorMessage,
+                "The architecture of the 'Run/Stop output’ IO’ device is not supported by the configuration. Please change the 'Run/Stop output' value to 'DM72F0 Q0'");
+            M258Project.Exclude(dm72f1);
+            Assert.Contains("'DM72F1 Q0'", Messages("RunStopAlarmRules")[1].Text);
+        }
+
+        [Fact]
+        public void SerialLine_AsciiManagerWithTimeoutAndFrameLength()
+        {
+            IMetaObject ascii = New().AddAsciiManager("FrameLengthReceived", "16", "FrameReceivedTimeout", "100");
+            AssertMessage(Assert.Single(Messages("SerialLineRules")), ascii, CompilerMessage.Warning,
+                "In'ASCII_Manager': your serial line is in RTU line mode but the stop mode is configured as ''Time gap'.");
+        }
+
+        [Fact]
+        public void SerialLine_ManagersAreCheckedAgainstTheirLinesBaudRateAndDataBits()
+        {
+            IMetaObject ascii = New().AddAsciiManager();
+            _project.SerialLineSettings.SubElements["Bauds"].Value = "38400";
+            AssertMessage(Assert.Single(Messages("SerialLineRules")), ascii, CompilerMessage.Warning, "In'ASCII_Manager': your serial line is in ASCII line mode but the baudrate");
+
+            IMetaObject modbus = New().AddModbusManager("0", "3");
+            _project.SerialLineSettings.SubElements["DataFormat"].Value = "7";
+            AssertMessage(Assert.Single(Messages("SerialLineRules")), modbus, CompilerMessage.Warning, "The Modbus configuration requires");
+
+            modbus = New().AddModbusManager("0", "2");
+            AssertMessage(Assert.Single(Messages("SerialLineRules")), modbus, CompilerMessage.Warning,
+                "In 'Modbus_Manager': the time between frames is 2 ms, at 19200 bauds it must be at least 3 ms.");
+
+            IMetaObject scanner = New().AddIoScanner(_project.AddPciSerialLine("9600", "7"), "'RTU'", "4");
+            List<BuildMessage> messages = Messages("SerialLineRules");
+            Assert.Equal(2, messages.Count);
+            AssertMessage(messages[0], scanner, CompilerMessage.Warning, "The Modbus configuration requires");
+            AssertMessage(messages[1], scanner, CompilerMessage.Warning, "In 'Modbus IOScanner': the time between frames is 4 ms, at 9600 bauds it must be at least 5 ms.");
+        }
+
+        [Fact]
+        public void Successor_ForbiddenPatternFlagsTheSuccessor()
+        {
+            New().SetSuccessorRules(BuildCommand.SuccessorRules);
+            _project.AddModule("TM5-DI8");
+            IMetaObject analog = _project.AddModule("TM5-AI4");
+            _project.AddModule("TM5-DI8");
+            _project.AddModule("TM5-DO8");
+            AssertMessage(Assert.Single(Messages("SuccessorRules")), analog, CompilerMessage.Warning1, "The module TM5-AI4 cannot follow the module TM5-DI8.");
+        }
+
+        [Fact]
+        public void TaskName_NoCyclicOrEventTaskNamedExactlyMast()
+        {
+            New();
+            Program.Objects.RemoveObject(_project.Handle, _project.Mast.ObjectGuid);
+            _project.AddTask("Mast", KindOfTask.cyclic);
+            _project.AddTask("MAST", KindOfTask.ExternalEvent, "CAN0_SYNC");
+            AssertMessage(Assert.Single(Messages("TaskNameRules")), _project.TaskConfiguration, CompilerMessage.Error_Visible_2_NoNavigation,
+                "Cyclic, Event and Freewheeling tasks must have a name");
+            _project.AddTask("MAST", KindOfTask.eventBased);
+            Assert.Empty(Messages("TaskNameRules"));
+        }
+    }
+}

@@ -25,8 +25,11 @@ namespace ExampleHost
                 case "editor":
                     Start();
                     return EditorCommand.Run(args.Length > 1 ? args[1] : "");
+                case "build":
+                    Start();
+                    return BuildCommand.Run(Console.Out);
                 default:
-                    Console.Error.WriteLine("usage: ExampleHost tm2 [module] | editor [encoder]");
+                    Console.Error.WriteLine("usage: ExampleHost tm2 [module] | editor [encoder] | build");
                     return 2;
             }
         }
@@ -44,6 +47,7 @@ namespace ExampleHost
             IDeviceController deviceController = SystemInstances.DeviceController;
             components.RegisterAssembly(Assembly.Load("Zallanex.Automation.OEM.TM2"));
             components.RegisterAssembly(Assembly.Load("DeviceEditorSoftMotion"));
+            components.RegisterAssembly(Assembly.Load("Zallanex.Automation.OEM.BuildConfiguration"));
             Guid[] services = components.GetTypeGuids(typeof(IMXXXServices));
             IMXXXServices[] started = Array.ConvertAll(services, g => (IMXXXServices)components.CreateInstance(g));
             foreach (IMXXXServices service in started)

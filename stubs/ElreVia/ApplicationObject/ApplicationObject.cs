@@ -1,10 +1,10 @@
-// Stand-in for the host's application object: the application of a controller device.
+// Stand-in for the host's application object: an application under a controller's PLC logic.
 using System;
 using _3S.ElreVia.Core.Objects;
 
 namespace _3S.ElreVia.ApplicationObject
 {
-    public interface IApplicationObject
+    public interface IApplicationObject : IObject
     {
         /// <summary>The device the application runs on.</summary>
         Guid DeviceGuid { get; }

@@ -36,6 +36,7 @@ namespace _3S.ElreVia.DeviceObject
         IList<ICustomItem> CustomItems { get; }
         string VisibleName { get; }
         string GetTypeString();
+        IEnumerationValue EnumerationValue { get; }
     }
 
     public interface IParameter2 : IParameter
@@ -70,8 +71,6 @@ namespace _3S.ElreVia.DeviceObject
 
         public void Add(DataElement subElement) { _subElements.Add(subElement); }
 
-        public IIoMapping IoMapping { get; } = new IoMapping();
-
         int IDataElementCollection.Count => _subElements.Count;
         IDataElement IDataElementCollection.this[int index] => _subElements[index];
         IDataElement IDataElementCollection.this[string identifier] =>
@@ -79,6 +78,10 @@ namespace _3S.ElreVia.DeviceObject
             ?? throw new ArgumentException("No sub element " + identifier + " in " + Identifier);
 
         public IEnumerator GetEnumerator() { return _subElements.GetEnumerator(); }
+
+        /// <summary>The I/O channel's address and the variables mapped to it.</summary>
+        public IoMapping IoMapping { get; } = new IoMapping();
+        IIoMapping IDataElement.IoMapping => IoMapping;
     }
 
     public class Parameter : DataElement, IParameter2
@@ -110,6 +113,12 @@ namespace _3S.ElreVia.DeviceObject
 
         /// <summary>The IEC type name, without the "std:" namespace of the device description.</summary>
         public string GetTypeString() { return Type.StartsWith("std:") ? Type.Substring(4) : Type; }
+
+        /// <summary>The values an enumeration parameter can take.</summary>
+        public List<EnumerationValue> Enumeration { get; } = new List<EnumerationValue>();
+
+        /// <summary>The enumeration value the parameter's value selects, null when none does.</summary>
+        public IEnumerationValue EnumerationValue => Enumeration.FirstOrDefault(e => e.Value == Value);
     }
 
     public class ParameterSet : IParameterSet

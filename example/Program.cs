@@ -6,7 +6,9 @@ using System.Reflection;
 using _3S.ElreVia.Core;
 using _3S.ElreVia.Core.Components;
 using _3S.ElreVia.Core.Engine;
+using _3S.ElreVia.Core.LanguageModel;
 using _3S.ElreVia.Core.Objects;
+using _3S.ElreVia.Core.Online;
 using _3S.ElreVia.DeviceObject;
 using Zallanex.Automation.OEM.ServicesInterface;
 
@@ -24,9 +26,9 @@ namespace ExampleHost
                     return Tm2Command.Run(Console.In, Console.Out, args.Length > 1 ? args[1] : "TM2AMI4LT");
                 case "editor":
                     Start();
-                    return EditorCommand.Run(args.Length > 1 ? args[1] : "");
+                    return EditorCommand.Run(args);
                 default:
-                    Console.Error.WriteLine("usage: ExampleHost tm2 [module] | editor [encoder]");
+                    Console.Error.WriteLine("usage: ExampleHost tm2 [module] | editor [encoder|can] [online]");
                     return 2;
             }
         }
@@ -44,6 +46,12 @@ namespace ExampleHost
             IDeviceController deviceController = SystemInstances.DeviceController;
             components.RegisterAssembly(Assembly.Load("Zallanex.Automation.OEM.TM2"));
             components.RegisterAssembly(Assembly.Load("DeviceEditorSoftMotion"));
+            // The host's managers come up after the parts are known: each new system instance is
+            // announced, and StaticSoftMotionEditor attaches its mapping update to the compile and to
+            // added objects once both the language model and the object manager exist.
+            IObjectManager objects = SystemInstances.ObjectMgr;
+            ILanguageModelManager languageModel = SystemInstances.LanguageModelMgr;
+            IOnlineManager online = SystemInstances.OnlineMgr;
             Guid[] services = components.GetTypeGuids(typeof(IMXXXServices));
             IMXXXServices[] started = Array.ConvertAll(services, g => (IMXXXServices)components.CreateInstance(g));
             foreach (IMXXXServices service in started)

@@ -1,9 +1,13 @@
 using System;
+using System.Data;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using _3S.ElreVia.Core;
 using _3S.ElreVia.Core.Components;
+using _3S.ElreVia.Core.LanguageModel;
+using _3S.ElreVia.Core.Objects;
+using _3S.ElreVia.Core.Online;
 using _3S.ElreVia.DeviceEditor;
 using _3S.ElreVia.DeviceEditorSoftMotion;
 using _3S.ElreVia.DeviceObject;
@@ -19,15 +23,21 @@ namespace Tests
         private IConnectorEditor _editor;
         private IConnector _connector;
         private Form _window;
+        private SoftMotionProject _project;
 
         private void Open(int moduleType, params Parameter[] parameters)
         {
             Program.Start();
+            _project = new SoftMotionProject();
+            Show((IDeviceObject)_project.AddAxis("Axis", moduleType, parameters).Object);
+        }
+
+        private void Show(IDeviceObject axis)
+        {
             _window?.Dispose();
-            IDeviceObject axis = (IDeviceObject)new SoftMotionProject().AddAxis("Axis", moduleType, parameters).Object;
             _connector = axis.Connectors[0];
             _editor = EditorCommand.OpenEditor(axis, _connector);
-            _window = EditorCommand.CreateWindow(_editor, "Axis");
+            _window = EditorCommand.CreateWindow("Axis", _editor);
             _window.Show();
         }
 
@@ -168,6 +178,115 @@ namespace Tests
             page = Page<EncoderPage>();
             Assert.Equal(new[] { "512", "1", "1", "45" }, new[] { "tbInc", "tbEncoderTurns1", "tbEncoderTurns2", "tbUnits" }.Select(b => Find<TextBox>(page, b).Text));
             Assert.True(Find<CheckBox>(page, "cbInvertDir").Checked);
+        }
+
+        [Fact]
+        public void ScalingMappingPage_StoresTheRatioOfTheScalingFieldsAndMarksAZeroGearOutput()
+        {
+            Open(DeviceSoftMotionConstants.SM_DRIVE_POSCONTROL);
+            ScalingMappingPage page = Page<ScalingMappingPage>();
+            Assert.Equal(new[] { "4096", "1", "1", "1", "1", "360" },
+                new[] { "tbInc", "tbMotorTurns1", "tbMotorTurns2", "tbGearOutput1", "tbGearOutput2", "tbUnits" }.Select(b => Find<TextBox>(page, b).Text));
+            Type(page, "tbGearOutput2", "2");
+            Find<CheckBox>(page, "cbInvertDir").Checked = true;
+            Assert.Equal(("2", "-45", "1024", "TRUE"), (this[DeviceParameter.SCALINGGEAROUTPUT2], this[DeviceParameter.RATIOTECHUNITSNUM],
+                this[DeviceParameter.RATIOTECHUNITSDENOM], this[DeviceParameter.INVERTDIRECTION]));
+
+            Type(page, "tbGearOutput1", "0");
+            Assert.Equal("0", this[DeviceParameter.SCALINGGEAROUTPUT1]);
+            Assert.Equal(Text("ValueMustBePositive"), Error(page, "epScaling", "tbGearOutput1"));
+            Type(page, "tbGearOutput1", "1");
+            Assert.Equal("", Error(page, "epScaling", "tbGearOutput1"));
+
+            Type(page, "tbInc", "4097");
+            Type(page, "tbUnits", "70000");
+            Assert.Equal(("-35000", "4097"), (this[DeviceParameter.RATIOTECHUNITSNUM], this[DeviceParameter.RATIOTECHUNITSDENOM]));
+            Assert.Equal(Text("InvalidRatio"), Error(page, "epRatio", "tbInc"));
+        }
+
+        [Fact]
+        public void ScalingMappingPage_AutomaticMappingTakesAddressAndTypeFromTheCanRemoteDevice()
+        {
+            Program.Start();
+            _project = new SoftMotionProject();
+            MetaObject drive = _project.AddCanRemoteDevice("Drive", new[] { ("16#6040", "16#00", "%QW3", "UINT") }, new (string, string, string, string)[0]);
+            uint slot1 = DeviceParameter.NUMBEROFOUTPUTSTANDARDMAPPINGS + 10, slot2 = slot1 + 10;
+            // 16#6040 with subindex 0 is object 24640:0.
+            Parameter[] parameters = SoftMotionProject.AxisParameters(DeviceSoftMotionConstants.SM_DRIVE_CAN);
+            parameters.Single(p => p.Id == slot1 + 1).Value = "24640:0";
+            Show((IDeviceObject)_project.AddAxis(drive, "Axis", DeviceSoftMotionConstants.SM_DRIVE_CAN, parameters).Object);
+
+            ScalingMappingPage page = Page<ScalingMappingPage>();
+            Find<CheckBox>(page, "cbAutoMap").Checked = true;
+            Assert.Equal("TRUE", this[DeviceParameter.AUTOMATICMAPPING]);
+            DataRow row = ((DataTable)Find<DataGridView>(page, "dgvOutputs").DataSource).Rows[0];
+            Assert.Equal(new object[] { "Control word", "24640:0", "'%QW3'", "'UINT'" }, row.ItemArray);
+            Assert.Equal(("6", "16"), (this[slot1 + 2], this[slot1 + 4]));
+            // 16#607A:0 matches no entry of the remote device, so its address and type are cleared.
+            Assert.Equal(("''", "''", "16#FFFFFFFF"), (this[slot2 + 5], this[slot2 + 6], this[slot2 + 2]));
+        }
+
+        [Fact]
+        public void LogicPage_MarksAFilterDepthOf16WhichFailsValuesCorrect()
+        {
+            Open(DeviceSoftMotionConstants.SM_DRIVE_LOGIC);
+            LogicPage page = Page<LogicPage>();
+            IStaticSoftMotionEditor2 checks = (IStaticSoftMotionEditor2)ComponentManager.Singleton.InstanceFactory.GetSystemInstance("PELTELOR.ElreVia.DeviceEditorSoftMotion.IStaticSoftMotionEditor2");
+            IDeviceObject3 controller = (IDeviceObject3)_project.Controller.Object;
+            Assert.True(checks.ValuesCorrect(controller));
+
+            Type(page, "tbFilterDepthVel", "16");
+            Assert.Equal("16", this[DeviceParameter.FILTERDEPTHVEL]);
+            Assert.Equal(Text("FilterDepthRange"), Error(page, "epLogic", "tbFilterDepthVel"));
+            Assert.False(checks.ValuesCorrect(controller));
+            Type(page, "tbFilterDepthVel", "15");
+            Assert.Equal("", Error(page, "epLogic", "tbFilterDepthVel"));
+            Assert.True(checks.ValuesCorrect(controller));
+
+            Type(page, "tbSWLimitNeg", "2000");
+            Assert.Equal(Text("NegativeValueLessPositive"), Error(page, "epLogic", "tbSWLimitPos"));
+            Assert.False(checks.ValuesCorrect(controller));
+        }
+
+        [Fact]
+        public void Online_LoginOfARunningApplicationLocksThePagesAndShowsTheWatchedValues()
+        {
+            Open(DeviceSoftMotionConstants.SM_DRIVE_POSCONTROL);
+            BasicPage page = Page<BasicPage>();
+            OnlineManager online = (OnlineManager)SystemInstances.OnlineMgr;
+            online.Login(_project.ApplicationGuid, OperatingState.Running);
+            Assert.False(Find<GroupBox>(page, "gbAxisType").Enabled);
+            Assert.False(Find<GroupBox>(Page<ScalingMappingPage>(), "gbScaling").Enabled);
+
+            online.SetValue(_project.ApplicationGuid, "Axis.fActPosition", 90.0);
+            online.SetValue(_project.ApplicationGuid, "Axis.nAxisState", (short)3);
+            Assert.Equal(90.0.ToString("F"), ((DataTable)Find<DataGridView>(page, "dgvMonitor").DataSource).Rows[0][2]);
+            Assert.Equal(90.0, Find<RotaryDrive>(page, "pbRotaryDrive").Position);
+            Assert.Equal("standstill", Find<TextBox>(page, "tbAxisState").Text);
+
+            online.Logout(_project.ApplicationGuid);
+            Assert.True(Find<GroupBox>(page, "gbAxisType").Enabled);
+            Assert.True(Find<GroupBox>(Page<ScalingMappingPage>(), "gbScaling").Enabled);
+        }
+
+        [Fact]
+        public void Mapping_AnAddedAxisAndEachCompileGetTheOffsetsPointerAndBitLengthOfEverySlot()
+        {
+            Open(DeviceSoftMotionConstants.SM_DRIVE_POSCONTROL);
+            uint out1 = DeviceParameter.NUMBEROFOUTPUTSTANDARDMAPPINGS + 10, out2 = out1 + 10, in1 = DeviceParameter.NUMBEROFINPUTSTANDARDMAPPINGS + 10;
+            string[] Slot(uint slot) => new[] { this[slot + 2], this[slot + 3], this[slot + 4], this[slot + 7] };
+            // Worked out when the axis was added: '%QD1' of type 'DINT'.
+            Assert.Equal(new[] { "4", "0", "32", "ADR(%QD1)" }, Slot(out2));
+
+            Set(out1 + 5, "'%QW3'");
+            Set(out1 + 6, "'INT'");
+            Set(in1 + 5, "'%ID5.3'");
+            Set(in1 + 6, "'STRING'");
+            Set(out2 + 5, "'%MW2'");
+            ((LanguageModelManager)SystemInstances.LanguageModelMgr).Compile(_project.ApplicationGuid);
+            Assert.Equal(new[] { "6", "0", "16", "ADR(%QW3)" }, Slot(out1));
+            Assert.Equal(new[] { "20", "3", "640", "ADR(%ID5.3)" }, Slot(in1));
+            Assert.Equal(new[] { "16#FFFFFFFF", "0", "32", "0" }, Slot(out2));
         }
     }
 }

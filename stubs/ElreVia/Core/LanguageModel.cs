@@ -55,6 +55,12 @@ namespace _3S.ElreVia.Core.LanguageModel
 
         public IVarRef GetVarReference(Guid applicationGuid, string expression) { return new VarRef(applicationGuid, expression); }
 
+        /// <summary>Compiles the application: BeforeCompile is raised before the compiler reads the project.</summary>
+        public void Compile(Guid applicationGuid)
+        {
+            BeforeCompile?.Invoke(this, new CompileEventArgs(applicationGuid));
+        }
+
         private class Parser : IParser
         {
             public Parser(IScanner scanner) { Scanner = scanner; }

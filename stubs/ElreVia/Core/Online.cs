@@ -97,9 +97,42 @@ namespace _3S.ElreVia.Core.Online
             return _applications.TryGetValue(applicationGuid, out application) ? application : null;
         }
 
+        /// <summary>A watch of the variable; it holds at once the value the controller last reported for it.</summary>
         public IOnlineVarRef CreateWatch(IVarRef varRef)
         {
-            return new OnlineVarRef(varRef);
+            OnlineVarRef watch = new OnlineVarRef(varRef);
+            _watches.Add(watch);
+            object value;
+            if (_values.TryGetValue(Tuple.Create(varRef.ApplicationGuid, varRef.Expression), out value))
+                watch.SetValue(value);
+            return watch;
+        }
+
+        private readonly List<OnlineVarRef> _watches = new List<OnlineVarRef>();
+        private readonly Dictionary<Tuple<Guid, string>, object> _values = new Dictionary<Tuple<Guid, string>, object>();
+
+        /// <summary>Logs in to the application, which is then in the given operating state.</summary>
+        public void Login(Guid applicationGuid, OperatingState state)
+        {
+            _applications[applicationGuid] = new OnlineApplication { IsLoggedIn = true, OperatingState = state };
+            AfterApplicationLogin?.Invoke(this, new OnlineEventArgs(applicationGuid));
+        }
+
+        /// <summary>Logs out of the application; its watches end.</summary>
+        public void Logout(Guid applicationGuid)
+        {
+            BeforeApplicationLogout?.Invoke(this, new OnlineCancelEventArgs(applicationGuid));
+            _applications.Remove(applicationGuid);
+            _watches.RemoveAll(w => w.VarRef.ApplicationGuid == applicationGuid);
+        }
+
+        /// <summary>What the controller reports for a variable of the application (e.g. "Axis.fActPosition"): every
+        /// watch of it gets the value.</summary>
+        public void SetValue(Guid applicationGuid, string expression, object value)
+        {
+            _values[Tuple.Create(applicationGuid, expression)] = value;
+            foreach (OnlineVarRef watch in _watches.FindAll(w => w.VarRef.ApplicationGuid == applicationGuid && w.VarRef.Expression == expression))
+                watch.SetValue(value);
         }
     }
 }

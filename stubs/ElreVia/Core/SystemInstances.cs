@@ -68,6 +68,9 @@ namespace _3S.ElreVia.Core.Engine
         private int _lastHandle;
 
         public IResourceManager ResourceManager { get; } = new EngineResourceManager();
+
+        /// <summary>Makes the application the active application of the primary project.</summary>
+        public void SetActiveApplication(Guid applicationGuid) { ((Project)PrimaryProject).ActiveApplication = applicationGuid; }
     }
 
     internal class Project : IProject

@@ -130,6 +130,14 @@ namespace _3S.ElreVia.DeviceObject
         public IIoModuleIterator CreateModuleIterator() { return new IoModuleIterator(new IoModuleReference(Device, this)); }
 
         public IDeviceObject GetDeviceObject() { return Device; }
+
+        /// <summary>A further connector of the same module, hosted at the given one (e.g. the parent connector under
+        /// a module's child connector). The module has one set of host parameters, which both connectors hand.</summary>
+        public Connector(Connector module, int connectorId, ConnectorRole role, string interfaceName)
+            : this(connectorId, role, interfaceName, module.ModuleType, module.ConnectorId)
+        {
+            Parameters = module.Parameters;
+        }
     }
 
     /// <summary>A node of the I/O module tree: a device, or one connector of a device.</summary>

@@ -748,10 +748,11 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                 return false;
             if (s.Length < 2)
                 return false;
-            // This removes only the leading quote. sAddress then also drops the trailing
-            // character, so it holds the bare address used inside ADR().
+            // This removes the leading quote. sAddress then also drops the trailing
+            // character, so it holds the bare address used inside ADR() and parsed below.
             s = s.Substring(1, s.Length - 1);
             sAddress = s.Substring(0, s.Length - 1);
+            s = sAddress;
 
             if (s.Length < 4 || s[0] != '%') // invalid addresse
                 return false;

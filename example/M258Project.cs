@@ -1,18 +1,24 @@
 // The build configuration part of the example's project: a controller with its PLC logic,
 // application and task configuration, its explicit connectors (embedded serial line, PCI slots,
 // two CAN buses, ExpertIO, TM5 bus with its manager) and the builders that plug devices into
-// them. Build() runs every build rule of the build configuration assembly through the host's build.
+// them, and the application's GVLs and POUs as the language model holds them after precompiling.
+// Build() runs every build rule of the build configuration assembly through the host's build.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using _3S.ElreVia.ApplicationObject;
+using _3S.ElreVia.Core;
 using _3S.ElreVia.Core.Components;
+using _3S.ElreVia.Core.LanguageModel;
 using _3S.ElreVia.Core.Objects;
 using _3S.ElreVia.DeviceObject;
 using _3S.ElreVia.PlcLogicObject;
+using _3S.ElreVia.Pou;
 using _3S.ElreVia.TaskConfig;
 using Zallanex.Automation.OEM.BuildConfiguration;
+using Zallanex.Automation.OEM.Common;
+using Zallanex.Automation.OEM.M258PowerConsumption;
 using Zallanex.Automation.OEM.MxxxErrorProviderInterfaces;
 
 namespace ExampleHost
@@ -29,6 +35,9 @@ namespace ExampleHost
         public const long SerialLineParameterId = 10000;
         public const long RunStopOutputId = 12345, AlarmOutputId = 12346;
         public const int Ascii = 41100, Modbus = 41101, IoScanner = 90, PciSerialLine = 41000;
+        /// <summary>The ExpertIO's outputs set immediately; its I/O mapping, one parameter a block.</summary>
+        public const long ImmediateOutputsId = 12351, ChannelsParameterId = 20000;
+        public const string Block = "Zallanex.M258.DM72F";
 
         public int Handle { get; }
         public MetaObject Controller { get; }
@@ -43,11 +52,14 @@ namespace ExampleHost
         public MetaObject ExpertIO { get; }
         public MetaObject Tm5 { get; }
         public MetaObject Tm5Manager { get; }
+        public PreCompileContext Context { get; }
+        public PreCompileContext Library { get; }
 
         /// <summary>
         /// A controller that meets every rule: one application with a cyclic MAST task, a serial
-        /// line at 19200 bauds and 8 data bits, a TM5 bus of at most 7 modules with its manager
-        /// and nothing else plugged in.
+        /// line at 19200 bauds and 8 data bits, the ExpertIO's channels of DM72F0 (byte 0) and
+        /// DM72F1 (byte 1), a TM5 bus of at most 7 modules with its manager, which supplies 10 W,
+        /// and nothing else plugged in; the application is precompiled and still empty.
         /// </summary>
         public M258Project()
         {
@@ -57,6 +69,10 @@ namespace ExampleHost
             ExplicitConnector expertIO = new ExplicitConnector(5, Constants.ExpertIOConnector, "ExpertIO");
             expertIO.Parameters.Add(Output(RunStopOutputId, "Run/Stop output"));
             expertIO.Parameters.Add(Output(AlarmOutputId, "Alarm output"));
+            expertIO.Parameters.Add(new Parameter(ImmediateOutputsId, "ImmediateOutputs", "0"));
+            expertIO.Parameters.Add(new Parameter(Variables.AuthorizedAddressParameterId, "AuthorizedAddress"));
+            expertIO.Parameters.Add(Channels(0));
+            expertIO.Parameters.Add(Channels(1));
             ExplicitConnector tm5 = new ExplicitConnector(6, Constants.TM5expansionConnector, "TM5");
             tm5.Parameters.Add(new Parameter(Constants.BusLengthParameterId, "BusLength", "7"));
             ExplicitConnector[] connectors =
@@ -73,16 +89,22 @@ namespace ExampleHost
             Can1 = metas[3];
             ExpertIO = metas[4];
             Tm5 = metas[5];
-            Tm5Manager = Add(Tm5, "TM5_Manager", new DeviceObject(new DeviceIdentification(4097, "101a 0300"), "TM5 Manager",
-                new Connector(0, ConnectorRole.Child, Constants.TM5expansionConnector),
+            DeviceObject manager = new DeviceObject(new DeviceIdentification(4097, "101a 0300"), "TM5 Manager",
+                Power(new Connector(0, ConnectorRole.Child, Constants.TM5expansionConnector), M258PowerConsumptionClass.PowerSupplyParameterId, 10000),
                 new Connector(1, ConnectorRole.Parent, "Zallanex.Mxxx.XbusEmbedded"),
-                new Connector(2, ConnectorRole.Parent, Xbus)));
+                new Connector(2, ConnectorRole.Parent, Xbus));
+            ((DeviceInfo)manager.DeviceInfo).OrderNumber = "TM5";
+            Tm5Manager = Add(Tm5, "TM5_Manager", manager);
 
             PlcLogic = Add(Controller, "Plc Logic", new PlcLogicObject());
             Application = AddApplication("Application");
             TaskConfiguration = Add(Application, "Task Configuration", new TaskConfigObject());
             Mast = AddTask("MAST", KindOfTask.cyclic);
+            Context = LanguageModel.AddPreCompileContext(Handle, Application.ObjectGuid);
+            Library = (PreCompileContext)LanguageModel.GetPrecompileContext(Guid.Empty);
         }
+
+        private static LanguageModelManager LanguageModel => (LanguageModelManager)SystemInstances.LanguageModelMgr;
 
         public MetaObject AddApplication(string name) { return Add(PlcLogic, name, new Application(Controller.ObjectGuid)); }
 
@@ -148,13 +170,70 @@ namespace ExampleHost
             return master;
         }
 
-        /// <summary>An expansion module at the end of the TM5 bus.</summary>
-        public MetaObject AddModule(string orderNumber)
+        /// <summary>An expansion module at the end of the TM5 bus; it draws and supplies power in mW.</summary>
+        public MetaObject AddModule(string orderNumber, int draws = 0, int supplies = 0)
         {
-            DeviceObject module = new DeviceObject(new ModuleIdentification(4101, "101a 0600", orderNumber), orderNumber,
-                new Connector(0, ConnectorRole.Child, Xbus));
+            Connector connector = Power(Power(new Connector(0, ConnectorRole.Child, Xbus), M258PowerConsumptionClass.PowerConsumptionParameterId, draws),
+                M258PowerConsumptionClass.PowerSupplyParameterId, supplies);
+            DeviceObject module = new DeviceObject(new ModuleIdentification(4101, "101a 0600", orderNumber), orderNumber, connector);
             ((DeviceInfo)module.DeviceInfo).OrderNumber = orderNumber;
             return Add(Tm5Manager, orderNumber, module);
+        }
+
+        /// <summary>An ExpertIO block, DM72F0 or DM72F1, with the slot of its function modules.</summary>
+        public MetaObject AddBlock(string moduleId)
+        {
+            return Add(ExpertIO, moduleId, new DeviceObject(new ModuleIdentification(4102, "101a 0700", moduleId), moduleId,
+                new Connector(0, ConnectorRole.Child, Constants.ExpertIOConnector), new Connector(1, ConnectorRole.Parent, Block)));
+        }
+
+        /// <summary>A function module (HSC, PWM ...) of a block that uses the channels named ("I1.0").</summary>
+        public MetaObject AddFunctionModule(MetaObject block, string name, params string[] channels)
+        {
+            Connector connector = new Connector(0, ConnectorRole.Child, Block);
+            connector.CustomItems.Add(new CustomItem(Constants.BlockParameterUsedTag, "<se:BlockParameterUsed xmlns:se=\"urn:example:expertio\">" +
+                string.Concat(channels.Select(c => "<se:Channel Id=\"" + c + "\"/>")) + "</se:BlockParameterUsed>"));
+            return Add(block, name, new DeviceObject(new DeviceIdentification(4103, "101a 0800"), name, connector));
+        }
+
+        /// <summary>Maps a variable ("Application.GVL.x") on the ExpertIO channel at that address.</summary>
+        public void MapChannel(string address, string variable)
+        {
+            foreach (Parameter block in ((ExplicitConnector)ExpertIO.Object).Parameters.Cast<Parameter>().Where(p => p.ChannelType == ChannelType.variableMapping))
+                foreach (DataElement channel in block)
+                    if (channel.IoMapping.IecAddress == address)
+                        channel.IoMapping.VariableMappings.AddMapping(variable, false);
+        }
+
+        /// <summary>A GVL of the application with its variables.</summary>
+        public Signature AddGvl(string name, params Variable[] variables)
+        {
+            Signature gvl = new Signature(name, Operator.none, Add(Application, name, new GVLObject()).ObjectGuid, variables);
+            Context.Gvls.Add(gvl);
+            return gvl;
+        }
+
+        /// <summary>A POU of the application (program, function block, function) with its body and variables.</summary>
+        public Signature AddPou(string name, Operator kind, Statement body, params Variable[] variables)
+        {
+            Signature pou = new Signature(name, kind, Add(Application, name, new POUObject()).ObjectGuid, variables) { Body = body };
+            Context.Pous.Add(pou);
+            return pou;
+        }
+
+        /// <summary>A function of a library: it is in the project's own context and not in the application's tree.</summary>
+        public Signature AddLibraryFunction(string name, Statement body, params Variable[] variables)
+        {
+            Signature function = new Signature(name, Operator.function, Guid.Empty, variables) { Body = body };
+            Library.Pous.Add(function);
+            return function;
+        }
+
+        /// <summary>Makes a task call the programs.</summary>
+        public static void Runs(MetaObject task, params string[] programs)
+        {
+            foreach (string program in programs)
+                ((TaskObject)task.Object).Pous.Add(program);
         }
 
         /// <summary>The successor rules of the TM5 bus: the se:RulesSuccessor item of its bus connector.</summary>
@@ -181,7 +260,7 @@ namespace ExampleHost
         public string NameOf(Guid objectGuid)
         {
             IMetaObject meta = Program.Objects.GetObjectToRead(Handle, objectGuid);
-            return meta == null ? "(project)" : meta.Name;
+            return meta?.Name ?? Library.AllSignatures.FirstOrDefault(s => s.ObjectGuid == objectGuid)?.Name ?? "(project)";
         }
 
         private MetaObject Add(MetaObject parent, string name, IObject obj) { return Program.Objects.AddObject(Handle, parent.ObjectGuid, name, obj); }
@@ -196,6 +275,27 @@ namespace ExampleHost
             foreach (KeyValuePair<string, string> element in values)
                 parameter.Add(new DataElement(element.Key, element.Value));
             return parameter;
+        }
+
+        /// <summary>The I/O mapping of an ExpertIO block: inputs I0 to I3 and outputs Q0 and Q1 in byte block.</summary>
+        private static Parameter Channels(int block)
+        {
+            Parameter parameter = new Parameter(ChannelsParameterId + block, "DM72F" + block, "", ChannelType.variableMapping);
+            foreach (string channel in new[] { "I0", "I1", "I2", "I3", "Q0", "Q1" })
+            {
+                DataElement element = new DataElement(channel);
+                element.IoMapping.IecAddress = "%" + channel[0] + "X" + block + "." + channel[1];
+                parameter.Add(element);
+            }
+            return parameter;
+        }
+
+        /// <summary>A power figure of a TM5 device, in mW, when it has one.</summary>
+        private static Connector Power(Connector connector, long id, int milliwatts)
+        {
+            if (milliwatts > 0)
+                connector.Parameters.Add(new Parameter(id, "Power" + id, milliwatts.ToString()));
+            return connector;
         }
 
         /// <summary>An ExpertIO output choice: none, or an output of block 0 (DM72F0) or block 1 (DM72F1).</summary>

@@ -1,10 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
 using _3S.ElreVia.Core.Components;
+using _3S.ElreVia.Core.LanguageModel;
 using _3S.ElreVia.TaskConfig;
 using ExampleHost;
 using Xunit;
 using Zallanex.Automation.OEM.BuildConfiguration;
+using Zallanex.Automation.OEM.Common;
 using Zallanex.Automation.OEM.MxxxErrorProviderInterfaces;
 
 namespace Tests
@@ -29,14 +31,15 @@ namespace Tests
         }
 
         [Fact]
-        public void ExampleBreaksFiveRulesAndAnExcludedControllerNone()
+        public void ExampleBreaksEightRulesAndAnExcludedControllerOnlyThePowerRule()
         {
             _project = BuildCommand.Example();
-            Assert.Equal(new[] { "CANSyncEventsRules", "ProfibusDPRules", "RunStopAlarmRules", "SerialLineRules", "SuccessorRules" },
-                _project.Build().Select(m => m.Rule));
+            Assert.Equal(new[] { "CANSyncEventsRules", "IOUsedRules", "PowerConsumptionRules", "ProfibusDPRules", "RunStopAlarmRules",
+                "SerialLineRules", "SetImmediateOutputRules", "SuccessorRules" }, _project.Build().Select(m => m.Rule).Distinct());
             Assert.Empty(New().Build());
             M258Project.Exclude((_project = BuildCommand.Example()).Controller);
-            Assert.Empty(_project.Build());
+            // The power consumption rule does not ask whether the controller is excluded.
+            Assert.Equal(new[] { "PowerConsumptionRules" }, _project.Build().Select(m => m.Rule));
         }
 
         [Fact]
@@ -151,6 +154,86 @@ namespace Tests
                 "Cyclic, Event and Freewheeling tasks must have a name");
             _project.AddTask("MAST", KindOfTask.eventBased);
             Assert.Empty(Messages("TaskNameRules"));
+        }
+
+        [Fact]
+        public void IOUsed_AChannelGivesItsBitSizeAndWiderAddressesOnlyTheBitFormsAreErrors()
+        {
+            ListOfEntryUsage usage = new ListOfEntryUsage();
+            usage.Add("HSC_Main_1");
+            Entries entries = new Entries();
+            entries.Add("I5.2", usage);
+            Assert.Equal(new[] { "%I?5.2", "%IX5.2", "%IB5", "%IW2", "%ID1", "%IL0" }, entries.Select(e => e.EntryAdress));
+            Assert.Equal(new[] { true, true, false, false, false, false }, entries.Select(e => e.IsError));
+            Assert.True(entries.IsUsed("%IW2", out ListOfEntryUsage found, out bool isError));
+            Assert.Equal(("HSC_Main_1", false), (found.ListOfDevice, isError));
+            Assert.False(entries.IsUsed("%IX5.3", out found, out isError));
+        }
+
+        [Fact]
+        public void IOUsed_VariablesDeclaredOrMappedOnAChannelAnEnabledFunctionModuleUses()
+        {
+            var block = New().AddBlock("DM72F1");
+            _project.AddFunctionModule(block, "HSC_Main_1", "I1.2", "Q1.0");
+            Signature gvl = _project.AddGvl("GVL", new Variable("a", "%IX1.2", 10), new Variable("b", "%IX1.3", 20),
+                new Variable("c", "%IB1", 30), new Variable("myvar", null, 40), new Variable("other", null, 50));
+            _project.MapChannel("%QX1.0", "Application.GVL.myvar");
+            _project.MapChannel("%QX1.0", "Application.OtherGVL.other");
+            List<BuildMessage> messages = Messages("IOUsedRules");
+            Assert.Equal(new[] { "'a'", "'c'", "'myvar'" }, messages.Select(m => m.Text.Split(' ')[6]));
+            Assert.Equal(new long[] { 10, 30, 40 }, messages.Select(m => m.Position));
+            Assert.StartsWith("The 'Address' parameter of the variable 'a'", messages[0].Text);
+            Assert.All(messages, m => Assert.Equal((gvl.ObjectGuid, CompilerMessage.Error_Visible_2_NoNavigation), (m.ObjectGuid, m.MessageType)));
+
+            _project.ExpertIOParameter(Variables.AuthorizedAddressParameterId).Value = "I1.2, Q1.0";
+            Assert.Empty(Messages("IOUsedRules"));
+            _project.ExpertIOParameter(Variables.AuthorizedAddressParameterId).Value = "";
+            M258Project.Disable(block);
+            Assert.Empty(Messages("IOUsedRules"));
+        }
+
+        [Fact]
+        public void IOUsed_APouReachedOnlyThroughACallIsChecked()
+        {
+            _project = New();
+            _project.AddFunctionModule(_project.AddBlock("DM72F1"), "PWM_1", "Q1.1");
+            Signature called = _project.AddLibraryFunction("Called", new Statement(), new Variable("x", "%QX1.1", 12));
+            _project.AddLibraryFunction("NotCalled", new Statement(), new Variable("y", "%QX1.1", 14));
+            _project.AddPou("PLC_PRG", Operator.program, new Statement(new OperatorExpression(":=", new NameExpression("z"), new CallExpression("Called", 8))));
+            BuildMessage message = Assert.Single(Messages("IOUsedRules"));
+            Assert.Equal((called.ObjectGuid, 12L), (message.ObjectGuid, message.Position));
+            Assert.Contains("'%QX1.1'", message.Text);
+        }
+
+        [Fact]
+        public void SetImmediateOutput_CallsOfOneBlockFromTwoTasksAreFlaggedAndTheOutputsMapped()
+        {
+            New().AddPou("PLC_PRG", Operator.program, new Statement(new CallExpression("DM72F0SetImmediateOutput1", 5), new CallExpression("Outputs", 9)));
+            _project.AddLibraryFunction("Outputs", new Statement(new CallExpression("DM72F0SetImmediateOutput2", 7), new CallExpression("DM72F1SetImmediateOutput0", 11)));
+            M258Project.Runs(_project.Mast, "PLC_PRG");
+            Assert.Empty(Messages("SetImmediateOutputRules"));
+            Assert.Equal("262", _project.ExpertIOParameter(M258Project.ImmediateOutputsId).Value);
+
+            _project.AddPou("Fast_PRG", Operator.program, new Statement(new CallExpression("DM72F0SetImmediateOutput0", 3)));
+            M258Project.Runs(_project.AddTask("FAST", KindOfTask.cyclic), "Fast_PRG");
+            List<BuildMessage> messages = Messages("SetImmediateOutputRules");
+            Assert.Equal(new long[] { 5, 7, 3 }, messages.Select(m => m.Position));
+            Assert.All(messages, m => Assert.Equal((CompilerMessage.Warning, "The same byte address"), (m.MessageType, m.Text.Substring(0, 21))));
+            Assert.Equal("263", _project.ExpertIOParameter(M258Project.ImmediateOutputsId).Value);
+        }
+
+        [Fact]
+        public void PowerConsumption_ASupplyOverloadedWarnsOnItAndMoreThan48WIsOneErrorOnTheApplication()
+        {
+            New().AddModule("TM5-DI8", 4000);
+            _project.AddModule("TM5-AI4", 7000);
+            AssertMessage(Assert.Single(Messages("PowerConsumptionRules")), _project.Tm5Manager, CompilerMessage.Warning,
+                "The modules supplied by 'TM5_Manager' draw 11 W, more than the 10 W it supplies.");
+
+            New().AddModule("TM5-PS", 0, 60000);
+            _project.AddModule("TM5-DO16", 50000);
+            AssertMessage(Assert.Single(Messages("PowerConsumptionRules")), _project.Application, CompilerMessage.Error,
+                "The hardware configuration defines more than 48W consumption.");
         }
     }
 }

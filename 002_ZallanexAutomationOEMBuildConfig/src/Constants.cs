@@ -453,5 +453,15 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
             "PROFIBUS_R",
             "SERIAL_R",
             "TM5_MODULE_R"};
+
+        /// <summary>
+        /// Type guid of the POU analyser manager, which walks the POUs of an application.
+        /// </summary>
+        internal const string PousAnalyserManagerTypeGuid = "{A30E36D2-03B0-4BB3-AFAE-DD2FF5FB9647}";
+
+        /// <summary>
+        /// The POU analyser manager, as the component manager creates it.
+        /// </summary>
+        public static readonly System.Guid PousAnalyserManagerGuid = new System.Guid(PousAnalyserManagerTypeGuid);
     }
 }

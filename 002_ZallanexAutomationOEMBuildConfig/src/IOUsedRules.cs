@@ -5,7 +5,6 @@ using System.Linq;
 using System.Collections.Generic;
 using _3S.ElreVia.Core;
 using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Settings;
 using _3S.ElreVia.DeviceObject;
 
 using _3S.ElreVia.Core.Components;
@@ -51,6 +50,7 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
         public void Analyse(IBuildMessageLogger analyser)
         {
             buildMessageLogger = analyser;
+            SetImmediateOutputHelper.currentApplicationGuid = analyser.Application;
             IObjectManager objMgr = SystemInstances.ObjectMgr;
             IMetaObject deviceMetaObj = objMgr.GetObjectToRead(analyser.ProjectHandle, analyser.Device);
             if (Tools.IsExcludeFromBuild(deviceMetaObj))

@@ -2,11 +2,8 @@ using System;
 using _3S.ElreVia.Core;
 using _3S.ElreVia.Core.Components;
 using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.Device;
 using _3S.ElreVia.Core.Objects;
 using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.LanguageModelUtils;
-using _3S.ElreVia.Core.Project;
 
 using Zallanex.Automation.OEM.M258PowerConsumption;
 using Zallanex.Automation.OEM.MxxxErrorProviderInterfaces;

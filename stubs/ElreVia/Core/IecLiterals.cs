@@ -11,8 +11,8 @@ namespace _3S.ElreVia.Core.LanguageModel
 
     public enum DisplayMode { Display, Collapsed_DisplayedValue }
 
-    /// <summary>The type prefix of a typed literal.</summary>
-    public enum Operator { none, real, lreal }
+    /// <summary>The type prefix of a typed literal; also the kind of a POU.</summary>
+    public enum Operator { none, real, lreal, program, functionBlock, function }
 
     public enum TokenType { EOF, Integer, FloatingPoint, Boolean, Minus, BracketStr, Identifier, Symbol }
 

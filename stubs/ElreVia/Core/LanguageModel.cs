@@ -24,7 +24,7 @@ namespace _3S.ElreVia.Core.LanguageModel
     {
     }
 
-    public interface ILanguageModelManager
+    public partial interface ILanguageModelManager
     {
         event CompileEventHandler BeforeCompile;
         /// <summary>The options change nothing in the stand-in's scanner.</summary>
@@ -36,7 +36,7 @@ namespace _3S.ElreVia.Core.LanguageModel
         IVarRef GetVarReference(Guid applicationGuid, string expression);
     }
 
-    public class LanguageModelManager : ILanguageModelManager
+    public partial class LanguageModelManager : ILanguageModelManager
     {
         public event CompileEventHandler BeforeCompile;
 

@@ -1,6 +1,7 @@
 // Stand-in for the host's PLC logic objects: the PLC logic node under a device, an application's
 // task configuration and its tasks (kind, name, the external event a
-// task waits for). The task configuration's tasks are its sub objects in the object tree.
+// task waits for, the programs it calls). The task configuration's tasks are its sub objects in the object tree.
+using System.Collections.Generic;
 using System.Linq;
 using _3S.ElreVia.Core;
 using _3S.ElreVia.Core.Objects;
@@ -25,6 +26,8 @@ namespace _3S.ElreVia.TaskConfig
         KindOfTask KindOf { get; }
         string Name { get; }
         string ExternalEvent { get; }
+        /// <summary>The programs the task calls, in order.</summary>
+        IList<string> Pous { get; }
     }
 
     public interface ITaskConfigObject : IObject
@@ -44,6 +47,7 @@ namespace _3S.ElreVia.TaskConfig
         public KindOfTask KindOf { get; }
         public string Name { get; }
         public string ExternalEvent { get; }
+        public IList<string> Pous { get; } = new List<string>();
     }
 
     public class TaskConfigObject : ObjectBase, ITaskConfigObject

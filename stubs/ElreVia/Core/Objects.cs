@@ -50,6 +50,8 @@ namespace _3S.ElreVia.Core.Objects
         void SetObject(IMetaObject metaObject, bool notify, object hint);
         IMetaObjectStub GetMetaObjectStub(int projectHandle, Guid objectGuid);
         IStructuredView GetStructuredView(int projectHandle, Guid viewGuid);
+        bool ExistsObject(int projectHandle, Guid objectGuid);
+        string GetDottedFullName(int projectHandle, Guid objectGuid);
     }
 
     /// <summary>Base of the objects the stand-in keeps; the object manager sets the meta object.</summary>
@@ -150,7 +152,7 @@ namespace _3S.ElreVia.Core.Objects
 
         public IMetaObjectStub GetMetaObjectStub(int projectHandle, Guid objectGuid)
         {
-            return (MetaObject)GetObjectToRead(projectHandle, objectGuid);
+            return (MetaObject)GetObjectToRead(projectHandle, objectGuid) ?? throw new InvalidObjectGuidException(objectGuid);
         }
 
         /// <summary>The stand-in has one tree per project, which every view (device view, POU view) shows.</summary>
@@ -158,6 +160,29 @@ namespace _3S.ElreVia.Core.Objects
         {
             return new StructuredView(this, projectHandle);
         }
+
+        public bool ExistsObject(int projectHandle, Guid objectGuid)
+        {
+            return GetObjectToRead(projectHandle, objectGuid) != null;
+        }
+
+        /// <summary>The names of the object and of its parents, from the top object down, joined by dots.</summary>
+        public string GetDottedFullName(int projectHandle, Guid objectGuid)
+        {
+            IMetaObject meta = GetObjectToRead(projectHandle, objectGuid) ?? throw new InvalidObjectGuidException(objectGuid);
+            return meta.ParentObjectGuid == Guid.Empty ? meta.Name : GetDottedFullName(projectHandle, meta.ParentObjectGuid) + "." + meta.Name;
+        }
+
+        /// <summary>The objects of a project.</summary>
+        internal IEnumerable<MetaObject> Objects(int projectHandle)
+        {
+            return _objects.Values.Where(m => m.ProjectHandle == projectHandle);
+        }
+    }
+
+    public class InvalidObjectGuidException : Exception
+    {
+        public InvalidObjectGuidException(Guid objectGuid) : base("No object " + objectGuid) { }
     }
 }
 

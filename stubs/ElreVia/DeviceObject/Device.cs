@@ -164,9 +164,11 @@ namespace _3S.ElreVia.DeviceObject
                 children.AddRange(Own.Where(c => c.HostPath == Connector.ConnectorId).Select(c => new IoModuleReference(Device, c)));
             if (Connector != null && Connector.ConnectorRole == ConnectorRole.Parent)
             {
-                foreach (Guid guid in Device.MetaObject.SubObjectGuids)
+                // The devices plugged into an explicit connector are the sub objects of its own object.
+                IMetaObject holder = (Connector as ExplicitConnector)?.MetaObject ?? Device.MetaObject;
+                foreach (Guid guid in holder.SubObjectGuids)
                 {
-                    DeviceObject sub = SystemInstances.ObjectMgr.GetObjectToRead(Device.MetaObject.ProjectHandle, guid).Object as DeviceObject;
+                    DeviceObject sub = SystemInstances.ObjectMgr.GetObjectToRead(holder.ProjectHandle, guid).Object as DeviceObject;
                     Connector up = sub?.Connectors.Cast<Connector>().FirstOrDefault(c => c.ConnectorRole == ConnectorRole.Child && c.HostPath == -1);
                     if (up != null && up.Interface == Connector.Interface)
                         children.Add(new IoModuleReference(sub, up));
@@ -184,6 +186,9 @@ namespace _3S.ElreVia.DeviceObject
             if (Connector.ConnectorRole == ConnectorRole.Parent)
                 return new IoModuleReference(Device, null);
             IMetaObject parentMeta = SystemInstances.ObjectMgr.GetObjectToRead(Device.MetaObject.ProjectHandle, Device.MetaObject.ParentObjectGuid);
+            ExplicitConnector explicitHost = parentMeta?.Object as ExplicitConnector;
+            if (explicitHost != null)
+                return explicitHost.Interface == Connector.Interface ? new IoModuleReference(explicitHost.Device, explicitHost) : null;
             DeviceObject parent = parentMeta?.Object as DeviceObject;
             Connector host = parent?.Connectors.Cast<Connector>().FirstOrDefault(c => c.ConnectorRole == ConnectorRole.Parent && c.Interface == Connector.Interface);
             return host == null ? null : new IoModuleReference(parent, host);

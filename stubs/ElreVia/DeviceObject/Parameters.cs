@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace _3S.ElreVia.DeviceObject
 {
-    public enum ChannelType { None, Input, Output, Unspecified }
+    public enum ChannelType { None, Input, Output, Unspecified, variableMapping }
 
     public enum DiagType { None, Diag }
 

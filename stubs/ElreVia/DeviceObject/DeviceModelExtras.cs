@@ -1,7 +1,7 @@
 // Stand-in for more of the host's device model: access rights of parameters, the I/O mapping of a
 // data element (its IEC address and the variables mapped to it), custom items of the device
-// description, the editor helper of an I/O module node and the device controller that reports the
-// status of modules on a connected controller.
+// description, the editor helper of an I/O module node and the device controller (no controller is
+// connected here, so it reports no module status).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -119,19 +119,13 @@ namespace _3S.ElreVia.DeviceObject
         public void Dispose() { }
     }
 
-    /// <summary>Keeps the module statuses the online runtime reports; offline there are none.</summary>
+    /// <summary>The controller connection of the device editor; the stand-in's controller reports no module status.</summary>
     public class DeviceController : IDeviceController
     {
-        private readonly Dictionary<Tuple<int, Guid, int>, ModuleStatus> _statuses = new Dictionary<Tuple<int, Guid, int>, ModuleStatus>();
-
-        public void SetModuleStatus(int projectHandle, Guid objectGuid, int connectorId, ModuleStatus status)
-        {
-            _statuses[Tuple.Create(projectHandle, objectGuid, connectorId)] = status;
-        }
-
         public bool GetModuleStatus(int projectHandle, Guid objectGuid, int connectorId, out ModuleStatus status)
         {
-            return _statuses.TryGetValue(Tuple.Create(projectHandle, objectGuid, connectorId), out status);
+            status = ModuleStatus.Ok;
+            return false;
         }
     }
 }

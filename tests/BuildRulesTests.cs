@@ -218,7 +218,7 @@ namespace Tests
             M258Project.Runs(_project.AddTask("FAST", KindOfTask.cyclic), "Fast_PRG");
             List<BuildMessage> messages = Messages("SetImmediateOutputRules");
             Assert.Equal(new long[] { 5, 7, 3 }, messages.Select(m => m.Position));
-            Assert.All(messages, m => Assert.Equal((CompilerMessage.Warning, "The same byte address"), (m.MessageType, m.Text.Substring(0, 21))));
+            Assert.All(messages, m => Assert.Equal((CompilerMessage.Warning, "The same byte address '%QB0' can only be used once in tasks configuration."), (m.MessageType, m.Text)));
             Assert.Equal("263", _project.ExpertIOParameter(M258Project.ImmediateOutputsId).Value);
         }
 

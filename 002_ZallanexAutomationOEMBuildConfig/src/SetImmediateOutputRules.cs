@@ -76,7 +76,7 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
             {
                 foreach (IOSummary.CallObject call in IOSummary.SetImmediateOutputHelper.CallObjects.Calls(@"DM72F0SetImmediateOutput\d"))
                 {
-                    analyser.AddMessage(call.Signature.ObjectGuid, call.CallExpression.Position.PositionCombination, Resources.M258BuildConfiguration.SameByteTaskError, CompilerMessage.Warning, CompilerMessageWhen.Always);
+                    analyser.AddMessage(call.Signature.ObjectGuid, call.CallExpression.Position.PositionCombination, string.Format(Resources.M258BuildConfiguration.SameByteTaskError, "QB0"), CompilerMessage.Warning, CompilerMessageWhen.Always);
                 }
             }
 
@@ -84,7 +84,7 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
             {
                 foreach (IOSummary.CallObject call in IOSummary.SetImmediateOutputHelper.CallObjects.Calls(@"DM72F1SetImmediateOutput\d"))
                 {
-                    analyser.AddMessage(call.Signature.ObjectGuid, call.CallExpression.Position.PositionCombination, Resources.M258BuildConfiguration.SameByteTaskError, CompilerMessage.Warning, CompilerMessageWhen.Always);
+                    analyser.AddMessage(call.Signature.ObjectGuid, call.CallExpression.Position.PositionCombination, string.Format(Resources.M258BuildConfiguration.SameByteTaskError, "QB1"), CompilerMessage.Warning, CompilerMessageWhen.Always);
                 }
             }
         }

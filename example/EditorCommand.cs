@@ -104,8 +104,8 @@ namespace ExampleHost
         {
             ("fSetPosition", 90.0), ("fActPosition", 87.5), ("fSetVelocity", 30.0), ("fActVelocity", 29.6),
             ("fSetAcceleration", 0.0), ("fActAcceleration", 0.0), ("fSetTorque", 1.2), ("fActTorque", 1.15),
-            ("nAxisState", (short)4), ("wCommunicationState", (ushort)100), ("bError", false), ("dwErrorID", (ushort)0),
-            ("fbeFBError[0].wID", "0"),
+            ("nAxisState", (short)4), ("wCommunicationState", (ushort)100), ("bError", false), ("dwErrorID", (uint)0),
+            ("fbeFBError[0].wID", (ushort)0),
         };
 
         /// <summary>Compiles the application, logs in with the application running and reports the axis variables

@@ -8,6 +8,7 @@ using _3S.ElreVia.Core.Components;
 using _3S.ElreVia.Core.LanguageModel;
 using _3S.ElreVia.Core.Objects;
 using _3S.ElreVia.Core.Online;
+using _3S.ElreVia.Core.Views;
 using _3S.ElreVia.DeviceEditor;
 using _3S.ElreVia.DeviceEditorSoftMotion;
 using _3S.ElreVia.DeviceObject;
@@ -42,6 +43,17 @@ namespace Tests
         }
 
         public void Dispose() { _window?.Dispose(); }
+
+        /// <summary>A frame that cannot lock the device for editing, as when another editor holds it.</summary>
+        private class ReadOnlyFrame : IConnectorEditorFrame
+        {
+            private readonly IConnectorEditorFrame _frame;
+            public ReadOnlyFrame(IConnectorEditorFrame frame) { _frame = frame; }
+            public IConnector GetConnector(int connectorId, bool forWriting) { return forWriting ? null : _frame.GetConnector(connectorId, false); }
+            public IDeviceObject GetAssociatedDeviceObject(bool forWriting) { return _frame.GetAssociatedDeviceObject(false); }
+            public event ParameterChangedEventHandler ParameterChanged { add { } remove { } }
+            public IEditor Editor => _frame.Editor;
+        }
 
         private T Page<T>() { return _editor.Pages.OfType<T>().Single(); }
 
@@ -95,6 +107,11 @@ namespace Tests
             Open(DeviceSoftMotionConstants.SM_DRIVE_GENERAL);
             BasicPage page = Page<BasicPage>();
             Assert.Equal("360", Find<TextBox>(page, "tbPositionPeriod").Text);
+            // An unreadable ramp type fails the check instead of throwing.
+            IStaticSoftMotionEditor2 checks = (IStaticSoftMotionEditor2)ComponentManager.Singleton.InstanceFactory.GetSystemInstance("PELTELOR.ElreVia.DeviceEditorSoftMotion.IStaticSoftMotionEditor2");
+            Assert.True(checks.ValuesCorrect((IDeviceObject3)_project.Controller.Object));
+            Set(DeviceParameter.RAMPTYPE, "x");
+            Assert.False(checks.ValuesCorrect((IDeviceObject3)_project.Controller.Object));
 
             Type(page, "tbSWLimitNeg", "-10");
             Type(page, "tbSWLimitPos", "5");
@@ -155,6 +172,16 @@ namespace Tests
             Type(page, "tbMaxOutVelInt", "16#7FFF");
             Assert.Equal("", Error(page, "epMaxOutVelInt", "tbMaxOutVelInt"));
             Assert.Equal("16#7FFF", this[DeviceParameter.MAXIMUMOUTPUTVELOCITYINT]);
+
+            // 0.29 * 100 is 28.999...: the bar rounds it to 29.
+            Set(DeviceParameter.PARTVELOCITYPILOTCONTROL, "0.29");
+            _editor.Reload();
+            page = Page<PosControlPage>();
+            Assert.Equal(29, Find<VScrollBar>(page, "sbPartVelocityPilotControl").Value);
+            // An edit that cannot be written is undone: the page shows the stored value again.
+            _editor.ConnectorEditorFrame = new ReadOnlyFrame(_editor.ConnectorEditorFrame);
+            Type(page, "tbKp", "77");
+            Assert.Equal(("20", "20"), (this[DeviceParameter.KP], Find<TextBox>(page, "tbKp").Text));
         }
 
         [Fact]
@@ -178,6 +205,12 @@ namespace Tests
             page = Page<EncoderPage>();
             Assert.Equal(new[] { "512", "1", "1", "45" }, new[] { "tbInc", "tbEncoderTurns1", "tbEncoderTurns2", "tbUnits" }.Select(b => Find<TextBox>(page, b).Text));
             Assert.True(Find<CheckBox>(page, "cbInvertDir").Checked);
+
+            // Without the optional invert parameter the ratio still matches the fields, and the mapping state is read.
+            Parameter[] parameters = SoftMotionProject.AxisParameters(DeviceSoftMotionConstants.SM_ENCODER).Where(p => p.Id != DeviceParameter.INVERTDIRECTION).ToArray();
+            parameters.Single(p => p.Id == DeviceParameter.AUTOMATICMAPPING).Value = "TRUE";
+            Open(DeviceSoftMotionConstants.SM_ENCODER, parameters);
+            Assert.True(Find<CheckBox>(Page<EncoderPage>(), "cbAutoMap").Checked);
         }
 
         [Fact]
@@ -263,6 +296,9 @@ namespace Tests
             Assert.Equal(90.0.ToString("F"), ((DataTable)Find<DataGridView>(page, "dgvMonitor").DataSource).Rows[0][2]);
             Assert.Equal(90.0, Find<RotaryDrive>(page, "pbRotaryDrive").Position);
             Assert.Equal("standstill", Find<TextBox>(page, "tbAxisState").Text);
+            online.SetValue(_project.ApplicationGuid, "Axis.dwErrorID", 17u);
+            online.SetValue(_project.ApplicationGuid, "Axis.fbeFBError[0].wID", (ushort)5);
+            Assert.Equal(("17", "5"), (Find<TextBox>(page, "tbAxisError").Text, Find<TextBox>(page, "tbFBError").Text));
 
             online.Logout(_project.ApplicationGuid);
             Assert.True(Find<GroupBox>(page, "gbAxisType").Enabled);

@@ -675,9 +675,9 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 					{}
 
                     // These two parameters are not in AllNeededParamsPresent, so the group is
-                    // hidden when either one is absent.
-                    if ((connector.HostParameterSet.GetParameter(DeviceParameter.MAXPOSITIONLAG) == null) ||
-                        (connector.HostParameterSet.GetParameter(DeviceParameter.ECHECKPOSITIONLAG) == null))
+                    // hidden when either one, or the connector, is absent.
+                    if ((connector?.HostParameterSet.GetParameter(DeviceParameter.MAXPOSITIONLAG) == null) ||
+                        (connector?.HostParameterSet.GetParameter(DeviceParameter.ECHECKPOSITIONLAG) == null))
                         gbPositionLag.Visible = false;
                     else
                         gbPositionLag.Visible = true;
@@ -833,7 +833,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 							((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.POSITIONPERIOD)).Value       = tbPositionPeriod.Text;
 
 							((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.RAMPJERK)).Value             = tbJerk.Text; 
-							((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.RAMPTYPE)).Value             = ((rbVelTrapez.Checked) ? "0" : "1");
+							((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.RAMPTYPE)).Value             = ((rbVelTrapez.Checked) ? "0" : (rbVelParabolic.Checked) ? "2" : "1");
 
 							((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.SWMAXVELOCITY)).Value       = tbSWMaxVelocity.Text;
 							((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.SWMAXACCELERATION)).Value   = tbSWMaxAcceleration.Text;
@@ -852,7 +852,10 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 
 					}
 					else
+					{
+						_bUpdatingData = false;
 						ReadParams();
+					}
 					
 					///////////////////////////////////////
 					_bUpdatingData = false;

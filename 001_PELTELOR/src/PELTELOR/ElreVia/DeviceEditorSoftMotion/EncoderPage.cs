@@ -296,6 +296,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                 }
                 else
                 {
+                    _bUpdatingData = false;
                     ReadParams();
                 }
 
@@ -674,11 +675,10 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                             tbInc.Text = conn.HostParameterSet.GetParameter((long)DeviceParameter.RATIOTECHUNITSDENOM).Value;
                             tbEncoderTurns1.Text = "1";
                             tbEncoderTurns2.Text = "1";
-                            // Parsed as short, in line with the ±32767 numerator bound
-                            // CheckIfInputsCorrect enforces. A value outside that range throws and
-                            // lands in the catch below.
-                            tbUnits.Text = Math.Abs(short.Parse(conn.HostParameterSet.GetParameter((long)DeviceParameter.RATIOTECHUNITSNUM).Value)).ToString();
-                            cbInvertDir.Checked = (short.Parse(conn.HostParameterSet.GetParameter((long)DeviceParameter.RATIOTECHUNITSNUM).Value) < 0);
+                            // The numerator as parsed above; a value outside the ±32767 bound
+                            // is shown, and CheckIfInputsCorrect marks it.
+                            tbUnits.Text = Math.Abs(iRatioTechUnitsNum).ToString();
+                            cbInvertDir.Checked = (iRatioTechUnitsNum < 0);
                         }
                         else
                         {
@@ -686,7 +686,8 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                             tbEncoderTurns1.Text = conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGENCODERTURNS1).Value;
                             tbEncoderTurns2.Text = conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGENCODERTURNS2).Value;
                             tbUnits.Text = conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGUNITS).Value;
-                            cbInvertDir.Checked = conn.HostParameterSet.GetParameter((long)DeviceParameter.INVERTDIRECTION).Value.ToUpper().Equals(bool.TrueString.ToUpper());
+                            // A missing INVERTDIRECTION parameter counts as not inverted, as above.
+                            cbInvertDir.Checked = conn.HostParameterSet.GetParameter((long)DeviceParameter.INVERTDIRECTION)?.Value.ToUpper().Equals(bool.TrueString.ToUpper()) == true;
                         }
                     }
 

@@ -257,8 +257,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                             UInt16 val = (UInt16)varRef.Value;
                             // 65535 and the ranges below each map to one localized text, and the
                             // raw number is always appended in parentheses. Values that match no
-                            // branch (for example 30..89) keep the text already shown and still
-                            // get the number appended.
+                            // branch (for example 30..89) show the number alone.
                             if (val == 65535)
                                 tbCommunicationState.Text = Strings.GetString("CommunicationState_FFFF");
                             else if (val >=0 && val < 10)
@@ -273,6 +272,8 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                                 tbCommunicationState.Text = Strings.GetString("CommunicationState_100");
                             else if (val >= 1000)
                                 tbCommunicationState.Text = Strings.GetString("CommunicationState_1000");
+                            else
+                                tbCommunicationState.Text = "";
                             
                             tbCommunicationState.AppendText(" (");
                             tbCommunicationState.AppendText(val.ToString());
@@ -286,14 +287,14 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                             epAxisError.SetError(tbAxisError, (bool)varRef.Value == true ? "" : null);
                         }
                         // ErrorID
-                        else if (_varname[i].Equals("dwErrorID") && varRef.Value.GetType() == typeof(UInt16))
+                        else if (_varname[i].Equals("dwErrorID") && varRef.Value.GetType() == typeof(UInt32))
                         {
-                            tbAxisError.Text = ((UInt16)varRef.Value).ToString();
+                            tbAxisError.Text = ((UInt32)varRef.Value).ToString();
                         }
                         // FBError
-                        else if (_varname[i].Equals("fbeFBError[0].wID") && varRef.Value.GetType() == typeof(string))
+                        else if (_varname[i].Equals("fbeFBError[0].wID") && varRef.Value.GetType() == typeof(UInt16))
                         {
-                            tbFBError.Text = (string)(varRef.Value);
+                            tbFBError.Text = ((UInt16)varRef.Value).ToString();
                         }
                         break;
                     }

@@ -124,9 +124,9 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                     double value;
                     double.TryParse(axis.HostParameterSet.GetParameter(DeviceParameter.PARTVELOCITYPILOTCONTROL).Value, NumberStyles.Float, culture, out value);
                     // The stored share is a fraction and the scroll bar holds whole percent, so
-                    // 0.35 shows as 35; the write path divides by 100 again. If parsing fails,
-                    // value stays 0 and the bar shows 0.
-                    this.sbPartVelocityPilotControl.Value = (int)(value * 100);
+                    // 0.35 shows as 35 and 0.29 as 29 (rounded, not cut); the write path divides
+                    // by 100 again. If parsing fails, value stays 0 and the bar shows 0.
+                    this.sbPartVelocityPilotControl.Value = (int)Math.Round(value * 100);
                     this.cbEnableFollowErrorCheck.Checked = axis.HostParameterSet.GetParameter(DeviceParameter.ENABLEFOLLOWINGERRORCHECK).Value.ToUpper().Equals("TRUE");
                     this.tbMaxFollowingError.Enabled = cbEnableFollowErrorCheck.Checked;
                     // FindString returns -1 when the stored width is not one of the listed
@@ -152,8 +152,8 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 
         private void _ehDataChanged(object sender, EventArgs e)
         {
-            // Same guard as in ReadParams; it also stops the ReadParams fallback below from
-            // re-entering this handler through the control events.
+            // Same guard as in ReadParams; the ReadParams fallback below clears it first and sets
+            // it again itself, so reloading does not re-enter this handler.
             if (!this._bUpdatingData)
             {
                 this._bUpdatingData = true;
@@ -193,6 +193,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                 }
                 else
                 {
+                    this._bUpdatingData = false;
                     ReadParams();
                 }
 

@@ -369,10 +369,18 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                 result = false;
             }
             // Ramp type
-            cv.GetInteger(con.HostParameterSet.GetParameter((long)DeviceParameter.RAMPTYPE).Value, out outputValue, out typeClass);
-            long temp = long.Parse(outputValue.ToString());
-            // Jerk is checked only for a ramp type other than 0. With ramp type 0 the jerk value
-            // may be anything.
+            long temp = 0;
+            try
+            {
+                cv.GetInteger(con.HostParameterSet.GetParameter((long)DeviceParameter.RAMPTYPE).Value, out outputValue, out typeClass);
+                temp = long.Parse(outputValue.ToString());
+            }
+            catch
+            {
+                result = false;
+            }
+            // Jerk is checked only for a ramp type other than 0. With ramp type 0, or an unreadable
+            // ramp type, the jerk value may be anything.
             if (temp != 0)
             {
                 try
@@ -540,9 +548,9 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                 return;
             }
 
-            // A non-device object becomes null here, and the overload called below returns at once
-            // for null.
-            IDeviceObject3 devObj = mo.Object as IDeviceObject3;
+            // A device that cannot be read or a non-device object becomes null here, and the
+            // overload called below returns at once for null.
+            IDeviceObject3 devObj = mo?.Object as IDeviceObject3;
             UpdateMapping(devObj);
         }
 
@@ -594,34 +602,40 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                 if (iterator.Current.IsConnector)
                 {
                     IIoModuleEditorHelper editorhelper = iterator.Current.CreateEditorHelper();
-                    IConnector con = editorhelper.GetConnector(false);
-                    if (con.ConnectorRole == ConnectorRole.Parent)
+                    try
                     {
-                        IParameter para = con.HostParameterSet.GetParameter((long)DeviceParameter.AUTOMATICMAPPING);
-
-                        // The flag is compared without regard to case, so both "TRUE" and "true"
-                        // turn automatic mapping on.
-                        if (para != null && para.Value.ToUpper().Equals("TRUE"))
+                        IConnector con = editorhelper.GetConnector(false);
+                        if (con.ConnectorRole == ConnectorRole.Parent)
                         {
-                            if (con.ModuleType == DeviceSoftMotionConstants.SM_DRIVE_ETHERCAT || con.ModuleType == DeviceSoftMotionConstants.SM_ENCODER_ETHERCAT)
-                                GetEtherCATMappedIOParameters(null, editorhelper, con, con.GetDeviceObject());
-                            else if (con.ModuleType == DeviceSoftMotionConstants.SM_DRIVE_CAN || con.ModuleType == DeviceSoftMotionConstants.SM_ENCODER_CAN)
-                                GetCANMappedIOParameters(null, editorhelper, con, con.GetDeviceObject());
-                        }
+                            IParameter para = con.HostParameterSet.GetParameter((long)DeviceParameter.AUTOMATICMAPPING);
 
-                        // Fetched again so the steps below read the connector as it stands after
-                        // the writes made by automatic mapping.
-                        con = editorhelper.GetConnector(false);
+                            // The flag is compared without regard to case, so both "TRUE" and "true"
+                            // turn automatic mapping on.
+                            if (para != null && para.Value.ToUpper().Equals("TRUE"))
+                            {
+                                if (con.ModuleType == DeviceSoftMotionConstants.SM_DRIVE_ETHERCAT || con.ModuleType == DeviceSoftMotionConstants.SM_ENCODER_ETHERCAT)
+                                    GetEtherCATMappedIOParameters(null, editorhelper, con, con.GetDeviceObject());
+                                else if (con.ModuleType == DeviceSoftMotionConstants.SM_DRIVE_CAN || con.ModuleType == DeviceSoftMotionConstants.SM_ENCODER_CAN)
+                                    GetCANMappedIOParameters(null, editorhelper, con, con.GetDeviceObject());
+                            }
 
-                        // Drive specific and logic modules are not in this list, so their slots
-                        // get no calculated addresses.
-                        if (Array.IndexOf(modules, con.ModuleType) != -1)
-                        {
-                            CalcMappingAddresses(null, editorhelper, con, DeviceParameter.NUMBEROFOUTPUTSTANDARDMAPPINGS);
-                            CalcMappingAddresses(null, editorhelper, con, DeviceParameter.NUMBEROFINPUTSTANDARDMAPPINGS);
+                            // Fetched again so the steps below read the connector as it stands after
+                            // the writes made by automatic mapping.
+                            con = editorhelper.GetConnector(false);
+
+                            // Drive specific and logic modules are not in this list, so their slots
+                            // get no calculated addresses.
+                            if (Array.IndexOf(modules, con.ModuleType) != -1)
+                            {
+                                CalcMappingAddresses(null, editorhelper, con, DeviceParameter.NUMBEROFOUTPUTSTANDARDMAPPINGS);
+                                CalcMappingAddresses(null, editorhelper, con, DeviceParameter.NUMBEROFINPUTSTANDARDMAPPINGS);
+                            }
                         }
                     }
-                    editorhelper.Dispose();
+                    finally
+                    {
+                        editorhelper.Dispose();
+                    }
                 }
 
                 if (iterator.MoveToFirstChild())
@@ -658,7 +672,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                 if (con.ModuleType == DeviceSoftMotionConstants.SM_DRIVE_ETHERCAT || con.ModuleType == DeviceSoftMotionConstants.SM_ENCODER_ETHERCAT)
                     GetEtherCATMappedIOParameters(editor, editorhelper, con, doSM);
                 else if (con.ModuleType == DeviceSoftMotionConstants.SM_DRIVE_CAN || con.ModuleType == DeviceSoftMotionConstants.SM_ENCODER_CAN)
-                    GetCANMappedIOParameters(null, editorhelper, con, con.GetDeviceObject());
+                    GetCANMappedIOParameters(editor, editorhelper, con, doSM);
             }
 
             // Offsets are recalculated even with automatic mapping off, because the user may have
@@ -783,14 +797,22 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             s = s.Substring(3);
             string[] groups = s.Split(new Char[] { '.' }, 2);
 
-            cv.GetInteger(groups[0], out valueLongFromIEC, out typeClass);
-            // The IEC number counts elements of the given size, so it is scaled to a byte address.
-            // For example, %QW3 becomes 3 * 2 = 6 and %ID5 becomes 5 * 4 = 20.
-            uiAddress = uint.Parse(valueLongFromIEC.ToString()) * uSize;
-            if( groups.Length > 1 ) // Bit offset
+            try
             {
-                cv.GetInteger(groups[1], out valueLongFromIEC, out typeClass);
-                uiBitOffset = uint.Parse(valueLongFromIEC.ToString());
+                cv.GetInteger(groups[0], out valueLongFromIEC, out typeClass);
+                // The IEC number counts elements of the given size, so it is scaled to a byte address.
+                // For example, %QW3 becomes 3 * 2 = 6 and %ID5 becomes 5 * 4 = 20.
+                uiAddress = uint.Parse(valueLongFromIEC.ToString()) * uSize;
+                if( groups.Length > 1 ) // Bit offset
+                {
+                    cv.GetInteger(groups[1], out valueLongFromIEC, out typeClass);
+                    uiBitOffset = uint.Parse(valueLongFromIEC.ToString());
+                }
+            }
+            catch
+            {
+                // A malformed number, such as %QWx, makes the address invalid.
+                return false;
             }
             return true;
 

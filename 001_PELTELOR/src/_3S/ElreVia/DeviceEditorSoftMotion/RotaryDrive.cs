@@ -36,9 +36,9 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 				// grey rim.
 				Point mOutside = new Point(mCenterX + (int)(Math.Sin(mAlpha) * (mR.Width / 2 - 7)), mCenterY - (int)(Math.Cos(mAlpha) * (mR.Height / 2 - 7)));
 				Point[] mArrow = {mOutside,
-					new Point(mCenterX + (int)(Math.Sin(mAlpha + (3 * Math.PI / 4)) * mR.Width / 8), mCenterY - (int)(Math.Cos(mAlpha + (5 * Math.PI / 6)) * mR.Height / 8)),
+					new Point(mCenterX + (int)(Math.Sin(mAlpha + (3 * Math.PI / 4)) * mR.Width / 8), mCenterY - (int)(Math.Cos(mAlpha + (3 * Math.PI / 4)) * mR.Height / 8)),
 					new Point(mCenterX, mCenterY),
-					new Point(mCenterX + (int)(Math.Sin(mAlpha + (5 * Math.PI / 4)) * mR.Width / 8), mCenterY - (int)(Math.Cos(mAlpha + (7 * Math.PI / 6)) * mR.Height / 8))};
+					new Point(mCenterX + (int)(Math.Sin(mAlpha + (5 * Math.PI / 4)) * mR.Width / 8), mCenterY - (int)(Math.Cos(mAlpha + (5 * Math.PI / 4)) * mR.Height / 8))};
 				Point[] mLine = { mOutside, new Point(mCenterX, mCenterY) };
 				pe.Graphics.FillPolygon(Brushes.DarkBlue, mArrow);
 				pe.Graphics.DrawPolygon(Pens.Blue, mArrow);

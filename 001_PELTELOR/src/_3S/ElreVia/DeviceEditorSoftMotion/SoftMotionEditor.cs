@@ -104,13 +104,12 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 			// read _parentFrame; clearing it first would leave the handler attached.
 			set
 			{
-				if (value == null && _parentFrame != null)
+				if (_parentFrame != null)
 				{
 					DetachEventHandlers();
 				}
 				_parentFrame = value;	
-				// Assigning a frame while another is set attaches again without detaching the old
-				// one.
+				// A new frame gets the handler; the old one, if any, was detached above.
 				if (value != null)
 				{
 					AttachEventHandlers();

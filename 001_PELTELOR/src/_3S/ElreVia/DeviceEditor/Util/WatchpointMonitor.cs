@@ -91,10 +91,10 @@ namespace _3S.ElreVia.DeviceEditor.Util
 			onlineManager.OperatingStateChanged += new OperatingStateChangedEventHandler(OnOperatingStateChanged);
 			onlineManager.AfterDeviceLogout +=new AfterDeviceLogoutEventHandler(OnAfterDeviceLogout);
 
-			// Starts at once if already logged in, without checking that the application is
-			// running.
+			// Already logged in: the same Running check as on login, which may leave the start
+			// pending.
 			if(IsOnline())
-				FireStart();
+				OnAfterApplicationLogin(this, null);
 		}
 
 		private void OnAfterApplicationLogin(object sender, OnlineEventArgs e)
@@ -131,9 +131,8 @@ namespace _3S.ElreVia.DeviceEditor.Util
 			if(online != null)
 			{
 				this.operatingState = online.OperatingState;
-				// Any application's state change can clear pending, not only the active
-				// application's.
-				if(pending == true && ((this.operatingState & OperatingState.Running) > 0))
+				// Only the active application's state change can clear pending.
+				if(pending == true && e.GuidObject == SystemInstances.Engine.Projects.PrimaryProject.ActiveApplication && ((this.operatingState & OperatingState.Running) > 0))
 				{
 					pending = false;
 					FireStart();

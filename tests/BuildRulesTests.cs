@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using _3S.ElreVia.ApplicationObject;
 using _3S.ElreVia.Core.Components;
 using _3S.ElreVia.Core.LanguageModel;
 using _3S.ElreVia.TaskConfig;
@@ -43,11 +44,15 @@ namespace Tests
         }
 
         [Fact]
-        public void ApplicationUniqueness_SecondApplicationUnderThePlcLogic()
+        public void ApplicationUniqueness_SecondApplicationUnderThePlcLogicOrAboveTheBuildApplication()
         {
             IMetaObject second = New().AddApplication("Application2");
             AssertMessage(Assert.Single(Messages("ApplicationUniquenessRules")), second, CompilerMessage.ErrorMessage,
                 "An associated object has been found. Remove the PLC Logic Object.");
+
+            IMetaObject nested = Program.Objects.AddObject(New().Handle, _project.Application.ObjectGuid, "Nested", new Application(_project.Controller.ObjectGuid));
+            AssertMessage(Assert.Single(BuildHost.Build(typeof(Constants).Assembly, _project.Handle, _project.Controller.ObjectGuid, nested.ObjectGuid),
+                m => m.Rule == "ApplicationUniquenessRules"), _project.Application, CompilerMessage.ErrorMessage, "An associated object has been found.");
         }
 
         [Fact]
@@ -81,6 +86,7 @@ namespace Tests
         public void ProfibusDP_FourInputModulesOf64BytesWarnOnceOnTheFourth()
         {
             IMetaObject master = New().AddProfibus("70", "70", "70", "70", "70");
+            M258Project.Exclude(_project.Serial);
             _project.AddProfibus("72", "72", "72", "70", "70", "70");
             IMetaObject fourth = Program.Objects.GetObjectToRead(_project.Handle, master.SubObjectGuids[3]);
             AssertMessage(Assert.Single(Messages("ProfibusDPRules")), fourth, CompilerMessage.Warning,
@@ -126,6 +132,7 @@ namespace Tests
                 "In 'Modbus_Manager': the time between frames is 2 ms, at 19200 bauds it must be at least 3 ms.");
 
             IMetaObject scanner = New().AddIoScanner(_project.AddPciSerialLine("9600", "7"), "'RTU'", "4");
+            M258Project.Exclude(_project.Serial);
             List<BuildMessage> messages = Messages("SerialLineRules");
             Assert.Equal(2, messages.Count);
             AssertMessage(messages[0], scanner, CompilerMessage.Warning, "The Modbus configuration requires");
@@ -141,6 +148,19 @@ namespace Tests
             _project.AddModule("TM5-DI8");
             _project.AddModule("TM5-DO8");
             AssertMessage(Assert.Single(Messages("SuccessorRules")), analog, CompilerMessage.Warning1, "The module TM5-AI4 cannot follow the module TM5-DI8.");
+        }
+
+        [Fact]
+        public void Successor_AnyAuthorizedPatternAllowsTheSuccessorAndCommentsAreSkipped()
+        {
+            New().SetSuccessorRules("<se:RulesSuccessor xmlns:se=\"urn:example:successor\"><!-- digital modules first -->" +
+                "<se:Module Id=\"TM5-DI8\"><se:Authorized Type=\"Error1\" Message=\"The module {1} cannot follow the module {0}.\">" +
+                "<se:Module Id=\"^TM5-DI\"/><se:Module Id=\"^TM5-DO\"/></se:Authorized></se:Module></se:RulesSuccessor>");
+            _project.AddModule("TM5-DI8");
+            _project.AddModule("TM5-DO8");
+            _project.AddModule("TM5-DI8");
+            IMetaObject analog = _project.AddModule("TM5-AI4");
+            AssertMessage(Assert.Single(Messages("SuccessorRules")), analog, CompilerMessage.Error1, "The module TM5-AI4 cannot follow the module TM5-DI8.");
         }
 
         [Fact]
@@ -168,6 +188,10 @@ namespace Tests
             Assert.True(entries.IsUsed("%IW2", out ListOfEntryUsage found, out bool isError));
             Assert.Equal(("HSC_Main_1", false), (found.ListOfDevice, isError));
             Assert.False(entries.IsUsed("%IX5.3", out found, out isError));
+
+            entries.Clear();
+            entries.Add("Q12.10", usage);
+            Assert.Equal(new[] { "%Q?12.10", "%QX12.10", "%QB12", "%QW6", "%QD3", "%QL1" }, entries.Select(e => e.EntryAdress));
         }
 
         [Fact]

@@ -36,12 +36,12 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
             //case more than one application for this controller
             IMetaObject parentPLC = objectManager.GetObjectToRead(analyser.ProjectHandle, metaApplication.ParentObjectGuid);
 
-            // Walks up through PLC logic objects; an application found above the build application
-            // means applications are nested, so one error is reported on that ancestor and the
-            // check stops.
-            while (parentPLC != null && parentPLC is IPlcLogicObject)
+            // Walks up to the PLC logic object or the controller; an application found above the
+            // build application means applications are nested, so one error is reported on that
+            // ancestor and the check stops.
+            while (parentPLC != null && !(parentPLC.Object is IPlcLogicObject) && !(parentPLC.Object is IDeviceObject))
             {
-                if (parentPLC is _3S.ElreVia.ApplicationObject.IApplicationObject)
+                if (parentPLC.Object is _3S.ElreVia.ApplicationObject.IApplicationObject)
                 {
                     string message = Resources.M258BuildConfiguration.AppUniqueness;
                     analyser.AddMessage(parentPLC.ObjectGuid, 0, message, CompilerMessage.ErrorMessage, CompilerMessageWhen.OnBuild);

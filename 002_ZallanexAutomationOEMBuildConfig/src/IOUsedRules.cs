@@ -162,7 +162,7 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
                     continue;
                 }
 
-                IMetaObject deviceMO = SystemInstances.ObjectMgr.GetObjectToRead(SystemInstances.Engine.Projects.PrimaryProject.Handle, psStub.ObjectGuid);
+                IMetaObject deviceMO = SystemInstances.ObjectMgr.GetObjectToRead(psAccess.Position.ProjectHandle, psStub.ObjectGuid);
 
                 if (!(deviceMO.Object is IDeviceObject))
                     continue;
@@ -451,10 +451,10 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
         public void Add(string entry, ListOfEntryUsage listOfUsage)
         {
 
-            // Each group captures a single character. For a key such as I5.2 this gives letter I,
-            // firstIndex 5, secondIndex 2, and the entries %I?5.2, %IX5.2, %IB5, %IW2, %ID1 and
-            // %IL0. Indices of more than one digit are not captured whole.
-            Regex regex = new Regex(@"(?<letter>.)(?<firstIndex>.).(?<secondIndex>.)");
+            // The letter is a single character and each index all its digits. For a key such as
+            // I5.2 this gives letter I, firstIndex 5, secondIndex 2, and the entries %I?5.2, %IX5.2,
+            // %IB5, %IW2, %ID1 and %IL0.
+            Regex regex = new Regex(@"(?<letter>.)(?<firstIndex>\d+).(?<secondIndex>\d+)");
             Match match = regex.Match(entry);
             string letter = match.Groups["letter"].Value;
             int.TryParse(match.Groups["firstIndex"].Value, out int firstIndex);

@@ -79,8 +79,8 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
 
                 if (this.SkipBuildAnalysis(mxxxSelectionMeta))
                 {
-                    // An excluded controller slot stops checking of any later slots.
-                    break;
+                    // An excluded controller slot is skipped; the later slots are still checked.
+                    continue;
                 }
 
                 if (selectedController.Interface == "Zallanex.Mxxx.PCI")

@@ -86,12 +86,10 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
                     continue;
                 }
 
-                // An excluded controller slot ends the whole analysis rather than skipping to the
-                // next child, so later slots go unchecked and the protocol count warning is never
-                // reached.
+                // An excluded controller slot is skipped; the later slots are still checked.
                 if (this.SkipBuildAnalysis(mxxxSelectionMeta))
                 {
-                    return;
+                    continue;
                 }
 
                 if (selectedController.Interface == "Zallanex.Mxxx.Serial1")

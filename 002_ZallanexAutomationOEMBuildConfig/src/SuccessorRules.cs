@@ -235,7 +235,8 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
         }
         /// <summary>
         /// The first rule that fires wins. A Forbidden rule fires when the pattern matches, and an
-        /// Authorized rule fires when it does not match. The patterns are case-insensitive regexes.
+        /// Authorized rule fires when no Authorized pattern matches. The patterns are
+        /// case-insensitive regexes.
         /// </summary>
         public bool IsAnError(string moduleName, out string message, out CompilerMessage messageType)
         {
@@ -251,7 +252,8 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
                     messageType = successorDescription.MessageType;
                     return true;
                 }
-                if (matchPattern == false && successorDescription.RuleType == RuleType.Authorized)
+                if (matchPattern == false && successorDescription.RuleType == RuleType.Authorized
+                    && !Exists(authorized => authorized.RuleType == RuleType.Authorized && Regex.IsMatch(moduleName, authorized.PatternModuleName, RegexOptions.IgnoreCase)))
                 {
                     message = successorDescription.Message;
                     messageType = successorDescription.MessageType;
@@ -396,6 +398,8 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
                     {
                         if (nodeParent == null)
                             return false;
+                        if (nodeParent.NodeType == XmlNodeType.Comment)
+                            continue;
 
                         XmlAttribute xmlAttIdParent = nodeParent.Attributes["Id"];
                         if (xmlAttIdParent == null)
@@ -406,6 +410,8 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
                         {
                             if (nodeChild == null)
                                 return false;
+                            if (nodeChild.NodeType == XmlNodeType.Comment)
+                                continue;
                             XmlAttribute xmlTypeAttribute = nodeChild.Attributes["Type"];
                             if (xmlTypeAttribute == null)
                                 return false;
@@ -420,6 +426,8 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
                             {
                                 if (nodeOccur == null)
                                     return false;
+                                if (nodeOccur.NodeType == XmlNodeType.Comment)
+                                    continue;
                                 XmlAttribute xmlAttIdOccur = nodeOccur.Attributes["Id"];
                                 if (xmlAttIdOccur == null)
                                     return false;

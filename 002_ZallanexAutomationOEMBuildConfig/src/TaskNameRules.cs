@@ -45,7 +45,7 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
             // The application can sit under one or more PLC logic nodes. Walk up past all of them
             // so the exclusion check reaches the first ancestor that is not a logic node.
             IMetaObject parentObject = objMgr.GetObjectToRead(analyser.ProjectHandle, currentApplication.ParentObjectGuid);
-            while (parentObject != null && parentObject is IPlcLogicObject)
+            while (parentObject != null && parentObject.Object is IPlcLogicObject)
             {
                 parentObject = objMgr.GetObjectToRead(analyser.ProjectHandle, parentObject.ParentObjectGuid);
             }

@@ -74,6 +74,7 @@ namespace Tests
             Assert.Contains("minValue", _modified);
             Assert.Equal("rejected", Edit("minValue", "101"));
             Assert.Equal("rejected", Edit("minValue", "-32769"));
+            Assert.Equal("rejected", Edit("maxValue", ""));
         }
 
         [Fact]
@@ -85,6 +86,7 @@ namespace Tests
             Assert.Equal(("-2000", "7600"), (this["minValue"], this["maxValue"]));
             Edit("scope_enum", "16");
             Assert.Equal("rejected", Edit("maxValue", "40000"));
+            Assert.Equal("rejected", Edit("minValue", "abc"));
             Edit("type_enum", "15");
             Assert.Equal(("240", "-32768", "32767"), (this["scope_enum"], this["minValue"], this["maxValue"]));
             Assert.Equal("disabled", Edit("scope_enum", "0"));
@@ -98,6 +100,7 @@ namespace Tests
             Assert.Equal("accepted", Edit("maxValue", "500"));
             Assert.Equal("rejected", Edit("minValue", "501"));
             Assert.Equal("accepted", Edit("minValue", "500"));
+            Assert.Equal("rejected", Edit("maxValue", "5x"));
             Assert.Equal("disabled", Edit("LowerLimitValue", "0"));
 
             Assert.Equal("accepted", Edit("", "2", 0x9440));
@@ -106,6 +109,7 @@ namespace Tests
             Edit("scope_enum", "48");
             Assert.Equal(("-2000", "6000"), (this["LowerLimitValue"], this["UpperLimitValue"]));
             Assert.Equal("rejected", Edit("LowerLimitValue", "6000"));
+            Assert.Equal("rejected", Edit("UpperLimitValue", ""));
             Assert.Equal("accepted", Edit("LowerLimitValue", "5999"));
         }
 
@@ -129,6 +133,7 @@ namespace Tests
             Assert.Equal(("-32768", "32767"), (this["minValue"], this["maxValue"]));
             Edit("maxValue", "100");
             Assert.Equal("rejected", Edit("minValue", "101"));
+            Assert.Equal(("rejected", "rejected"), (Edit("minValue", ""), Edit("maxValue", "abc")));
             Assert.False(_rules.CheckRules(1000, "minValue", "5"));
             Assert.Equal("accepted", Edit("", "1", 0x9540));
             Assert.Equal("1", Parameter(0x9540).Value);
@@ -143,6 +148,7 @@ namespace Tests
             Edit("scope_enum", "16");
             Assert.Equal("accepted", Edit("minValue", "-32768"));
             Assert.Equal("rejected", Edit("maxValue", "-32769"));
+            Assert.Equal("rejected", Edit("minValue", "abc"));
             Edit("type_enum", "15");
             Assert.Equal(("240", "0", "4095"), (this["scope_enum"], this["minValue"], this["maxValue"]));
             Assert.Equal("disabled", Edit("minValue", "1"));
@@ -153,8 +159,9 @@ namespace Tests
         {
             Open("TM2ARI8HT");
             Edit("scope_enum", "48");
-            Assert.Equal("2231", this["maxValue"]);
+            Assert.Equal(("-365", "2235"), (this["minValue"], this["maxValue"]));
             Assert.Equal("rejected", Edit("RValue", "0"));
+            Assert.Equal("rejected", Edit("TValue", "abc"));
             Assert.Equal("disabled", Edit("Activation", "500"));
             Edit("type_enum", "8");
             Assert.Equal(("32", "100", "10000"), (this["scope_enum"], this["minValue"], this["maxValue"]));
@@ -173,6 +180,8 @@ namespace Tests
             Edit("ScopeEnum", "64");
             Assert.Equal(("-580", "3920"), (this["MinValue"], this["MaxValue"]));
             Assert.Equal("disabled", Edit("MaxValue", "3921"));
+            Edit("ScopeEnum", "16");
+            Assert.Equal("rejected", Edit("MaxValue", "abc"));
         }
 
         [Fact]
@@ -181,6 +190,7 @@ namespace Tests
             Open("TM2AVO2HT");
             Edit("scope_enum", "16");
             Edit("maxValue", "100");
+            Assert.Equal("rejected", Edit("minValue", "abc"));
             Edit("type_enum", "0");
             Assert.Equal(("16", "100"), (this["scope_enum"], this["maxValue"]));
             Edit("type_enum", "15");

@@ -35,8 +35,8 @@ namespace Zallanex.Automation.OEM.TM2
         /// <summary>
         /// Accepts a new min only if it lies between the computed floor and the stored max, and a
         /// new max only if it lies between the stored min and the computed ceiling, so min can
-        /// never pass max. Other fields always pass. A value that is not a Range32 cell or not an
-        /// integer throws.
+        /// never pass max. Other fields always pass. A value that is not a Range32 cell throws; one
+        /// that is not an integer is rejected.
         /// </summary>
         public bool CheckRules(long id, string fieldName, object value)
         {
@@ -50,7 +50,10 @@ namespace Zallanex.Automation.OEM.TM2
                 Range32CellTreeTableViewCellData targetData = value as Range32CellTreeTableViewCellData;
 
                 long max = GetMaximumParameter(id, isOutput);
-                long target = long.Parse(targetData.Value);
+                if (!long.TryParse(targetData.Value, out long target))
+                {
+                    return false;
+                }
 
                 return (target >= long.Parse(this.ComputeMinimum(id, isOutput))
                         && target <= max);
@@ -61,7 +64,10 @@ namespace Zallanex.Automation.OEM.TM2
                 Range32CellTreeTableViewCellData targetData = value as Range32CellTreeTableViewCellData;
 
                 long min = GetMinimumParameter(id, isOutput);
-                long target = long.Parse(targetData.Value);
+                if (!long.TryParse(targetData.Value, out long target))
+                {
+                    return false;
+                }
 
                 return (target <= long.Parse(this.ComputeMaximum(id, isOutput))
                         && target >= min);

@@ -51,11 +51,11 @@ namespace Zallanex.Automation.OEM.TM2
             {
                 case ("minValue"):
                     // A value that is not a Range32CellTreeTableViewCellData makes processed null,
-                    // and a non-numeric Value makes Int64.Parse throw instead of returning false.
+                    // and a non-numeric Value is rejected.
                     Range32CellTreeTableViewCellData processed = value as Range32CellTreeTableViewCellData;
                     long parMaxi = GetMaximumParameter(id);
 
-                    long localMin = Int64.Parse(processed.Value);
+                    if (!Int64.TryParse(processed.Value, out long localMin)) return false;
 
                     // The minimum must lie between the computed lower limit and the stored
                     // maximum, so min never passes max.
@@ -65,7 +65,7 @@ namespace Zallanex.Automation.OEM.TM2
                 case ("maxValue"):
                     Range32CellTreeTableViewCellData processedmax = value as Range32CellTreeTableViewCellData;
                     long parMin = GetMinimumParameter(id);
-                    long localMax = (Int64)Int64.Parse(processedmax.Value);
+                    if (!Int64.TryParse(processedmax.Value, out long localMax)) return false;
 
                     // The mirror check: the maximum must lie between the stored minimum and the
                     // computed upper limit.

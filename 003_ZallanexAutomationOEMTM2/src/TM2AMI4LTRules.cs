@@ -43,12 +43,12 @@ namespace Zallanex.Automation.OEM.TM2
       {
         // Min must lie in -32768..current max, and equality with max is accepted. Example: with
         // max 500, 500 passes and 501 fails. The value must be a Range32CellTreeTableViewCellData
-        // holding integer text, because Int64.Parse throws otherwise.
+        // holding integer text; other text is rejected.
         case TM2AMI4LTConstants.MinValue:
 
           Range32CellTreeTableViewCellData valueMin = value as Range32CellTreeTableViewCellData;
           Int64 maxValue = GetMaximumParameter(id);
-          Int64 currentMiniMini = Int64.Parse(valueMin.Value);
+          if (!Int64.TryParse(valueMin.Value, out Int64 currentMiniMini)) return false;
 
           if (currentMiniMini < Int64.Parse(TM2AMI4LTConstants.Min_minus32768)) return false;
 
@@ -60,7 +60,7 @@ namespace Zallanex.Automation.OEM.TM2
 
           Range32CellTreeTableViewCellData valueMax = value as Range32CellTreeTableViewCellData;
           Int64 minValue = GetMinimumParameter(id);
-          Int64 currentMiniMax = Int64.Parse(valueMax.Value);
+          if (!Int64.TryParse(valueMax.Value, out Int64 currentMiniMax)) return false;
 
           if (currentMiniMax > Int64.Parse(TM2AMI4LTConstants.Max_32767)) return false;
 
@@ -73,7 +73,7 @@ namespace Zallanex.Automation.OEM.TM2
         case TM2AMI4LTConstants.LowerLimitValue:
           Range32CellTreeTableViewCellData valueLower = value as Range32CellTreeTableViewCellData;
           Int64 upperLimiteValue = GetUpperLimitParameter(id);
-          Int64 parsedMiniMaxi = Int64.Parse(valueLower.Value);
+          if (!Int64.TryParse(valueLower.Value, out Int64 parsedMiniMaxi)) return false;
 
           if (parsedMiniMaxi < Int64.Parse(TM2AMI4LTConstants.Min_minus32768)) return false;
 
@@ -84,7 +84,7 @@ namespace Zallanex.Automation.OEM.TM2
         case TM2AMI4LTConstants.UpperLimitValue:
           Range32CellTreeTableViewCellData valueUpper = value as Range32CellTreeTableViewCellData;
           Int64 lowerLimiteValue = GetLowerLimitParameter(id);
-          Int64 parsedMiniMax = Int64.Parse(valueUpper.Value);
+          if (!Int64.TryParse(valueUpper.Value, out Int64 parsedMiniMax)) return false;
 
           if (parsedMiniMax > Int64.Parse(TM2AMI4LTConstants.Max_32767)) return false;
 

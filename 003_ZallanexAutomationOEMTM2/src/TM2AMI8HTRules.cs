@@ -37,8 +37,9 @@ namespace Zallanex.Automation.OEM.TM2
                 // it is refused; for example, with maximum 100, a minimum of 101 fails.
                 long maximum = GetMaximumParameter(id);
 
-                // long.Parse throws on empty or non-numeric text instead of returning false.
-                long convertedValue = long.Parse(treeViewCellData.Value);
+                // Empty or non-numeric text is rejected like any other value out of range.
+                if (!long.TryParse(treeViewCellData.Value, out long convertedValue))
+                    return false;
 
                 // The lower bound is fixed at -32768 regardless of scope, so only the upper side
                 // depends on the stored limit.
@@ -55,7 +56,8 @@ namespace Zallanex.Automation.OEM.TM2
                 // nor exceed 32767.
                 long minimum = GetMinimumParameter(id);
 
-                long convertedValue = long.Parse(treeViewCellData.Value);
+                if (!long.TryParse(treeViewCellData.Value, out long convertedValue))
+                    return false;
 
                 if ((convertedValue > long.Parse("32767")) || (convertedValue < minimum))
                     return false;

@@ -31,7 +31,10 @@ namespace Zallanex.Automation.OEM.TM2
 						return false;
 					}
 					long max = GetMaximumParameter(id);
-					long minValue = long.Parse(val.Value);
+					if (!long.TryParse(val.Value, out long minValue))
+					{
+						return false;
+					}
 					if (minValue < long.Parse(TM2ARI8LRJConstants.Min_minus32768))
 					{
 						// Value below -32768 is not supported
@@ -48,7 +51,10 @@ namespace Zallanex.Automation.OEM.TM2
 						return false;
 					}
 					long min = GetMinimumParameter(id);
-					long maxValue = long.Parse(val.Value);
+					if (!long.TryParse(val.Value, out long maxValue))
+					{
+						return false;
+					}
 					// Check if value is bigger than 32767 or smaller than the minimum.
 					return maxValue <= long.Parse(TM2ARI8LRJConstants.Max_32767) && maxValue >= min;
 				default:

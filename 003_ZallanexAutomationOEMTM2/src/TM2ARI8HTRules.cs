@@ -54,9 +54,11 @@ namespace Zallanex.Automation.OEM.TM2
                         }
 
                         long maximum = GetMaximumParameter(id);
-                        // long.Parse throws on text that is not an integer, and also on null; it
-                        // does not return false.
-                        long valeurSaisie = long.Parse(cellValue.Value);
+                        // Text that is not an integer, or none, is rejected.
+                        if (!long.TryParse(cellValue.Value, out long valeurSaisie))
+                        {
+                            return false;
+                        }
 
                         // An entered minimum must be no lower than the computed minimum for the
                         // current type and scope, and no higher than the stored maximum.
@@ -77,7 +79,10 @@ namespace Zallanex.Automation.OEM.TM2
                         }
 
                         long minimum = GetMinimumParameter(id);
-                        long valeurSaisie = long.Parse(cellValue.Value);
+                        if (!long.TryParse(cellValue.Value, out long valeurSaisie))
+                        {
+                            return false;
+                        }
 
                         // An entered maximum must be no higher than the computed maximum and no
                         // lower than the stored minimum. The stored minimum counts even if it is
@@ -98,7 +103,10 @@ namespace Zallanex.Automation.OEM.TM2
                             return false;
                         }
 
-                        long valeurSaisie = long.Parse(cellValue.Value);
+                        if (!long.TryParse(cellValue.Value, out long valeurSaisie))
+                        {
+                            return false;
+                        }
 
                         // RValue is accepted from 1 to 65535. Because 0 is refused, the logarithm
                         // in the limit formulas always has a non-zero divisor.
@@ -118,10 +126,13 @@ namespace Zallanex.Automation.OEM.TM2
                             return false;
                         }
 
-                        long valeurSaisie = long.Parse(cellValue.Value);
+                        if (!long.TryParse(cellValue.Value, out long valeurSaisie))
+                        {
+                            return false;
+                        }
 
-                        // TValue is accepted from 1 to 65000. Values from 1 to 99 become 0 after
-                        // the division by 100 in the limit formulas.
+                        // TValue is accepted from 1 to 65000, in hundredths of a kelvin: the limit
+                        // formulas divide it by 100.
                         if ((valeurSaisie < 1) || (valeurSaisie > 65000))
                         {
                             return false;
@@ -138,7 +149,10 @@ namespace Zallanex.Automation.OEM.TM2
                             return false;
                         }
 
-                        long valeurSaisie = long.Parse(cellValue.Value);
+                        if (!long.TryParse(cellValue.Value, out long valeurSaisie))
+                        {
+                            return false;
+                        }
 
                         // BValue is accepted from 1 to 32767, so 1/B in the limit formulas never
                         // divides by zero.
@@ -158,7 +172,10 @@ namespace Zallanex.Automation.OEM.TM2
                             return false;
                         }
 
-                        long valeurSaisie = long.Parse(cellValue.Value);
+                        if (!long.TryParse(cellValue.Value, out long valeurSaisie))
+                        {
+                            return false;
+                        }
 
                         // Activation and Reactivation share the range 100 to 10000.
                         if ((valeurSaisie < 100) || (valeurSaisie > 10000))
@@ -177,7 +194,10 @@ namespace Zallanex.Automation.OEM.TM2
                             return false;
                         }
 
-                        long valeurSaisie = long.Parse(cellValue.Value);
+                        if (!long.TryParse(cellValue.Value, out long valeurSaisie))
+                        {
+                            return false;
+                        }
 
                         if ((valeurSaisie < 100) || (valeurSaisie > 10000))
                         {
@@ -330,10 +350,8 @@ namespace Zallanex.Automation.OEM.TM2
                 case "7" /*NTC*/:
                     double VALUE_B = long.Parse(GetBParameter(id));
                     double VALUE_R = long.Parse(GetRParameter(id));
-                    // Integer division: TValue is read as a whole number and divided by 100 before
-                    // conversion, so any remainder below 100 is dropped. Example: 29815 gives 298,
-                    // not 298.15.
-                    double VALUE_T = long.Parse(GetTParameter(id)) / 100;
+                    // TValue is in hundredths of a kelvin. Example: 29815 gives 298.15.
+                    double VALUE_T = long.Parse(GetTParameter(id)) / 100.0;
                     switch (GetScopeParameter(id))
                     {
                         case "0":// -25 to 125 °C
@@ -348,8 +366,8 @@ namespace Zallanex.Automation.OEM.TM2
                         case "48":// -40 to 200 °C
                             // Beta equation, 1/T = (1/B)·ln(R/R0) + 1/T0, solved at a fixed
                             // resistance of 100, then converted from kelvin to Celsius and scaled
-                            // by 10. Example: B=3435, R=10000, T=29815 gives T0=298,
-                            // ln(0.01)=-4.605, 1/T≈0.002015, T≈496.2 K, about 2230.
+                            // by 10. Example: B=3435, R=10000, T=29815 gives T0=298.15,
+                            // ln(0.01)=-4.605, 1/T≈0.002013, T≈496.7 K, about 2235.
                             TemperatureMax = ((1 / (((1 / VALUE_B) * Math.Log((double)100 / VALUE_R)) + (1 / VALUE_T)) - 273.15) * 10);
                             break;
                         case "64":// -40 to 392 °F
@@ -391,7 +409,7 @@ namespace Zallanex.Automation.OEM.TM2
                 case "7" /*NTC*/:
                     double VALUE_B = long.Parse(GetBParameter(id));
                     double VALUE_R = long.Parse(GetRParameter(id));
-                    double VALUE_T = long.Parse(GetTParameter(id)) / 100;
+                    double VALUE_T = long.Parse(GetTParameter(id)) / 100.0;
                     switch (GetScopeParameter(id))
                     {
                         case "0":// -25 to 125 °C

@@ -34,7 +34,8 @@ namespace Zallanex.Automation.OEM.TM2
 
                         long maximum = GetMaximumParameter(id);
 
-                        long convertedValue = long.Parse(treeViewCellData.Value);
+                        if (!long.TryParse(treeViewCellData.Value, out long convertedValue))
+                            return false;
 
                         // The lower bound depends on type and scope through ComputeMinimum, not a
                         // fixed -32768.
@@ -51,7 +52,8 @@ namespace Zallanex.Automation.OEM.TM2
 
                         long minimum = GetMinimumParameter(id);
 
-                        long convertedValue = long.Parse(treeViewCellData.Value);
+                        if (!long.TryParse(treeViewCellData.Value, out long convertedValue))
+                            return false;
 
                         // The upper bound comes from ComputeMaximum, so a fixed-scope maximum
                         // cannot be exceeded.

@@ -33,9 +33,11 @@ namespace Zallanex.Automation.OEM.TM2
                     // The stored maximum is read from the unmodified connector, so the new minimum
                     // is checked against the saved max.
                     long max = GetMaximumParameter(id);
-                    // long.Parse throws on text that is not an integer, so such input raises an
-                    // exception rather than returning false.
-                    long minValue = long.Parse(val.Value);
+                    // Text that is not an integer is rejected.
+                    if (!long.TryParse(val.Value, out long minValue))
+                    {
+                        return false;
+                    }
                     if (minValue < long.Parse(TM2ARI8LRJConstants.Min_minus32768))
                     {
 						// Value below -32768 is not supported
@@ -52,7 +54,10 @@ namespace Zallanex.Automation.OEM.TM2
                         return false;
                     }
                     long min = GetMinimumParameter(id);
-                    long maxValue = long.Parse(val.Value);
+                    if (!long.TryParse(val.Value, out long maxValue))
+                    {
+                        return false;
+                    }
 					// Check if value is bigger than 32767 or smaller than the minimum.
                     return maxValue <= long.Parse(TM2ARI8LRJConstants.Max_32767) && maxValue >= min;
                 default:
@@ -110,8 +115,10 @@ namespace Zallanex.Automation.OEM.TM2
                     }
                     else
                     {
-                        // Any other type resets the scope to normal but keeps the current min/max.
+                        // Any other type resets the scope to normal and its range to the defaults.
                         ChangeValue(param, "scope_enum", TM2ARI8LRJConstants.ScopeNormalValue);                    
+						ChangeValue(param, "minValue", param.SubElements["minValue"].DefaultValue);
+						ChangeValue(param, "maxValue", param.SubElements["maxValue"].DefaultValue);
                     }
                     return;
                 case "scope_enum":

@@ -76,8 +76,8 @@ namespace Zallanex.Automation.OEM.TM2
 
         /// <summary>
         /// For a TM2 module sitting on a rack connector, writes "'MAST'" into the rack's task slot
-        /// of every occupied position and clears the rest. Every exception is swallowed, including
-        /// the null-argument one thrown here.
+        /// of every occupied position and clears the rest. Every exception is traced and swallowed,
+        /// including the null-argument one thrown here.
         /// </summary>
         internal void SetTaskNameValue(IMetaObject current)
         {            
@@ -125,26 +125,32 @@ namespace Zallanex.Automation.OEM.TM2
                                     {
                                         IIoModuleIterator it = conn5.CreateModuleIterator();
                                         int indexModule = 0;
-                                        bool hasNext = it.MoveToFirstChild();
-                                        while (hasNext)
+                                        try
                                         {
-                                            IIoModuleReference refModule = it.Current;
-                                            // Throws once the rack holds more than seven children;
-                                            // the outer catch then drops the update without
-                                            // saving.
-                                            string taskName = Constants.GetTaskNameFromIndex(indexModule);
-                                            if (refModule.IsConnector)
+                                            bool hasNext = it.MoveToFirstChild();
+                                            while (hasNext)
                                             {
-                                                (rackParam as IDataElement).SubElements[taskName].Value = Constants.TaskName;
+                                                IIoModuleReference refModule = it.Current;
+                                                // Throws once the rack holds more than seven children;
+                                                // the outer catch then drops the update without
+                                                // saving.
+                                                string taskName = Constants.GetTaskNameFromIndex(indexModule);
+                                                if (refModule.IsConnector)
+                                                {
+                                                    (rackParam as IDataElement).SubElements[taskName].Value = Constants.TaskName;
+                                                }
+                                                else
+                                                {
+                                                    (rackParam as IDataElement).SubElements[taskName].Value = string.Empty;
+                                                }
+                                                hasNext = it.MoveToNextSibling();
+                                                indexModule++;
                                             }
-                                            else
-                                            {
-                                                (rackParam as IDataElement).SubElements[taskName].Value = string.Empty;
-                                            }
-                                            hasNext = it.MoveToNextSibling();
-                                            indexModule++;
                                         }
-                                        it.Dispose();
+                                        finally
+                                        {
+                                            it.Dispose();
+                                        }
 
                                         // Clears slots past the last child, so a removed module
                                         // does not leave a stale task name.
@@ -167,8 +173,9 @@ namespace Zallanex.Automation.OEM.TM2
                 }
 
             }
-            catch
+            catch (Exception ex)
             {
+                Trace.WriteLine(ex.Message);
             }
         }
 

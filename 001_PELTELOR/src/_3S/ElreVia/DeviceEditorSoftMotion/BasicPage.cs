@@ -620,9 +620,9 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 					{
 						///////////////////////////////////////////
 						// show the correct axis type
-						tbID.Text                  = ((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.DRIVEID)).Value;
+						tbID.Text                  = connector.HostParameterSet.GetParameter(DeviceParameter.DRIVEID).Value;
 				
-						conv.GetInteger(((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.MOVEMENTTYPE)).Value, out oValue, out tClass);
+						conv.GetInteger(connector.HostParameterSet.GetParameter(DeviceParameter.MOVEMENTTYPE).Value, out oValue, out tClass);
 						long lValue                = Int64.Parse(oValue.ToString());
 					
 						// 0 means rotary and 1 means linear. Any other value leaves both
@@ -632,15 +632,15 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 
 						///////////////////////////////////////////
 						// fill LinearSettings
-						cbSWLimitsActive.Checked   = (((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.SWLIMITENABLE)).Value.ToUpper().Equals("TRUE"));
-						tbSWLimitNeg.Text          = ((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.SWLIMITNEGATIVE)).Value;
-						tbSWLimitPos.Text          = ((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.SWLIMITPOSITIVE)).Value;
+						cbSWLimitsActive.Checked   = (connector.HostParameterSet.GetParameter(DeviceParameter.SWLIMITENABLE).Value.ToUpper().Equals("TRUE"));
+						tbSWLimitNeg.Text          = connector.HostParameterSet.GetParameter(DeviceParameter.SWLIMITNEGATIVE).Value;
+						tbSWLimitPos.Text          = connector.HostParameterSet.GetParameter(DeviceParameter.SWLIMITPOSITIVE).Value;
 					
-						tbPositionPeriod.Text      = ((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.POSITIONPERIOD)).Value;
+						tbPositionPeriod.Text      = connector.HostParameterSet.GetParameter(DeviceParameter.POSITIONPERIOD).Value;
 
-						tbJerk.Text                = ((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.RAMPJERK)).Value;
+						tbJerk.Text                = connector.HostParameterSet.GetParameter(DeviceParameter.RAMPJERK).Value;
 					
-						conv.GetInteger(((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.RAMPTYPE)).Value, out oValue, out tClass);
+						conv.GetInteger(connector.HostParameterSet.GetParameter(DeviceParameter.RAMPTYPE).Value, out oValue, out tClass);
 						lValue                     = Int64.Parse(oValue.ToString());
 					
 						// 0 is trapezoid, 1 is sin², 2 is parabolic. Value 2 checks rbVelParabolic
@@ -649,27 +649,27 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 						rbVelSin2.Checked          = (lValue == 1);
 						rbVelParabolic.Checked     = (lValue == 2);
 
-						cbVirtual.Checked          = (((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.VIRTUAL)).Value.ToUpper().Equals("TRUE"));
+						cbVirtual.Checked          = (connector.HostParameterSet.GetParameter(DeviceParameter.VIRTUAL).Value.ToUpper().Equals("TRUE"));
 						
 						// The virtual flag can only be changed when its access right is
 						// Unrestricted.
 						cbVirtual.Enabled          = (connector.HostParameterSet.GetParameter(DeviceParameter.VIRTUAL).GetAccessRight(false) == AccessRight.Unrestricted);
 
-						tbSWMaxVelocity.Text       = ((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.SWMAXVELOCITY)).Value;
-						tbSWMaxAcceleration.Text   = ((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.SWMAXACCELERATION)).Value;
-						tbSWMaxDeceleration.Text   = ((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.SWMAXDECELERATION)).Value;
+						tbSWMaxVelocity.Text       = connector.HostParameterSet.GetParameter(DeviceParameter.SWMAXVELOCITY).Value;
+						tbSWMaxAcceleration.Text   = connector.HostParameterSet.GetParameter(DeviceParameter.SWMAXACCELERATION).Value;
+						tbSWMaxDeceleration.Text   = connector.HostParameterSet.GetParameter(DeviceParameter.SWMAXDECELERATION).Value;
 					}
 					catch {}
 
 					try
 					{
                         // position lag:
-                        conv.GetInteger(((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.ECHECKPOSITIONLAG)).Value, out oValue, out tClass);
+                        conv.GetInteger(connector.HostParameterSet.GetParameter(DeviceParameter.ECHECKPOSITIONLAG).Value, out oValue, out tClass);
                         // A stored value outside 0..3 throws here. tbMaxPosLag is then not filled.
                         cbPositionLagModes.SelectedIndex = Int32.Parse(oValue.ToString());
 
 
-                        tbMaxPosLag.Text = ((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.MAXPOSITIONLAG)).Value;
+                        tbMaxPosLag.Text = connector.HostParameterSet.GetParameter(DeviceParameter.MAXPOSITIONLAG).Value;
 					}
 					catch
 					{}
@@ -822,22 +822,22 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 						// save device data
 						try
 						{
-							((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.DRIVEID)).Value            = tbID.Text;
-							((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.VIRTUAL)).Value            = converter.GetBoolean(cbVirtual.Checked);
-							((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.MOVEMENTTYPE)).Value       = ((rbRotary.Checked) ? "0" : "1"); 
+							connector.HostParameterSet.GetParameter(DeviceParameter.DRIVEID).Value            = tbID.Text;
+							connector.HostParameterSet.GetParameter(DeviceParameter.VIRTUAL).Value            = converter.GetBoolean(cbVirtual.Checked);
+							connector.HostParameterSet.GetParameter(DeviceParameter.MOVEMENTTYPE).Value       = ((rbRotary.Checked) ? "0" : "1"); 
 						
-							((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.SWLIMITENABLE)).Value       = converter.GetBoolean(cbSWLimitsActive.Checked);
-							((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.SWLIMITNEGATIVE)).Value     = tbSWLimitNeg.Text;
-							((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.SWLIMITPOSITIVE)).Value     = tbSWLimitPos.Text;
+							connector.HostParameterSet.GetParameter(DeviceParameter.SWLIMITENABLE).Value       = converter.GetBoolean(cbSWLimitsActive.Checked);
+							connector.HostParameterSet.GetParameter(DeviceParameter.SWLIMITNEGATIVE).Value     = tbSWLimitNeg.Text;
+							connector.HostParameterSet.GetParameter(DeviceParameter.SWLIMITPOSITIVE).Value     = tbSWLimitPos.Text;
 					
-							((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.POSITIONPERIOD)).Value       = tbPositionPeriod.Text;
+							connector.HostParameterSet.GetParameter(DeviceParameter.POSITIONPERIOD).Value       = tbPositionPeriod.Text;
 
-							((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.RAMPJERK)).Value             = tbJerk.Text; 
-							((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.RAMPTYPE)).Value             = ((rbVelTrapez.Checked) ? "0" : (rbVelParabolic.Checked) ? "2" : "1");
+							connector.HostParameterSet.GetParameter(DeviceParameter.RAMPJERK).Value             = tbJerk.Text; 
+							connector.HostParameterSet.GetParameter(DeviceParameter.RAMPTYPE).Value             = ((rbVelTrapez.Checked) ? "0" : (rbVelParabolic.Checked) ? "2" : "1");
 
-							((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.SWMAXVELOCITY)).Value       = tbSWMaxVelocity.Text;
-							((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.SWMAXACCELERATION)).Value   = tbSWMaxAcceleration.Text;
-							((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.SWMAXDECELERATION)).Value   = tbSWMaxDeceleration.Text;
+							connector.HostParameterSet.GetParameter(DeviceParameter.SWMAXVELOCITY).Value       = tbSWMaxVelocity.Text;
+							connector.HostParameterSet.GetParameter(DeviceParameter.SWMAXACCELERATION).Value   = tbSWMaxAcceleration.Text;
+							connector.HostParameterSet.GetParameter(DeviceParameter.SWMAXDECELERATION).Value   = tbSWMaxDeceleration.Text;
 						}
 						catch {}
 						
@@ -845,8 +845,8 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 						// the values above from being saved.
 						try
 						{
-							((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.ECHECKPOSITIONLAG)).Value = cbPositionLagModes.SelectedIndex.ToString();
-							((IDataElement)connector.HostParameterSet.GetParameter(DeviceParameter.MAXPOSITIONLAG)).Value    = tbMaxPosLag.Text;
+							connector.HostParameterSet.GetParameter(DeviceParameter.ECHECKPOSITIONLAG).Value = cbPositionLagModes.SelectedIndex.ToString();
+							connector.HostParameterSet.GetParameter(DeviceParameter.MAXPOSITIONLAG).Value    = tbMaxPosLag.Text;
 						}
 						catch {}
 

@@ -79,7 +79,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 
             foreach (uint param in paramList)
             {
-                if (conn.HostParameterSet.GetParameter((long)param) == null)
+                if (conn.HostParameterSet.GetParameter(param) == null)
                 {
                     return false;
                 }
@@ -97,7 +97,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 
             try
             {
-                IParameter parm = localConn.HostParameterSet.GetParameter((long)DeviceParameter.ENCODERBITWIDTH);
+                IParameter parm = localConn.HostParameterSet.GetParameter(DeviceParameter.ENCODERBITWIDTH);
 
                 if (parm != null)
                 {
@@ -111,7 +111,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                     lBitWidth.Visible = cbBitWidth.Visible = false;
                 }
 
-                parm = localConn.HostParameterSet.GetParameter((long)DeviceParameter.MOVEMENTTYPE);
+                parm = localConn.HostParameterSet.GetParameter(DeviceParameter.MOVEMENTTYPE);
 
                 if (parm != null)
                 {
@@ -128,7 +128,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                     gbRotarySettings.Visible = false;
                 }
 
-                parm = localConn.HostParameterSet.GetParameter((long)DeviceParameter.POSITIONPERIOD);
+                parm = localConn.HostParameterSet.GetParameter(DeviceParameter.POSITIONPERIOD);
 
                 if (parm != null)
                 {
@@ -139,7 +139,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                     tbPositionPeriod.Visible = false;
                 }
 
-                parm = localConn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGINCS);
+                parm = localConn.HostParameterSet.GetParameter(DeviceParameter.SCALINGINCS);
                 if (parm != null)
                 {
                     tbInc.Visible = parm.GetAccessRight(false) == AccessRight.ReadWrite;
@@ -149,7 +149,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                     tbInc.Visible = false;
                 }
 
-                parm = localConn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGENCODERTURNS1);
+                parm = localConn.HostParameterSet.GetParameter(DeviceParameter.SCALINGENCODERTURNS1);
                 if (parm != null)
                 {
                     tbEncoderTurns1.Visible = parm.GetAccessRight(false) == AccessRight.ReadWrite;
@@ -159,7 +159,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                     tbEncoderTurns1.Visible = false;
                 }
 
-                parm = localConn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGENCODERTURNS2);
+                parm = localConn.HostParameterSet.GetParameter(DeviceParameter.SCALINGENCODERTURNS2);
                 if (parm != null)
                 {
                     tbEncoderTurns2.Visible = parm.GetAccessRight(false) == AccessRight.ReadWrite;
@@ -169,7 +169,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                     tbEncoderTurns2.Visible = false;
                 }
 
-                parm = localConn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGUNITS);
+                parm = localConn.HostParameterSet.GetParameter(DeviceParameter.SCALINGUNITS);
                 if (parm != null)
                 {
                     tbUnits.Visible = parm.GetAccessRight(false) == AccessRight.ReadWrite;
@@ -181,7 +181,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 
                 // The mapping group is shown only when there is at least one mapping row and
                 // AUTOMATICMAPPING exists. Any exception hides it.
-                gbMapping.Visible = (_iNumberInputs + _iNumberOutputs > 0) && localConn.HostParameterSet.Contains((long)DeviceParameter.AUTOMATICMAPPING);
+                gbMapping.Visible = (_iNumberInputs + _iNumberOutputs > 0) && localConn.HostParameterSet.Contains(DeviceParameter.AUTOMATICMAPPING);
             }
             catch
             {
@@ -214,45 +214,45 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 
                     try
                     {
-                        if (conn.HostParameterSet.Contains((long)DeviceParameter.ENCODERBITWIDTH))
+                        if (conn.HostParameterSet.Contains(DeviceParameter.ENCODERBITWIDTH))
                         {
-                            conn.HostParameterSet.GetParameter((long)DeviceParameter.ENCODERBITWIDTH).Value = cbBitWidth.Text;
+                            conn.HostParameterSet.GetParameter(DeviceParameter.ENCODERBITWIDTH).Value = cbBitWidth.Text;
                         }
 
-                        if (conn.HostParameterSet.Contains((long)DeviceParameter.MOVEMENTTYPE))
+                        if (conn.HostParameterSet.Contains(DeviceParameter.MOVEMENTTYPE))
                         {
-                            conn.HostParameterSet.GetParameter((long)DeviceParameter.MOVEMENTTYPE).Value = rbRotary.Checked ? ((int)MovementType.ROTARY).ToString() : ((int)MovementType.LINEAR).ToString();
+                            conn.HostParameterSet.GetParameter(DeviceParameter.MOVEMENTTYPE).Value = rbRotary.Checked ? ((int)MovementType.ROTARY).ToString() : ((int)MovementType.LINEAR).ToString();
                         }
 
-                        if (conn.HostParameterSet.Contains((long)DeviceParameter.POSITIONPERIOD))
+                        if (conn.HostParameterSet.Contains(DeviceParameter.POSITIONPERIOD))
                         {
-                            conn.HostParameterSet.GetParameter((long)DeviceParameter.POSITIONPERIOD).Value = tbPositionPeriod.Text;
+                            conn.HostParameterSet.GetParameter(DeviceParameter.POSITIONPERIOD).Value = tbPositionPeriod.Text;
                         }
 
-                        if (conn.HostParameterSet.Contains((long)DeviceParameter.INVERTDIRECTION))
+                        if (conn.HostParameterSet.Contains(DeviceParameter.INVERTDIRECTION))
                         {
                             // Booleans are stored as "TRUE"/"FALSE". Readers on this page compare
                             // after ToUpper, so stored case does not matter.
-                            conn.HostParameterSet.GetParameter((long)DeviceParameter.INVERTDIRECTION).Value = cbInvertDir.Checked ? bool.TrueString.ToUpper() : bool.FalseString.ToUpper();
+                            conn.HostParameterSet.GetParameter(DeviceParameter.INVERTDIRECTION).Value = cbInvertDir.Checked ? bool.TrueString.ToUpper() : bool.FalseString.ToUpper();
                         }
 
                         // The scaling fields and the ratio are written together only when all six
                         // parameters exist, so the ratio is derived from exactly the values just
                         // stored.
-                        if (conn.HostParameterSet.Contains((long)DeviceParameter.SCALINGINCS) &&
-                            conn.HostParameterSet.Contains((long)DeviceParameter.SCALINGENCODERTURNS1) &&
-                            conn.HostParameterSet.Contains((long)DeviceParameter.SCALINGENCODERTURNS2) &&
-                            conn.HostParameterSet.Contains((long)DeviceParameter.SCALINGUNITS) &&
-                            conn.HostParameterSet.Contains((long)DeviceParameter.RATIOTECHUNITSNUM) &&
-                            conn.HostParameterSet.Contains((long)DeviceParameter.RATIOTECHUNITSDENOM))
+                        if (conn.HostParameterSet.Contains(DeviceParameter.SCALINGINCS) &&
+                            conn.HostParameterSet.Contains(DeviceParameter.SCALINGENCODERTURNS1) &&
+                            conn.HostParameterSet.Contains(DeviceParameter.SCALINGENCODERTURNS2) &&
+                            conn.HostParameterSet.Contains(DeviceParameter.SCALINGUNITS) &&
+                            conn.HostParameterSet.Contains(DeviceParameter.RATIOTECHUNITSNUM) &&
+                            conn.HostParameterSet.Contains(DeviceParameter.RATIOTECHUNITSDENOM))
                         {
                             // Text is stored before it is parsed. A value that fails to parse
                             // below still reaches its parameter, and only the ratio update is
                             // skipped when the catch swallows the exception.
-                            conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGINCS).Value = tbInc.Text;
-                            conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGENCODERTURNS1).Value = tbEncoderTurns1.Text;
-                            conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGENCODERTURNS2).Value = tbEncoderTurns2.Text;
-                            conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGUNITS).Value = tbUnits.Text;
+                            conn.HostParameterSet.GetParameter(DeviceParameter.SCALINGINCS).Value = tbInc.Text;
+                            conn.HostParameterSet.GetParameter(DeviceParameter.SCALINGENCODERTURNS1).Value = tbEncoderTurns1.Text;
+                            conn.HostParameterSet.GetParameter(DeviceParameter.SCALINGENCODERTURNS2).Value = tbEncoderTurns2.Text;
+                            conn.HostParameterSet.GetParameter(DeviceParameter.SCALINGUNITS).Value = tbUnits.Text;
 
                             converter.GetInteger(tbUnits.Text, out val, out tc);
                             long iUnits = long.Parse(val.ToString());
@@ -283,8 +283,8 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                             long iScalingNumNew, iScalingDenNew;
                             DeviceParameter.MakeProperFraction(iScalingNum, iScalingDen, out iScalingNumNew, out iScalingDenNew);
 
-                            conn.HostParameterSet.GetParameter((long)DeviceParameter.RATIOTECHUNITSNUM).Value = iScalingNumNew.ToString();
-                            conn.HostParameterSet.GetParameter((long)DeviceParameter.RATIOTECHUNITSDENOM).Value = iScalingDenNew.ToString();
+                            conn.HostParameterSet.GetParameter(DeviceParameter.RATIOTECHUNITSNUM).Value = iScalingNumNew.ToString();
+                            conn.HostParameterSet.GetParameter(DeviceParameter.RATIOTECHUNITSDENOM).Value = iScalingDenNew.ToString();
                         }
 
                         gbRotarySettings.Visible = this.rbRotary.Checked;
@@ -352,7 +352,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                 {
                    // There is no Contains check here. cbAutoMap is only reachable while gbMapping
                    // is visible, and both visibility rules require AUTOMATICMAPPING to exist.
-                   conn.HostParameterSet.GetParameter((long)DeviceParameter.AUTOMATICMAPPING).Value = cbAutoMap.Checked ? bool.TrueString.ToUpper() : bool.FalseString.ToUpper();
+                   conn.HostParameterSet.GetParameter(DeviceParameter.AUTOMATICMAPPING).Value = cbAutoMap.Checked ? bool.TrueString.ToUpper() : bool.FalseString.ToUpper();
 
                     // Auto mapping must run before UpdateMappingTable so the grids show its
                     // result. Unchecking only refreshes the grids, and the row counts may change
@@ -391,10 +391,10 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 
             try
             {
-                converter.GetInteger(conn.HostParameterSet.GetParameter((long)DeviceParameter.RATIOTECHUNITSNUM).Value, out val, out tc);
+                converter.GetInteger(conn.HostParameterSet.GetParameter(DeviceParameter.RATIOTECHUNITSNUM).Value, out val, out tc);
                 long iRatioTechUnitsNum = long.Parse(val.ToString());
 
-                converter.GetInteger(conn.HostParameterSet.GetParameter((long)DeviceParameter.RATIOTECHUNITSDENOM).Value, out val, out tc);
+                converter.GetInteger(conn.HostParameterSet.GetParameter(DeviceParameter.RATIOTECHUNITSDENOM).Value, out val, out tc);
                 long iRatioTechUnitsDenom = long.Parse(val.ToString());
 
                 // The ratio is accepted only when |numerator| ≤ 32767 and the denominator is below
@@ -418,7 +418,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 
             try
             {
-                converter.GetInteger(conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGINCS).Value, out val, out tc);
+                converter.GetInteger(conn.HostParameterSet.GetParameter(DeviceParameter.SCALINGINCS).Value, out val, out tc);
                 long iInc = long.Parse(val.ToString());
 
                 if (iInc > 0)
@@ -437,7 +437,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 
             try
             {
-                converter.GetInteger(conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGENCODERTURNS1).Value, out val, out tc);
+                converter.GetInteger(conn.HostParameterSet.GetParameter(DeviceParameter.SCALINGENCODERTURNS1).Value, out val, out tc);
                 long iEncoderTurns1 = long.Parse(val.ToString());
 
                 if (iEncoderTurns1 > 0)
@@ -456,7 +456,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 
             try
             {
-                converter.GetInteger(conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGENCODERTURNS2).Value, out val, out tc);
+                converter.GetInteger(conn.HostParameterSet.GetParameter(DeviceParameter.SCALINGENCODERTURNS2).Value, out val, out tc);
                 long iEncoderTurns2 = long.Parse(val.ToString());
 
                 if (iEncoderTurns2 > 0)
@@ -475,7 +475,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 
             try
             {
-                converter.GetInteger(conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGUNITS).Value, out val, out tc);
+                converter.GetInteger(conn.HostParameterSet.GetParameter(DeviceParameter.SCALINGUNITS).Value, out val, out tc);
                 long iUnits = long.Parse(val.ToString());
 
                 if (iUnits > 0)
@@ -576,7 +576,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 
                 try
                 {
-                    IParameter parm = conn.HostParameterSet.GetParameter((long)DeviceParameter.ENCODERBITWIDTH);
+                    IParameter parm = conn.HostParameterSet.GetParameter(DeviceParameter.ENCODERBITWIDTH);
 
                     if (parm != null)
                     {
@@ -585,7 +585,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                         cbBitWidth.SelectedIndex = cbBitWidth.FindString(parm.Value);
                     }
 
-                    parm = conn.HostParameterSet.GetParameter((long)DeviceParameter.MOVEMENTTYPE);
+                    parm = conn.HostParameterSet.GetParameter(DeviceParameter.MOVEMENTTYPE);
 
                     if (parm != null)
                     {
@@ -595,7 +595,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                         rbLinear.Checked = iMovementType == (int)MovementType.LINEAR;
                     }
 
-                    parm = conn.HostParameterSet.GetParameter((long)DeviceParameter.POSITIONPERIOD);
+                    parm = conn.HostParameterSet.GetParameter(DeviceParameter.POSITIONPERIOD);
 
                     if (parm != null)
                     {
@@ -609,7 +609,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                     long iScalingEncoderTurns2 = 1;
                     long iScalingUnits = 1;
 
-                    parm = conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGINCS);
+                    parm = conn.HostParameterSet.GetParameter(DeviceParameter.SCALINGINCS);
 
                     if (parm != null)
                     {
@@ -617,7 +617,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                         iScalingIncs = long.Parse(val.ToString());
                     }
 
-                    parm = conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGENCODERTURNS1);
+                    parm = conn.HostParameterSet.GetParameter(DeviceParameter.SCALINGENCODERTURNS1);
 
                     if (parm != null)
                     {
@@ -625,7 +625,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                         iScalingEncoderTurns1 = long.Parse(val.ToString());
                     }
 
-                    parm = conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGENCODERTURNS2);
+                    parm = conn.HostParameterSet.GetParameter(DeviceParameter.SCALINGENCODERTURNS2);
 
                     if (parm != null)
                     {
@@ -633,7 +633,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                         iScalingEncoderTurns2 = long.Parse(val.ToString());
                     }
 
-                    parm = conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGUNITS);
+                    parm = conn.HostParameterSet.GetParameter(DeviceParameter.SCALINGUNITS);
 
                     if (parm != null)
                     {
@@ -645,8 +645,8 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                     long iScalingDen = iScalingIncs * iScalingEncoderTurns2;
 
                     // A missing INVERTDIRECTION parameter counts as not inverted.
-                    if  ((conn.HostParameterSet.GetParameter((long)DeviceParameter.INVERTDIRECTION) != null) 
-                        && conn.HostParameterSet.GetParameter((long)DeviceParameter.INVERTDIRECTION).Value.ToUpper().Equals(bool.TrueString.ToUpper()))
+                    if  ((conn.HostParameterSet.GetParameter(DeviceParameter.INVERTDIRECTION) != null) 
+                        && conn.HostParameterSet.GetParameter(DeviceParameter.INVERTDIRECTION).Value.ToUpper().Equals(bool.TrueString.ToUpper()))
                     {
                         iScalingNum *= -1;
                     }
@@ -657,12 +657,12 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                     // the separate scaling fields are kept.
                     DeviceParameter.MakeProperFraction(iScalingNum, iScalingDen, out iScalingNumTest, out iScalingDenTest);
 
-                    if ((conn.HostParameterSet.GetParameter((long)DeviceParameter.RATIOTECHUNITSNUM) != null) && (conn.HostParameterSet.GetParameter((long)DeviceParameter.RATIOTECHUNITSDENOM) != null))
+                    if ((conn.HostParameterSet.GetParameter(DeviceParameter.RATIOTECHUNITSNUM) != null) && (conn.HostParameterSet.GetParameter(DeviceParameter.RATIOTECHUNITSDENOM) != null))
                     {
-                        converter.GetInteger(conn.HostParameterSet.GetParameter((long)DeviceParameter.RATIOTECHUNITSNUM).Value, out val, out tc);
+                        converter.GetInteger(conn.HostParameterSet.GetParameter(DeviceParameter.RATIOTECHUNITSNUM).Value, out val, out tc);
                         long iRatioTechUnitsNum = long.Parse(val.ToString());
 
-                        converter.GetInteger(conn.HostParameterSet.GetParameter((long)DeviceParameter.RATIOTECHUNITSDENOM).Value, out val, out tc);
+                        converter.GetInteger(conn.HostParameterSet.GetParameter(DeviceParameter.RATIOTECHUNITSDENOM).Value, out val, out tc);
                         long iRatioTechUnitsDen = long.Parse(val.ToString());
 
                         // If the stored ratio differs from the one recomputed from the scaling
@@ -672,7 +672,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                         // inverted.
                         if (iRatioTechUnitsNum != iScalingNumTest || iRatioTechUnitsDen != iScalingDenTest)
                         {
-                            tbInc.Text = conn.HostParameterSet.GetParameter((long)DeviceParameter.RATIOTECHUNITSDENOM).Value;
+                            tbInc.Text = conn.HostParameterSet.GetParameter(DeviceParameter.RATIOTECHUNITSDENOM).Value;
                             tbEncoderTurns1.Text = "1";
                             tbEncoderTurns2.Text = "1";
                             // The numerator as parsed above; a value outside the ±32767 bound
@@ -682,25 +682,25 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                         }
                         else
                         {
-                            tbInc.Text = conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGINCS).Value;
-                            tbEncoderTurns1.Text = conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGENCODERTURNS1).Value;
-                            tbEncoderTurns2.Text = conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGENCODERTURNS2).Value;
-                            tbUnits.Text = conn.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGUNITS).Value;
+                            tbInc.Text = conn.HostParameterSet.GetParameter(DeviceParameter.SCALINGINCS).Value;
+                            tbEncoderTurns1.Text = conn.HostParameterSet.GetParameter(DeviceParameter.SCALINGENCODERTURNS1).Value;
+                            tbEncoderTurns2.Text = conn.HostParameterSet.GetParameter(DeviceParameter.SCALINGENCODERTURNS2).Value;
+                            tbUnits.Text = conn.HostParameterSet.GetParameter(DeviceParameter.SCALINGUNITS).Value;
                             // A missing INVERTDIRECTION parameter counts as not inverted, as above.
-                            cbInvertDir.Checked = conn.HostParameterSet.GetParameter((long)DeviceParameter.INVERTDIRECTION)?.Value.ToUpper().Equals(bool.TrueString.ToUpper()) == true;
+                            cbInvertDir.Checked = conn.HostParameterSet.GetParameter(DeviceParameter.INVERTDIRECTION)?.Value.ToUpper().Equals(bool.TrueString.ToUpper()) == true;
                         }
                     }
 
                     // This visibility is provisional. SetVisibility runs at the end of this method
                     // with its own rule, which decides the final state.
-                    gbMapping.Visible = conn.HostParameterSet.Contains((long)DeviceParameter.NUMBEROFOUTPUTSTANDARDMAPPINGS)
-                        && conn.HostParameterSet.Contains((long)DeviceParameter.NUMBEROFINPUTSTANDARDMAPPINGS)
-                        && conn.HostParameterSet.Contains((long)DeviceParameter.AUTOMATICMAPPING);
+                    gbMapping.Visible = conn.HostParameterSet.Contains(DeviceParameter.NUMBEROFOUTPUTSTANDARDMAPPINGS)
+                        && conn.HostParameterSet.Contains(DeviceParameter.NUMBEROFINPUTSTANDARDMAPPINGS)
+                        && conn.HostParameterSet.Contains(DeviceParameter.AUTOMATICMAPPING);
 
                     if (this.gbMapping.Visible)
                     {
                         cbAutoMap.Enabled = true;
-                        cbAutoMap.Checked = conn.HostParameterSet.GetParameter((long)DeviceParameter.AUTOMATICMAPPING).Value.ToUpper().Equals(bool.TrueString.ToUpper());
+                        cbAutoMap.Checked = conn.HostParameterSet.GetParameter(DeviceParameter.AUTOMATICMAPPING).Value.ToUpper().Equals(bool.TrueString.ToUpper());
 
                         StaticSoftMotionEditor sEditor = (StaticSoftMotionEditor)ComponentManager.Singleton.InstanceFactory.GetSystemInstance("PELTELOR.ElreVia.DeviceEditorSoftMotion.IStaticSoftMotionEditor2");
                         sEditor.ReadMappingParamsFromConfig(conn, _iNumberInputs, DeviceParameter.NUMBEROFINPUTSTANDARDMAPPINGS, dgvInputs);

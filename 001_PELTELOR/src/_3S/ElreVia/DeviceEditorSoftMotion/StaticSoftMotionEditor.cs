@@ -207,9 +207,9 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 
             try
             {
-                cv.GetInteger(con.HostParameterSet.GetParameter((long)DeviceParameter.RATIOTECHUNITSNUM).Value, out outputValue, out typeClass);
+                cv.GetInteger(con.HostParameterSet.GetParameter(DeviceParameter.RATIOTECHUNITSNUM).Value, out outputValue, out typeClass);
                 long longValue = long.Parse(outputValue.ToString());
-                cv.GetInteger(con.HostParameterSet.GetParameter((long)DeviceParameter.RATIOTECHUNITSDENOM).Value, out outputValue, out typeClass);
+                cv.GetInteger(con.HostParameterSet.GetParameter(DeviceParameter.RATIOTECHUNITSDENOM).Value, out outputValue, out typeClass);
                 long longValue2 = long.Parse(outputValue.ToString());
                 // The numerator must satisfy |value| < 32768 (a signed 16-bit value) and the
                 // denominator must not exceed 2147483648. A missing parameter or unparsable value
@@ -228,7 +228,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             {
                 // Scaling increments, motor turns, gear outputs and units must each be strictly
                 // positive; zero is rejected along with negative values.
-                cv.GetInteger(con.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGINCS).Value, out outputValue, out typeClass);
+                cv.GetInteger(con.HostParameterSet.GetParameter(DeviceParameter.SCALINGINCS).Value, out outputValue, out typeClass);
                 long longValue = long.Parse(outputValue.ToString());
                 if (longValue <= 0)
                 {
@@ -241,7 +241,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             }
             try
             {
-                cv.GetInteger(con.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGMOTORTURNS1).Value, out outputValue, out typeClass);
+                cv.GetInteger(con.HostParameterSet.GetParameter(DeviceParameter.SCALINGMOTORTURNS1).Value, out outputValue, out typeClass);
                 long longValue = long.Parse(outputValue.ToString());
                 if (longValue <= 0)
                 {
@@ -254,7 +254,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             }
             try
             {
-                cv.GetInteger(con.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGMOTORTURNS2).Value, out outputValue, out typeClass);
+                cv.GetInteger(con.HostParameterSet.GetParameter(DeviceParameter.SCALINGMOTORTURNS2).Value, out outputValue, out typeClass);
                 long longValue = long.Parse(outputValue.ToString());
                 if (longValue <= 0)
                 {
@@ -267,7 +267,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             }
             try
             {
-                cv.GetInteger(con.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGGEAROUTPUT1).Value, out outputValue, out typeClass);
+                cv.GetInteger(con.HostParameterSet.GetParameter(DeviceParameter.SCALINGGEAROUTPUT1).Value, out outputValue, out typeClass);
                 long longValue = long.Parse(outputValue.ToString());
                 if (longValue <= 0)
                 {
@@ -280,7 +280,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             }
             try
             {
-                cv.GetInteger(con.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGGEAROUTPUT2).Value, out outputValue, out typeClass);
+                cv.GetInteger(con.HostParameterSet.GetParameter(DeviceParameter.SCALINGGEAROUTPUT2).Value, out outputValue, out typeClass);
                 long longValue = long.Parse(outputValue.ToString());
                 if (longValue <= 0)
                 {
@@ -293,7 +293,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             }
             try
             {
-                cv.GetInteger(con.HostParameterSet.GetParameter((long)DeviceParameter.SCALINGUNITS).Value, out outputValue, out typeClass);
+                cv.GetInteger(con.HostParameterSet.GetParameter(DeviceParameter.SCALINGUNITS).Value, out outputValue, out typeClass);
                 long longValue = long.Parse(outputValue.ToString());
                 if (longValue <= 0)
                 {
@@ -324,7 +324,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             IConverterFromIEC cv = SystemInstances.LanguageModelMgr.GetConverterFromIEC();
             try
             {
-                cv.GetReal(con.HostParameterSet.GetParameter((long)DeviceParameter.SWLIMITNEGATIVE).Value, out outputValue, out typeClass);
+                cv.GetReal(con.HostParameterSet.GetParameter(DeviceParameter.SWLIMITNEGATIVE).Value, out outputValue, out typeClass);
                 doubleValue = (double)outputValue;
             }
             catch
@@ -333,7 +333,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             }
             try
             {
-                cv.GetReal(con.HostParameterSet.GetParameter((long)DeviceParameter.SWLIMITPOSITIVE).Value, out outputValue, out typeClass);
+                cv.GetReal(con.HostParameterSet.GetParameter(DeviceParameter.SWLIMITPOSITIVE).Value, out outputValue, out typeClass);
                 doubleValue2 = (double)outputValue;
             }
             catch
@@ -349,7 +349,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             }
             try
             {
-                cv.GetReal(con.HostParameterSet.GetParameter((long)DeviceParameter.POSITIONPERIOD).Value, out outputValue, out typeClass);
+                cv.GetReal(con.HostParameterSet.GetParameter(DeviceParameter.POSITIONPERIOD).Value, out outputValue, out typeClass);
                 // A non-positive period is routed into the catch block so it is reported the same
                 // way as an unreadable value.
                 if ((double)outputValue <= 0)
@@ -362,7 +362,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             try
             {
                 // Drive id must only parse as an integer; no range is checked.
-                cv.GetInteger(con.HostParameterSet.GetParameter((long)DeviceParameter.DRIVEID).Value, out outputValue, out typeClass);
+                cv.GetInteger(con.HostParameterSet.GetParameter(DeviceParameter.DRIVEID).Value, out outputValue, out typeClass);
             }
             catch
             {
@@ -372,7 +372,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             long temp = 0;
             try
             {
-                cv.GetInteger(con.HostParameterSet.GetParameter((long)DeviceParameter.RAMPTYPE).Value, out outputValue, out typeClass);
+                cv.GetInteger(con.HostParameterSet.GetParameter(DeviceParameter.RAMPTYPE).Value, out outputValue, out typeClass);
                 temp = long.Parse(outputValue.ToString());
             }
             catch
@@ -385,7 +385,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             {
                 try
                 {
-                    cv.GetReal(con.HostParameterSet.GetParameter((long)DeviceParameter.RAMPJERK).Value, out outputValue, out typeClass);
+                    cv.GetReal(con.HostParameterSet.GetParameter(DeviceParameter.RAMPJERK).Value, out outputValue, out typeClass);
                     if ((double)outputValue <= 0)
                         throw new System.FormatException();
                 }
@@ -396,7 +396,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             }
             try
             {
-                cv.GetReal(con.HostParameterSet.GetParameter((long)DeviceParameter.SWMAXVELOCITY).Value, out outputValue, out typeClass);
+                cv.GetReal(con.HostParameterSet.GetParameter(DeviceParameter.SWMAXVELOCITY).Value, out outputValue, out typeClass);
                 if ((double)outputValue <= 0)
                     throw new System.FormatException();
             }
@@ -406,7 +406,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             }    
             try
             {
-                cv.GetReal(con.HostParameterSet.GetParameter((long)DeviceParameter.SWMAXACCELERATION).Value, out outputValue, out typeClass);
+                cv.GetReal(con.HostParameterSet.GetParameter(DeviceParameter.SWMAXACCELERATION).Value, out outputValue, out typeClass);
                 if ((double)outputValue <= 0)
                     throw new System.FormatException();
             }
@@ -416,7 +416,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             }
             try
             {
-                cv.GetReal(con.HostParameterSet.GetParameter((long)DeviceParameter.SWMAXDECELERATION).Value, out outputValue, out typeClass);
+                cv.GetReal(con.HostParameterSet.GetParameter(DeviceParameter.SWMAXDECELERATION).Value, out outputValue, out typeClass);
                 if ((double)outputValue <= 0)
                     throw new System.FormatException();
             }
@@ -443,7 +443,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             IConverterFromIEC cv = SystemInstances.LanguageModelMgr.GetConverterFromIEC();
             try
             {
-                cv.GetReal(con.HostParameterSet.GetParameter((long)DeviceParameter.SWLIMITNEGATIVE).Value, out outputValue, out typeClass);
+                cv.GetReal(con.HostParameterSet.GetParameter(DeviceParameter.SWLIMITNEGATIVE).Value, out outputValue, out typeClass);
                 doubleValue = (double)outputValue;   
             }
             catch
@@ -452,7 +452,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             }
             try
             {
-                cv.GetReal(con.HostParameterSet.GetParameter((long)DeviceParameter.SWLIMITPOSITIVE).Value, out outputValue, out typeClass);
+                cv.GetReal(con.HostParameterSet.GetParameter(DeviceParameter.SWLIMITPOSITIVE).Value, out outputValue, out typeClass);
                 doubleValue2 = (double)outputValue;      
             }
             catch
@@ -466,7 +466,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             }
             try
             {
-                cv.GetReal(con.HostParameterSet.GetParameter((long)DeviceParameter.POSITIONPERIOD).Value, out outputValue, out typeClass);
+                cv.GetReal(con.HostParameterSet.GetParameter(DeviceParameter.POSITIONPERIOD).Value, out outputValue, out typeClass);
                 if ((double)outputValue <= 0)
                     throw new System.FormatException();
             }
@@ -476,7 +476,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             }
             try
             {
-                cv.GetInteger(con.HostParameterSet.GetParameter((long)DeviceParameter.DRIVEID).Value, out outputValue, out typeClass);
+                cv.GetInteger(con.HostParameterSet.GetParameter(DeviceParameter.DRIVEID).Value, out outputValue, out typeClass);
             }
             catch
             {
@@ -485,7 +485,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             try
             {
                 // Time shift must only parse as a real; its sign is not checked.
-                cv.GetReal(con.HostParameterSet.GetParameter((long)DeviceParameter.TIMESHIFT).Value, out outputValue, out typeClass);
+                cv.GetReal(con.HostParameterSet.GetParameter(DeviceParameter.TIMESHIFT).Value, out outputValue, out typeClass);
             }
             catch
             {
@@ -493,7 +493,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             }
             try
             {
-                cv.GetInteger(con.HostParameterSet.GetParameter((long)DeviceParameter.FILTERDEPTHPOS).Value, out outputValue, out typeClass);
+                cv.GetInteger(con.HostParameterSet.GetParameter(DeviceParameter.FILTERDEPTHPOS).Value, out outputValue, out typeClass);
                 // Filter depths are valid from 0 to 15 inclusive.
                 if ((int)outputValue < 0 || (int)outputValue > 15)
                     throw new System.FormatException();
@@ -504,7 +504,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             }
             try
             {
-                cv.GetInteger(con.HostParameterSet.GetParameter((long)DeviceParameter.FILTERDEPTHVEL).Value, out outputValue, out typeClass);
+                cv.GetInteger(con.HostParameterSet.GetParameter(DeviceParameter.FILTERDEPTHVEL).Value, out outputValue, out typeClass);
                 if ((int)outputValue < 0 || (int)outputValue > 15)
                     throw new System.FormatException();
             }
@@ -607,7 +607,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                         IConnector con = editorhelper.GetConnector(false);
                         if (con.ConnectorRole == ConnectorRole.Parent)
                         {
-                            IParameter para = con.HostParameterSet.GetParameter((long)DeviceParameter.AUTOMATICMAPPING);
+                            IParameter para = con.HostParameterSet.GetParameter(DeviceParameter.AUTOMATICMAPPING);
 
                             // The flag is compared without regard to case, so both "TRUE" and "true"
                             // turn automatic mapping on.
@@ -660,14 +660,14 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                 return;
             // Connectors without the automatic mapping parameter have no mapping slots, so there
             // is nothing to calculate.
-            if (con.HostParameterSet.Contains((long)DeviceParameter.AUTOMATICMAPPING) == false)
+            if (con.HostParameterSet.Contains(DeviceParameter.AUTOMATICMAPPING) == false)
                 return;
             if ((con is IConnector5) == false)
                 return;
             IIoModuleIterator iterator = ((IConnector5)con).CreateModuleIterator();
             IIoModuleEditorHelper editorhelper = iterator.Current.CreateEditorHelper();
 
-            if (con.HostParameterSet.GetParameter((long)DeviceParameter.AUTOMATICMAPPING).Value.ToUpper().Equals("TRUE"))
+            if (con.HostParameterSet.GetParameter(DeviceParameter.AUTOMATICMAPPING).Value.ToUpper().Equals("TRUE"))
             {
                 if (con.ModuleType == DeviceSoftMotionConstants.SM_DRIVE_ETHERCAT || con.ModuleType == DeviceSoftMotionConstants.SM_ENCODER_ETHERCAT)
                     GetEtherCATMappedIOParameters(editor, editorhelper, con, doSM);
@@ -977,7 +977,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
         {
             // Check if the connector has a AutomaticMapping flag.
             // This is allowed independent of the connectormodule type (Master or Slave).
-            if (con.HostParameterSet.Contains((long)DeviceParameter.AUTOMATICMAPPING))
+            if (con.HostParameterSet.Contains(DeviceParameter.AUTOMATICMAPPING))
             {
                 // The returned counts are the number of complete slots, which may be smaller than
                 // the configured count.
@@ -1020,7 +1020,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             if (con != null)
             {
                 // check if automatic mapping is set
-                IParameter para = con.HostParameterSet.GetParameter((long)DeviceParameter.AUTOMATICMAPPING);
+                IParameter para = con.HostParameterSet.GetParameter(DeviceParameter.AUTOMATICMAPPING);
                 bool bAutomaticMapping = false;
                 if (para != null)
                     bAutomaticMapping = para.Value.ToUpper().Equals("TRUE");
@@ -1170,18 +1170,18 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             #region Get Connector with remote Device: conCANDevice
             // Only a parent of the CAN remote device type is used; any other parent leaves the
             // slots unchanged.
-            if (conn != null && conn.GetDeviceObject().DeviceIdentification.Type == (long)DeviceSoftMotionConstants.CAN_REMOTE_DEVICE)
+            if (conn != null && conn.GetDeviceObject().DeviceIdentification.Type == DeviceSoftMotionConstants.CAN_REMOTE_DEVICE)
             {
                 foreach (IConnector cnnlocal in conn.GetDeviceObject().Connectors)
                 {
-                    if (cnnlocal.ModuleType == (long)DeviceSoftMotionConstants.CAN_REMOTE_DEVICE && cnnlocal.ConnectorRole == ConnectorRole.Parent)
+                    if (cnnlocal.ModuleType == DeviceSoftMotionConstants.CAN_REMOTE_DEVICE && cnnlocal.ConnectorRole == ConnectorRole.Parent)
                     {
                         conn = cnnlocal;
                         break;
                     }
                 }
 
-                if ((conn.ModuleType != (long)DeviceSoftMotionConstants.CAN_REMOTE_DEVICE) || conn.ConnectorRole != ConnectorRole.Parent)
+                if ((conn.ModuleType != DeviceSoftMotionConstants.CAN_REMOTE_DEVICE) || conn.ConnectorRole != ConnectorRole.Parent)
                 {
                     editorhelper2.Dispose();
                     return;
@@ -1285,18 +1285,18 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             IConnector3 con3 = (IConnector3)conn;
             #region Get Connector with remote Device: conCANDevice
 
-            if (conn != null && conn.GetDeviceObject().DeviceIdentification.Type == (long)DeviceSoftMotionConstants.ETC_SLAVE_TYPE)
+            if (conn != null && conn.GetDeviceObject().DeviceIdentification.Type == DeviceSoftMotionConstants.ETC_SLAVE_TYPE)
             {
                 foreach (IConnector cnnlocal in conn.GetDeviceObject().Connectors)
                 {
-                    if (cnnlocal.ModuleType == (long)DeviceSoftMotionConstants.ETC_SLAVE_TYPE && cnnlocal.ConnectorRole == ConnectorRole.Parent)
+                    if (cnnlocal.ModuleType == DeviceSoftMotionConstants.ETC_SLAVE_TYPE && cnnlocal.ConnectorRole == ConnectorRole.Parent)
                     {
                         conn = cnnlocal;
                         break;
                     }
                 }
 
-                if ((conn.ModuleType != (long)DeviceSoftMotionConstants.ETC_SLAVE_TYPE) || conn.ConnectorRole != ConnectorRole.Parent)
+                if ((conn.ModuleType != DeviceSoftMotionConstants.ETC_SLAVE_TYPE) || conn.ConnectorRole != ConnectorRole.Parent)
                 {
                     editorhelper2.Dispose();
                     return;
@@ -1321,7 +1321,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
         {
             iNoCyclicData = 0;
 
-            IParameter para = (IParameter)conETCDevice.HostParameterSet.GetParameter(uipnNoInOutputs);
+            IParameter para = conETCDevice.HostParameterSet.GetParameter(uipnNoInOutputs);
             if (para != null)
             {
                 iNoCyclicData = int.Parse(para.Value);

@@ -198,8 +198,6 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
         {
             bool result = true;
 
-            System.Globalization.CultureInfo mCInvariant = new System.Globalization.CultureInfo("en-US");
-
             TypeClass typeClass;
             object outputValue;
 
@@ -314,8 +312,6 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
         private bool BasicPage_InputsCorrect(IConnector con)
         {
             bool result = true;
-
-            System.Globalization.CultureInfo mCInvariant = new System.Globalization.CultureInfo("en-US");
 
             double doubleValue = 0, doubleValue2 = 0;
             TypeClass typeClass;
@@ -433,8 +429,6 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
         private bool LogicPage_InputsCorrect(IConnector con)
         {
             bool result = true;
-
-            System.Globalization.CultureInfo mCInvariant = new System.Globalization.CultureInfo("en-US");
 
             double doubleValue = 0, doubleValue2 = 0;
             TypeClass typeClass;
@@ -1165,7 +1159,6 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                 return;
             }
 
-            IConnector3 con3 = (IConnector3)conn;
 
             #region Get Connector with remote Device: conCANDevice
             // Only a parent of the CAN remote device type is used; any other parent leaves the
@@ -1246,8 +1239,6 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                     #endregion
                     #region MapVariable
                     IParameter para2 = conCANDevice.HostParameterSet.GetParameter(uipnEntry + 1);
-                    IIoMapping ioMapping = para2.IoMapping;
-                    IIoVariableMappingAddress[] sMapping = ioMapping.VariableMappings;
                     // The IEC address of the mapped variable, to be copied into the axis slot.
                     sMapVariable[iEntryIndex] = para2.IoMapping.IecAddress;
                     sMapVarType[iEntryIndex] = para2.GetTypeString();
@@ -1282,7 +1273,6 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                 return;
             }
 
-            IConnector3 con3 = (IConnector3)conn;
             #region Get Connector with remote Device: conCANDevice
 
             if (conn != null && conn.GetDeviceObject().DeviceIdentification.Type == DeviceSoftMotionConstants.ETC_SLAVE_TYPE)
@@ -1364,8 +1354,6 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
                 #region MapVariable
                 // Mapped variables are numbered from 1, directly after uipnETCMapping.
                 para = conETCDevice.HostParameterSet.GetParameter(uipnETCMapping + i + 1);
-                IIoMapping ioMapping = para.IoMapping;
-                IIoVariableMappingAddress[] sMapping = ioMapping.VariableMappings;
                 sMapVariable[i] = para.IoMapping.IecAddress;
                 sMapVarType[i] = para.GetTypeString();
                 #endregion

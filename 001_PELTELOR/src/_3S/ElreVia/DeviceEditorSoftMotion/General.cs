@@ -25,7 +25,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 		{
 			double value=0.0;
 			IScanner scanner;
-			IToken itStecker;
+			IToken itToken;
 			bool bError;
 			Operator op;
 			bool bReal;
@@ -34,44 +34,44 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 				scanner = SystemInstances.LanguageModelMgr.CreateScanner("", false, false, false, false);
                 SystemInstances.LanguageModelMgr.CreateParser(scanner);
 
-				ulong v2;
+				ulong ulValue;
 				int iPos=0;
 				// The REAL# prefix makes the scanner treat the text as a typed literal, e.g. "1.5"
 				// becomes REAL#1.5.
 				string s="REAL#"+stValue;
 
 				scanner.Initialize(s);
-				scanner.GetNext(out itStecker);
+				scanner.GetNext(out itToken);
 
 				do
 				{
-					if (itStecker.Type == TokenType.Integer)
+					if (itToken.Type == TokenType.Integer)
 					{
-						scanner.GetInteger(itStecker, out v2, out bError, out op, out bReal);
+						scanner.GetInteger(itToken, out ulValue, out bError, out op, out bReal);
 						// The bReal flag is treated as a failed conversion; throwing routes it to
 						// the error branch.
 						if (bReal)
 							throw new Exception();
 						// Integer input is accepted and converted, so "3" gives 3.0.
-						value= (double) v2;
+						value= (double) ulValue;
 					}
-					else if (itStecker.Type == TokenType.Boolean)
+					else if (itToken.Type == TokenType.Boolean)
 					{
-						scanner.GetBoolean(itStecker);
+						scanner.GetBoolean(itToken);
 					}
-					else if (itStecker.Type == TokenType.FloatingPoint)
+					else if (itToken.Type == TokenType.FloatingPoint)
 					{
-						scanner.GetReal(itStecker, out value, out op, out bReal);
+						scanner.GetReal(itToken, out value, out op, out bReal);
 						if (bReal)
 							throw new Exception();
 					}
-					else if (itStecker.Type == TokenType.BracketStr)
+					else if (itToken.Type == TokenType.BracketStr)
 						throw new Exception();
-					else if (itStecker.Type != TokenType.Minus)
+					else if (itToken.Type != TokenType.Minus)
 						iPos++;
-					scanner.GetNext(out itStecker);
+					scanner.GetNext(out itToken);
 				}
-				while	(itStecker.Type != TokenType.EOF);
+				while	(itToken.Type != TokenType.EOF);
 			}
 			catch
 			{

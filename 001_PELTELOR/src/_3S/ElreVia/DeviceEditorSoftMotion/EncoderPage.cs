@@ -15,12 +15,12 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 {
     public partial class EncoderPage : UserControl, IEditorPage, IEditorPageAppearance
     {
+        private SoftMotionEditor _editor;
         /// <summary>
         /// Re-entrancy guard. Writing control values from code fires TextChanged/CheckedChanged,
         /// which route to _ehDataChanged. While this is true, those handlers do nothing, so
         /// half-loaded values are never written back to the parameters.
         /// </summary>
-        private SoftMotionEditor _editor;
         private bool _bUpdatingData = false;
         private int _iNumberInputs;
         private int _iNumberOutputs;

@@ -117,7 +117,7 @@ namespace ExampleHost
         public MetaObject AddCanDevice(MetaObject bus, bool sync)
         {
             Connector motion = new Connector(1, ConnectorRole.Parent, "Zallanex.CANbus.Motion");
-            motion.Parameters.Add(new Parameter(257, "Sync", sync ? "TRUE" : "FALSE"));
+            motion.Parameters.Add(new Parameter(Constants.SyncParameter, "Sync", sync ? "TRUE" : "FALSE"));
             return Add(bus, "CANmotion", new DeviceObject(new DeviceIdentification(4098, "101a 0400"), "CANmotion",
                 new Connector(0, ConnectorRole.Child, CanBus), motion));
         }

@@ -114,7 +114,7 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
                             if (connector.Interface.Equals("Zallanex.CANbus.M20") ||
                                 connector.Interface.Equals("Zallanex.CANbus.Motion"))
                             {
-                                IParameter param = connector.HostParameterSet.GetParameter(257);
+                                IParameter param = connector.HostParameterSet.GetParameter(Constants.SyncParameter);
                                 if (param != null)
                                 {
                                     bool selectionSync = false;

@@ -61,7 +61,7 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
             }
 
             // first check the SetImmediateOutputToRAM
-            IParameter param = hostParamSet.GetParameter(12351);
+            IParameter param = hostParamSet.GetParameter(Constants.ImmediateOutputsMappingID);
 
             if (param == null)
             {

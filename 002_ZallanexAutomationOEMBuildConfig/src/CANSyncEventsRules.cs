@@ -72,7 +72,7 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
             for (int i = 0; i < 2; i++)
             {
                 string text = string.Empty;
-                short messageType = (short)CompilerMessage.Error1;
+                CompilerMessage messageType = CompilerMessage.Error1;
                 if (_syncEvents[i]._sync == true && _syncEvents[i]._task == false)
                     text = string.Format(M258BuildConfiguration.CANSyncTaskError, "CAN" + i);
                 if (_syncEvents[i]._sync == false && _syncEvents[i]._task == true)
@@ -80,12 +80,12 @@ namespace Zallanex.Automation.OEM.BuildConfiguration
                     // A sync task with no CAN device configured on that bus is an error. When a
                     // device exists but sync is off, it is downgraded to a warning.
                     if (_syncEvents[i]._corrDevice == true)
-                        messageType = (short)CompilerMessage.Warning1;
+                        messageType = CompilerMessage.Warning1;
                     text = string.Format(M258BuildConfiguration.CANSyncConfigurationError, "CAN" + i);
                 }
                 // When sync and task agree, text stays empty and no message is added.
                 if (text.Length > 0)
-                    analyser.AddMessage(_syncEvents[i]._objectGuid, 0, text, (CompilerMessage)messageType, CompilerMessageWhen.Build);
+                    analyser.AddMessage(_syncEvents[i]._objectGuid, 0, text, messageType, CompilerMessageWhen.Build);
             }
         }
 

@@ -106,7 +106,7 @@ namespace Zallanex.Automation.OEM.IOSummary
         /// </summary>
         public static TTo ConvertToType<TFrom, TTo>(TFrom value) where TTo : class
         {
-            return (object)value as TTo;
+            return value as TTo;
         }
 
         private class CallVisitor : IParseTreeVisitor

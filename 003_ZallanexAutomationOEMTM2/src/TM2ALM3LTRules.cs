@@ -122,7 +122,7 @@ namespace Zallanex.Automation.OEM.TM2
                 if (target != null)
                 {
                     bool isOutput = fieldName.Contains(TM2ALM3LTConstants.Output);
-                    (param as IDataElement).SubElements[fieldName].Value = target.Value;
+                    param.SubElements[fieldName].Value = target.Value;
 
                     if (isOutput)
                     {
@@ -178,7 +178,7 @@ namespace Zallanex.Automation.OEM.TM2
                 if (target != null)
                 {
                     bool isOutput = fieldName.Contains(TM2ALM3LTConstants.Output);
-                    (param as IDataElement).SubElements[fieldName].Value = target.Value;
+                    param.SubElements[fieldName].Value = target.Value;
 
                     if (isOutput)
                     {
@@ -202,29 +202,29 @@ namespace Zallanex.Automation.OEM.TM2
             }
             else if (fieldName.Equals(TM2ALM3LTConstants.MinValue))
             {
-                (param as IDataElement).SubElements[fieldName].Value = value.ToString();
+                param.SubElements[fieldName].Value = value.ToString();
                 // Raising the event for the other bound refreshes its label, whose range text
                 // includes this new value.
                 this.parameterModified(param, TM2ALM3LTConstants.MaxValue);
             }
             else if (fieldName.Equals(TM2ALM3LTConstants.MaxValue))
             {
-                (param as IDataElement).SubElements[fieldName].Value = value.ToString();
+                param.SubElements[fieldName].Value = value.ToString();
                 this.parameterModified(param, TM2ALM3LTConstants.MinValue);
             }
             else if (fieldName.Equals(TM2ALM3LTConstants.Output + TM2ALM3LTConstants.MinValue))
             {
-                (param as IDataElement).SubElements[fieldName].Value = value.ToString();
+                param.SubElements[fieldName].Value = value.ToString();
                 this.parameterModified(param, TM2ALM3LTConstants.Output + TM2ALM3LTConstants.MaxValue);
             }
             else if (fieldName.Equals(TM2ALM3LTConstants.Output + TM2ALM3LTConstants.MaxValue))
             {
-                (param as IDataElement).SubElements[fieldName].Value = value.ToString();
+                param.SubElements[fieldName].Value = value.ToString();
                 this.parameterModified(param, TM2ALM3LTConstants.Output + TM2ALM3LTConstants.MinValue);
             }
             else
             {
-                (param as IDataElement).SubElements[fieldName].Value = value.ToString();
+                param.SubElements[fieldName].Value = value.ToString();
             }
         }
 
@@ -234,10 +234,10 @@ namespace Zallanex.Automation.OEM.TM2
         /// </summary>
         private void ChangeValue(IParameter param, string fieldName, string value)
         {
-            if (!(param as IDataElement).SubElements[fieldName].Value.Equals(value) ||
+            if (!param.SubElements[fieldName].Value.Equals(value) ||
                 fieldName == TM2ALM3LTConstants.ScopeEnum)
             {
-                (param as IDataElement).SubElements[fieldName].Value = value;
+                param.SubElements[fieldName].Value = value;
 
                 this.parameterModified(param, fieldName);
             }
@@ -386,11 +386,11 @@ namespace Zallanex.Automation.OEM.TM2
             IParameter param = this._connectorEditorFrame.GetConnector(this._connectorId, false).HostParameterSet.GetParameter(id);
             if (isOutput)
             {
-                return long.Parse((param as IDataElement).SubElements[TM2ALM3LTConstants.OutputMaxValue].Value);
+                return long.Parse(param.SubElements[TM2ALM3LTConstants.OutputMaxValue].Value);
             }
             else
             {
-                return long.Parse((param as IDataElement).SubElements[TM2ALM3LTConstants.MaxValue].Value);
+                return long.Parse(param.SubElements[TM2ALM3LTConstants.MaxValue].Value);
             }
         }
 
@@ -399,11 +399,11 @@ namespace Zallanex.Automation.OEM.TM2
             IParameter param = this._connectorEditorFrame.GetConnector(this._connectorId, false).HostParameterSet.GetParameter(id);
             if (isOutput)
             {
-                return long.Parse((param as IDataElement).SubElements[TM2ALM3LTConstants.OutputMinValue].Value);
+                return long.Parse(param.SubElements[TM2ALM3LTConstants.OutputMinValue].Value);
             }
             else
             {
-                return long.Parse((param as IDataElement).SubElements[TM2ALM3LTConstants.MinValue].Value);
+                return long.Parse(param.SubElements[TM2ALM3LTConstants.MinValue].Value);
             }
         }
 
@@ -412,12 +412,12 @@ namespace Zallanex.Automation.OEM.TM2
             IParameter param = this._connectorEditorFrame.GetConnector(this._connectorId, false).HostParameterSet.GetParameter(id);
             if (output)
             {
-                return (param as IDataElement).SubElements[TM2ALM3LTConstants.OutputTypeEnum].Value
+                return param.SubElements[TM2ALM3LTConstants.OutputTypeEnum].Value
                     .Equals(TM2ALM3LTConstants.TypeNotUsedValue);
             }
             else
             {
-                return (param as IDataElement).SubElements[TM2ALM3LTConstants.TypeEnum].Value
+                return param.SubElements[TM2ALM3LTConstants.TypeEnum].Value
                 .Equals(TM2ALM3LTConstants.TypeNotUsedValue);
             }
         }
@@ -427,12 +427,12 @@ namespace Zallanex.Automation.OEM.TM2
             IParameter param = this._connectorEditorFrame.GetConnector(this._connectorId, false).HostParameterSet.GetParameter(id);
             if (output)
             {
-                return (param as IDataElement).SubElements[TM2ALM3LTConstants.OutputScopeEnum].Value
+                return param.SubElements[TM2ALM3LTConstants.OutputScopeEnum].Value
                     .Equals(TM2ALM3LTConstants.ScopeCustomizedValue);
             }
             else
             {
-                return (param as IDataElement).SubElements[TM2ALM3LTConstants.ScopeEnum].Value
+                return param.SubElements[TM2ALM3LTConstants.ScopeEnum].Value
                 .Equals(TM2ALM3LTConstants.ScopeCustomizedValue);
             }
         }
@@ -442,11 +442,11 @@ namespace Zallanex.Automation.OEM.TM2
             IParameter param = this._connectorEditorFrame.GetConnector(this._connectorId, false).HostParameterSet.GetParameter(id);
             if (output)
             {
-                return (param as IDataElement).SubElements[TM2ALM3LTConstants.OutputTypeEnum].Value;
+                return param.SubElements[TM2ALM3LTConstants.OutputTypeEnum].Value;
             }
             else
             {
-                return (param as IDataElement).SubElements[TM2ALM3LTConstants.TypeEnum].Value;
+                return param.SubElements[TM2ALM3LTConstants.TypeEnum].Value;
             }
         }
 
@@ -455,11 +455,11 @@ namespace Zallanex.Automation.OEM.TM2
             IParameter param = this._connectorEditorFrame.GetConnector(this._connectorId, false).HostParameterSet.GetParameter(id);
             if (output)
             {
-                return (param as IDataElement).SubElements[TM2ALM3LTConstants.OutputScopeEnum].Value;
+                return param.SubElements[TM2ALM3LTConstants.OutputScopeEnum].Value;
             }
             else
             {
-                return (param as IDataElement).SubElements[TM2ALM3LTConstants.ScopeEnum].Value;
+                return param.SubElements[TM2ALM3LTConstants.ScopeEnum].Value;
             }
         }
 
@@ -526,7 +526,7 @@ namespace Zallanex.Automation.OEM.TM2
                 IParameter param = connector.HostParameterSet.GetParameter(parameterId);
 
                 string s = string.Format("{0} ({1}...{2})", type, ComputeMinimum(parameterId, isOutput),
-                                         isOutput ? (param as IDataElement).SubElements[TM2ALM3LTConstants.OutputMaxValue].Value : (param as IDataElement).SubElements["maxValue"].Value);
+                                         isOutput ? param.SubElements[TM2ALM3LTConstants.OutputMaxValue].Value : param.SubElements["maxValue"].Value);
                 return s;
             }
             else if (fieldName.Equals(TM2ALM3LTConstants.MaxValue) ||
@@ -535,7 +535,7 @@ namespace Zallanex.Automation.OEM.TM2
                 IConnector connector = this._connectorEditorFrame.GetConnector(this._connectorId, false);
                 IParameter param = connector.HostParameterSet.GetParameter(parameterId);
                 string s = string.Format("{0} ({1}...{2})", type,
-                                         isOutput ? (param as IDataElement).SubElements[TM2ALM3LTConstants.OutputMinValue].Value : (param as IDataElement).SubElements["minValue"].Value, 
+                                         isOutput ? param.SubElements[TM2ALM3LTConstants.OutputMinValue].Value : param.SubElements["minValue"].Value, 
                                          ComputeMaximum(parameterId, isOutput));
                 return s;
             }

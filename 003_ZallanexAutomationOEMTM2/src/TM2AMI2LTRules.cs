@@ -174,10 +174,10 @@ namespace Zallanex.Automation.OEM.TM2
         private string ComputeMaximum(long id)
         {
             long result;
-            result = (Int64)Int64.Parse("32767");
+            result = Int64.Parse("32767");
             if ((!IsTypeNotUsed(id)) && (IsScopeCustomized(id)))
             {
-                result = (Int64)Int64.Parse("32767");
+                result = Int64.Parse("32767");
             }
             else
             {
@@ -231,10 +231,10 @@ namespace Zallanex.Automation.OEM.TM2
         private string ComputeMinimum(long id)
         {
             long result;
-            result = (Int64)Int64.Parse("-32768");
+            result = Int64.Parse("-32768");
             if ((!IsTypeNotUsed(id)) && (IsScopeCustomized(id)))
             {
-                result = (Int64)Int64.Parse("-32768");
+                result = Int64.Parse("-32768");
             }
             else
             {

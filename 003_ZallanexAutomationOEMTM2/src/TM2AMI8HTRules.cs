@@ -96,7 +96,7 @@ namespace Zallanex.Automation.OEM.TM2
                 IFixedChoiceData choiceData = value as IFixedChoiceData;
                 if (choiceData != null)
                 {
-                    ((IDataElement)parameter).Value = choiceData.Value;
+                    parameter.Value = choiceData.Value;
                 }
             }
             else
@@ -109,7 +109,7 @@ namespace Zallanex.Automation.OEM.TM2
                             IFixedChoiceData choiceData = value as IFixedChoiceData;
                             if (choiceData != null)
                             {
-                                ((IDataElement)parameter).Value = choiceData.Value;
+                                parameter.Value = choiceData.Value;
 
                                 //Get the parameter set to modify some parameter in this set depending of the new value
                                 IParameterSet parameterSet = _connectorEditorFrame.GetConnector(_connectorId, true).HostParameterSet;
@@ -123,13 +123,13 @@ namespace Zallanex.Automation.OEM.TM2
                                     bool isVoltage = ((childParameter.ChannelType == ChannelType.None) && (childParameter.DiagType == DiagType.None));
                                     if (isVoltage)
                                     {
-                                        if (((IDataElement)childParameter).HasSubElements) // the minimum of the voltage parameter need to be reinitialize to default
+                                        if (childParameter.HasSubElements) // the minimum of the voltage parameter need to be reinitialize to default
                                         {
                                             // Scope is reset before the limits so the limits match
                                             // the restored default scope.
-                                            ChangeValue(childParameter, "scope_enum", ((IDataElement)childParameter).SubElements["scope_enum"].DefaultValue);
-                                            ChangeValue(childParameter, "minValue", ((IDataElement)childParameter).SubElements["minValue"].DefaultValue);
-                                            ChangeValue(childParameter, "maxValue", ((IDataElement)childParameter).SubElements["maxValue"].DefaultValue);
+                                            ChangeValue(childParameter, "scope_enum", childParameter.SubElements["scope_enum"].DefaultValue);
+                                            ChangeValue(childParameter, "minValue", childParameter.SubElements["minValue"].DefaultValue);
+                                            ChangeValue(childParameter, "maxValue", childParameter.SubElements["maxValue"].DefaultValue);
                                         }
                                     }
                                 }
@@ -141,7 +141,7 @@ namespace Zallanex.Automation.OEM.TM2
                             IFixedChoiceData choiceData = value as IFixedChoiceData;
                             if (choiceData != null)
                             {
-                                ((IDataElement)parameter).SubElements[fieldName].Value = choiceData.Value;
+                                parameter.SubElements[fieldName].Value = choiceData.Value;
                                 // Entering scope "16" opens the full 16-bit range; any other scope
                                 // restores the defaults.
                                 if (IsScopeCustomized(parameterId)) //the min and max value need to be reinitialize in case of layout scope enum
@@ -151,14 +151,14 @@ namespace Zallanex.Automation.OEM.TM2
                                 }
                                 else //the min and max value need to be reinitialize to default values
                                 {
-                                    ChangeValue(parameter, "minValue", ((IDataElement)parameter).SubElements["minValue"].DefaultValue);
-                                    ChangeValue(parameter, "maxValue", ((IDataElement)parameter).SubElements["maxValue"].DefaultValue);
+                                    ChangeValue(parameter, "minValue", parameter.SubElements["minValue"].DefaultValue);
+                                    ChangeValue(parameter, "maxValue", parameter.SubElements["maxValue"].DefaultValue);
                                 }
                             }
                         }
                         break;
                     default:
-                        ((IDataElement)parameter).SubElements[fieldName].Value = value.ToString();
+                        parameter.SubElements[fieldName].Value = value.ToString();
                         break;
                 }
             }
@@ -171,9 +171,9 @@ namespace Zallanex.Automation.OEM.TM2
         /// </summary>
         private void ChangeValue(IParameter param, string fieldName, string value)
         {
-            if (!((IDataElement)param).SubElements[fieldName].Value.Equals(value))
+            if (!param.SubElements[fieldName].Value.Equals(value))
             {
-                ((IDataElement)param).SubElements[fieldName].Value = value;
+                param.SubElements[fieldName].Value = value;
                 parameterModified(param, fieldName);
 
             }
@@ -184,20 +184,20 @@ namespace Zallanex.Automation.OEM.TM2
         private long GetMaximumParameter(long id)
         {
             IParameter parameter = _connectorEditorFrame.GetConnector(_connectorId, false).HostParameterSet.GetParameter(id);
-            return (long.Parse(((IDataElement)parameter).SubElements["maxValue"].Value));
+            return (long.Parse(parameter.SubElements["maxValue"].Value));
         }
 
         private long GetMinimumParameter(long id)
         {
             IParameter parameter = _connectorEditorFrame.GetConnector(_connectorId, false).HostParameterSet.GetParameter(id);
-            return (long.Parse(((IDataElement)parameter).SubElements["minValue"].Value));
+            return (long.Parse(parameter.SubElements["minValue"].Value));
         }
 
         private bool IsScopeCustomized(long id)
         {
             IParameter parameter = _connectorEditorFrame.GetConnector(_connectorId, false).HostParameterSet.GetParameter(id);
             // Scope "16" is the only value treated as customized.
-            return (((IDataElement)parameter).SubElements["scope_enum"].Value.Equals("16"));
+            return (parameter.SubElements["scope_enum"].Value.Equals("16"));
         }
         #endregion
     }

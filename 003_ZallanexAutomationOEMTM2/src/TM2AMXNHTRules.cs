@@ -145,7 +145,7 @@ namespace Zallanex.Automation.OEM.TM2
 			if (!param.SubElements[fieldName].Value.Equals(value) || fieldName == "scope_enum")
 			{
 				param.SubElements[fieldName].Value = value;
-				((ParameterModified)parameterModified).Invoke(param,fieldName);
+				parameterModified.Invoke(param,fieldName);
 			}
 		}
 

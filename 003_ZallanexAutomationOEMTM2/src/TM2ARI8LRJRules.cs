@@ -97,7 +97,7 @@ namespace Zallanex.Automation.OEM.TM2
                         IFixedChoiceData choiceData = value as IFixedChoiceData;
                         if (choiceData != null)
                         {
-                            ((IDataElement)parameter).SubElements[fieldName].Value = choiceData.Value;
+                            parameter.SubElements[fieldName].Value = choiceData.Value;
                             // Always true inside this case; the scope follows the type: "15"
                             // forces scope "240", any other type resets it to "0".
                             if (fieldName.Contains("TypeEnum"))
@@ -119,7 +119,7 @@ namespace Zallanex.Automation.OEM.TM2
                         IFixedChoiceData choiceData = value as IFixedChoiceData;
                         if (choiceData != null)
                         {
-                            ((IDataElement)parameter).SubElements[fieldName].Value = choiceData.Value;
+                            parameter.SubElements[fieldName].Value = choiceData.Value;
                             ChangeValue(parameter, "MinValue", ComputeMinimum(parameterId));
                             ChangeValue(parameter, "MaxValue", ComputeMaximum(parameterId));
                             //send notifications only for Max and Min values because the editor engine doesn't support parameter dependencies.
@@ -130,7 +130,7 @@ namespace Zallanex.Automation.OEM.TM2
                     break;
                 case "MinValue":
                     {
-                        ((IDataElement)parameter).SubElements[fieldName].Value = value.ToString();
+                        parameter.SubElements[fieldName].Value = value.ToString();
                         // Changing one limit notifies the other, because the other's allowed range
                         // and type string depend on it.
                         parameterModified(parameter, "MaxValue");
@@ -138,12 +138,12 @@ namespace Zallanex.Automation.OEM.TM2
                     break;
                 case "MaxValue":
                     {
-                        ((IDataElement)parameter).SubElements[fieldName].Value = value.ToString();
+                        parameter.SubElements[fieldName].Value = value.ToString();
                         parameterModified(parameter, "MinValue");
                     }
                     break;
                 default:
-                    ((IDataElement)parameter).SubElements[fieldName].Value = value.ToString();
+                    parameter.SubElements[fieldName].Value = value.ToString();
                     break;
             }
         }
@@ -152,9 +152,9 @@ namespace Zallanex.Automation.OEM.TM2
         private void ChangeValue(IParameter param, string fieldName, string value)
         {
             // always notify modification when the scope change to throw again the SaveValue behaviour with the new minimum/maximum rules
-            if ((!((IDataElement)param).SubElements[fieldName].Value.Equals(value)) || (fieldName == "ScopeEnum"))
+            if ((!param.SubElements[fieldName].Value.Equals(value)) || (fieldName == "ScopeEnum"))
             {
-                ((IDataElement)param).SubElements[fieldName].Value = value;
+                param.SubElements[fieldName].Value = value;
                 parameterModified(param, fieldName);
 
             }
@@ -276,13 +276,13 @@ namespace Zallanex.Automation.OEM.TM2
         private long GetMaximumParameter(long id)
         {
             IParameter parameter = _connectorEditorFrame.GetConnector(_connectorId, false).HostParameterSet.GetParameter(id);
-            return (long.Parse(((IDataElement)parameter).SubElements["MaxValue"].Value));
+            return (long.Parse(parameter.SubElements["MaxValue"].Value));
         }
 
         private long GetMinimumParameter(long id)
         {
             IParameter parameter = _connectorEditorFrame.GetConnector(_connectorId, false).HostParameterSet.GetParameter(id);
-            return (long.Parse(((IDataElement)parameter).SubElements["MinValue"].Value));
+            return (long.Parse(parameter.SubElements["MinValue"].Value));
         }
 
         private bool IsTypeNotUsed(long id)
@@ -306,13 +306,13 @@ namespace Zallanex.Automation.OEM.TM2
         private string GetTypeParameter(long id)
         {
             IParameter parameter = _connectorEditorFrame.GetConnector(_connectorId, false).HostParameterSet.GetParameter(id);
-            return (((IDataElement)parameter).SubElements["TypeEnum"].Value);
+            return (parameter.SubElements["TypeEnum"].Value);
         }
 
         private string GetScopeParameter(long id)
         {
             IParameter parameter = _connectorEditorFrame.GetConnector(_connectorId, false).HostParameterSet.GetParameter(id);
-            return (((IDataElement)parameter).SubElements["ScopeEnum"].Value);
+            return (parameter.SubElements["ScopeEnum"].Value);
         }
         #endregion
 
@@ -378,14 +378,14 @@ namespace Zallanex.Automation.OEM.TM2
                         IParameter parameter = currentConnector.HostParameterSet.GetParameter(parameterId);
                         // Displays the allowed range, for example "INT (-32768...100)" when the
                         // stored maximum is 100.
-                        string finalType = string.Format("{0} ({1}...{2})", type, ComputeMinimum(parameterId), ((IDataElement)parameter).SubElements["MaxValue"].Value);
+                        string finalType = string.Format("{0} ({1}...{2})", type, ComputeMinimum(parameterId), parameter.SubElements["MaxValue"].Value);
                         return finalType;
                     }
                 case "MaxValue":
                     {
                         IConnector currentConnector = _connectorEditorFrame.GetConnector(_connectorId, false);
                         IParameter parameter = currentConnector.HostParameterSet.GetParameter(parameterId);
-                        string finalType = string.Format("{0} ({1}...{2})", type, ((IDataElement)parameter).SubElements["MinValue"].Value, ComputeMaximum(parameterId));
+                        string finalType = string.Format("{0} ({1}...{2})", type, parameter.SubElements["MinValue"].Value, ComputeMaximum(parameterId));
                         return finalType;
                     }
             }

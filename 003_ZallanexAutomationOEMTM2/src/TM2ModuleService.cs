@@ -137,11 +137,11 @@ namespace Zallanex.Automation.OEM.TM2
                                                 string taskName = Constants.GetTaskNameFromIndex(indexModule);
                                                 if (refModule.IsConnector)
                                                 {
-                                                    (rackParam as IDataElement).SubElements[taskName].Value = Constants.TaskName;
+                                                    rackParam.SubElements[taskName].Value = Constants.TaskName;
                                                 }
                                                 else
                                                 {
-                                                    (rackParam as IDataElement).SubElements[taskName].Value = string.Empty;
+                                                    rackParam.SubElements[taskName].Value = string.Empty;
                                                 }
                                                 hasNext = it.MoveToNextSibling();
                                                 indexModule++;
@@ -157,7 +157,7 @@ namespace Zallanex.Automation.OEM.TM2
                                         for (int i = indexModule; i < Constants.MxxxRackMaxModules; i++)
                                         {
                                             string taskname = Constants.GetTaskNameFromIndex(i);
-                                            (rackParam as IDataElement).SubElements[taskname].Value = string.Empty;
+                                            rackParam.SubElements[taskname].Value = string.Empty;
                                         }
 
                                         ObjectMgr.SetObject(meta, true, null);
@@ -218,9 +218,9 @@ namespace Zallanex.Automation.OEM.TM2
                             IParameter param = paramSet.GetParameter(Constants.ModuleNrId);
                             // Writing only on a difference avoids marking an unchanged value as
                             // modified, yet every child is still saved below.
-                            if ((param as IDataElement).Value != moduleNb.ToString())
+                            if (param.Value != moduleNb.ToString())
                             {
-                                (param as IDataElement).Value = moduleNb.ToString();
+                                param.Value = moduleNb.ToString();
                             }
                             // Counts every ASi master, changed or not, so numbering stays
                             // continuous.

@@ -35,7 +35,7 @@ namespace Zallanex.Automation.OEM.TM2
 					{
 						return false;
 					}
-					if (minValue < long.Parse(TM2ARI8LRJConstants.Min_minus32768))
+					if (minValue < long.Parse(TM2AMXNHTConstants.Min_minus32768))
 					{
 						// Value below -32768 is not supported
 						return false;
@@ -56,7 +56,7 @@ namespace Zallanex.Automation.OEM.TM2
 						return false;
 					}
 					// Check if value is bigger than 32767 or smaller than the minimum.
-					return maxValue <= long.Parse(TM2ARI8LRJConstants.Max_32767) && maxValue >= min;
+					return maxValue <= long.Parse(TM2AMXNHTConstants.Max_32767) && maxValue >= min;
 				default:
 					return true;
 			}
@@ -98,13 +98,13 @@ namespace Zallanex.Automation.OEM.TM2
 					param.SubElements[fieldName].Value = val.Value;
 					if (IsTypeNotUsed(parameterId))
 					{
-						ChangeValue(param, "scope_enum", TM2ARI8LRJConstants.ScopeNotUsedValue);
+						ChangeValue(param, "scope_enum", TM2AMXNHTConstants.ScopeNotUsedValue);
 					}
 					else
 					{
 						// A used type goes back to the normal scope, so min/max are disabled until
 						// the scope is customized.
-						ChangeValue(param, "scope_enum", TM2ARI8LRJConstants.ScopeNormalValue);
+						ChangeValue(param, "scope_enum", TM2AMXNHTConstants.ScopeNormalValue);
 					}
 					// Min/max return to their defaults for every type change, used or not.
 					ChangeValue(param, "minValue", param.SubElements["minValue"].DefaultValue);
@@ -120,8 +120,8 @@ namespace Zallanex.Automation.OEM.TM2
 					if (IsScopeCustomized(parameterId))
 					{
 						// A customized scope starts from the widest allowed range, -32768..32767.
-						ChangeValue(param, "minValue", TM2ARI8LRJConstants.Min_minus32768);
-						ChangeValue(param, "maxValue", TM2ARI8LRJConstants.Max_32767);
+						ChangeValue(param, "minValue", TM2AMXNHTConstants.Min_minus32768);
+						ChangeValue(param, "maxValue", TM2AMXNHTConstants.Max_32767);
 					}
 					else
 					{
@@ -170,7 +170,7 @@ namespace Zallanex.Automation.OEM.TM2
 
 			// A missing parameter or one without sub-elements counts as not customized instead of
 			// throwing.
-			return param != null && param.HasSubElements && param.SubElements["scope_enum"].Value.Equals(TM2ARI8LRJConstants.ScopeCustomizedValue);
+			return param != null && param.HasSubElements && param.SubElements["scope_enum"].Value.Equals(TM2AMXNHTConstants.ScopeCustomizedValue);
 		}
 
 		private bool IsTypeNotUsed(long id)
@@ -178,7 +178,7 @@ namespace Zallanex.Automation.OEM.TM2
 			IConnector conn = _connectorEditorFrame.GetConnector(_connectorId, false);
 			IParameter param = conn.HostParameterSet.GetParameter(id);
 			// A missing parameter counts as used, so its scope choices lose the last entry.
-			return param != null && param.HasSubElements && param.SubElements["type_enum"].Value.Equals(TM2ARI8LRJConstants.TypeNotUsedValue);
+			return param != null && param.HasSubElements && param.SubElements["type_enum"].Value.Equals(TM2AMXNHTConstants.TypeNotUsedValue);
 		}
 
 		#region IDeviceParameterFiltering Members

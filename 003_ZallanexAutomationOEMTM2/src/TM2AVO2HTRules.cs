@@ -38,7 +38,7 @@ namespace Zallanex.Automation.OEM.TM2
                     {
                         return false;
                     }
-                    if (minValue < long.Parse(TM2ARI8LRJConstants.Min_minus32768))
+                    if (minValue < long.Parse(TM2AVO2HTConstants.Min_minus32768))
                     {
 						// Value below -32768 is not supported
                         return false;
@@ -59,7 +59,7 @@ namespace Zallanex.Automation.OEM.TM2
                         return false;
                     }
 					// Check if value is bigger than 32767 or smaller than the minimum.
-                    return maxValue <= long.Parse(TM2ARI8LRJConstants.Max_32767) && maxValue >= min;
+                    return maxValue <= long.Parse(TM2AVO2HTConstants.Max_32767) && maxValue >= min;
                 default:
                     return true;
             }
@@ -109,14 +109,14 @@ namespace Zallanex.Automation.OEM.TM2
                     {
                         // A channel that is not used is forced to the "not used" scope and its
                         // range goes back to the defaults.
-                        ChangeValue(param, "scope_enum", TM2ARI8LRJConstants.ScopeNotUsedValue);
+                        ChangeValue(param, "scope_enum", TM2AVO2HTConstants.ScopeNotUsedValue);
 						ChangeValue(param, "minValue", param.SubElements["minValue"].DefaultValue);
 						ChangeValue(param, "maxValue", param.SubElements["maxValue"].DefaultValue);
                     }
                     else
                     {
                         // Any other type resets the scope to normal and its range to the defaults.
-                        ChangeValue(param, "scope_enum", TM2ARI8LRJConstants.ScopeNormalValue);                    
+                        ChangeValue(param, "scope_enum", TM2AVO2HTConstants.ScopeNormalValue);                    
 						ChangeValue(param, "minValue", param.SubElements["minValue"].DefaultValue);
 						ChangeValue(param, "maxValue", param.SubElements["maxValue"].DefaultValue);
                     }
@@ -132,8 +132,8 @@ namespace Zallanex.Automation.OEM.TM2
                     // range, any other scope restores the defaults.
                     if (IsScopeCustomized(parameterId))
                     {
-                        ChangeValue(param, "minValue", TM2ARI8LRJConstants.Min_minus32768);
-                        ChangeValue(param, "maxValue", TM2ARI8LRJConstants.Max_32767);
+                        ChangeValue(param, "minValue", TM2AVO2HTConstants.Min_minus32768);
+                        ChangeValue(param, "maxValue", TM2AVO2HTConstants.Max_32767);
                     }
                     else
                     {
@@ -188,14 +188,14 @@ namespace Zallanex.Automation.OEM.TM2
         {
             IConnector conn = _connectorEditorFrame.GetConnector(_connectorId, false);
             IParameter param = conn.HostParameterSet.GetParameter(id);
-			return param.SubElements["scope_enum"].Value.Equals(TM2ARI8LRJConstants.ScopeCustomizedValue);
+			return param.SubElements["scope_enum"].Value.Equals(TM2AVO2HTConstants.ScopeCustomizedValue);
         }
 
         private bool IsTypeNotUsed(long id)
         {
             IConnector conn = _connectorEditorFrame.GetConnector(_connectorId, false);
             IParameter param = conn.HostParameterSet.GetParameter(id);
-			return param.SubElements["type_enum"].Value.Equals(TM2ARI8LRJConstants.TypeNotUsedValue);
+			return param.SubElements["type_enum"].Value.Equals(TM2AVO2HTConstants.TypeNotUsedValue);
         }
 
         #region IDeviceParameterFiltering Members

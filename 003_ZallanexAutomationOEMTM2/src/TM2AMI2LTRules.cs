@@ -109,13 +109,13 @@ namespace Zallanex.Automation.OEM.TM2
                     (swParameter.SubElements[fieldName]).Value = typefixedChoice.Value;
                     // Type "15" marks the channel as not used, which forces scope "240"; any other
                     // type resets the scope to "0".
-                    if (typefixedChoice.Value.Equals("15"))// TYPE NOT USED
+                    if (typefixedChoice.Value.Equals(TM2AMI2LTConstants.TypeNotUsedValue))// TYPE NOT USED
                     {
-                        ChangeValue(swParameter, "scope_enum", "240");
+                        ChangeValue(swParameter, "scope_enum", TM2AMI2LTConstants.ScopeNotUsed);
                     }
                     else
                     {
-                        ChangeValue(swParameter, "scope_enum", "0");
+                        ChangeValue(swParameter, "scope_enum", TM2AMI2LTConstants.ScopeNormalValue);
                     }
 
                     // The limits are recomputed after the scope is written, because ComputeMinimum
@@ -174,10 +174,10 @@ namespace Zallanex.Automation.OEM.TM2
         private string ComputeMaximum(long id)
         {
             long result;
-            result = Int64.Parse("32767");
+            result = Int64.Parse(TM2AMI2LTConstants.Max_32767);
             if ((!IsTypeNotUsed(id)) && (IsScopeCustomized(id)))
             {
-                result = Int64.Parse("32767");
+                result = Int64.Parse(TM2AMI2LTConstants.Max_32767);
             }
             else
             {
@@ -187,13 +187,13 @@ namespace Zallanex.Automation.OEM.TM2
                 // _defaultParameters[1, 1, 1].
                 switch (str)
                 {
-                    case "2":
+                    case TM2AMI2LTConstants.TypeThermocoupeKValue:
                         type = 0;
                         break;
-                    case "3":
+                    case TM2AMI2LTConstants.TypeThermocoupeJValue:
                         type = 1;
                         break;
-                    case "4":
+                    case TM2AMI2LTConstants.TypeThermocoupeTValue:
                         type = 2;
                         break;
                     default:
@@ -207,20 +207,20 @@ namespace Zallanex.Automation.OEM.TM2
                 // keep the default.
                 switch (str2)
                 {
-                    case "0":
+                    case TM2AMI2LTConstants.ScopeNormalValue:
                         dataScope = 0;
                         break;
-                    case "32":
+                    case TM2AMI2LTConstants.ScopeCelsiusValue:
                         dataScope = 1;
                         break;
-                    case "48":
+                    case TM2AMI2LTConstants.ScopeFahrenheitValue:
                         dataScope = 2;
                         break;
                     default:
                         dataScope = -1;
                         break;
                 }
-                if ((dataScope != -1) && (type != -1)) result = TM2AMI2LTConstants._defaultParameters[type, dataScope, 1];
+                if ((dataScope != -1) && (type != -1)) result = TM2AMI2LTConstants._defaultParameters[type, dataScope, (int)TM2AMI2LTConstants.TableMiniMaxiEnum.Maximum];
             }
             return result.ToString();
         }
@@ -231,10 +231,10 @@ namespace Zallanex.Automation.OEM.TM2
         private string ComputeMinimum(long id)
         {
             long result;
-            result = Int64.Parse("-32768");
+            result = Int64.Parse(TM2AMI2LTConstants.Min_minus32768);
             if ((!IsTypeNotUsed(id)) && (IsScopeCustomized(id)))
             {
-                result = Int64.Parse("-32768");
+                result = Int64.Parse(TM2AMI2LTConstants.Min_minus32768);
             }
             else
             {
@@ -242,13 +242,13 @@ namespace Zallanex.Automation.OEM.TM2
                 string str = GetTypeParameter(id);
                 switch (str)
                 {
-                    case "2":
+                    case TM2AMI2LTConstants.TypeThermocoupeKValue:
                         type = 0;
                         break;
-                    case "3":
+                    case TM2AMI2LTConstants.TypeThermocoupeJValue:
                         type = 1;
                         break;
-                    case "4":
+                    case TM2AMI2LTConstants.TypeThermocoupeTValue:
                         type = 2;
                         break;
                     default:
@@ -260,20 +260,20 @@ namespace Zallanex.Automation.OEM.TM2
                 string str2 = GetScopeParameter(id);
                 switch (str2)
                 {
-                    case "0":
+                    case TM2AMI2LTConstants.ScopeNormalValue:
                         dataScope = 0;
                         break;
-                    case "32":
+                    case TM2AMI2LTConstants.ScopeCelsiusValue:
                         dataScope = 1;
                         break;
-                    case "48":
+                    case TM2AMI2LTConstants.ScopeFahrenheitValue:
                         dataScope = 2;
                         break;
                     default:
                         dataScope = -1;
                         break;
                 }
-                if ((dataScope != -1) && (type != -1)) result = TM2AMI2LTConstants._defaultParameters[type, dataScope, 0];
+                if ((dataScope != -1) && (type != -1)) result = TM2AMI2LTConstants._defaultParameters[type, dataScope, (int)TM2AMI2LTConstants.TableMiniMaxiEnum.Minimum];
 
             }
             return result.ToString();
@@ -294,13 +294,13 @@ namespace Zallanex.Automation.OEM.TM2
         private bool IsTypeNotUsed(long id)
         {
             IParameter swParam = _connectorEditorFrame.GetConnector(_connectorId, false).HostParameterSet.GetParameter(id);
-            return ((swParam.SubElements["type_enum"]).Value.Equals("15"));
+            return ((swParam.SubElements["type_enum"]).Value.Equals(TM2AMI2LTConstants.TypeNotUsedValue));
         }
 
         private bool IsScopeCustomized(long id)
         {
             IParameter swParam = _connectorEditorFrame.GetConnector(_connectorId, false).HostParameterSet.GetParameter(id);
-            return ((swParam.SubElements["scope_enum"]).Value.Equals("16"));
+            return ((swParam.SubElements["scope_enum"]).Value.Equals(TM2AMI2LTConstants.ScopeCustomizedValue));
         }
 
         private string GetTypeParameter(long id)

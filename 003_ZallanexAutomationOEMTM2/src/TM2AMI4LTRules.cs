@@ -156,7 +156,7 @@ namespace Zallanex.Automation.OEM.TM2
       #region All channels modifications
       ///invoke on the mode Common to all channels has been changed
       ///Change value of each inputs
-      if (parameterId == 0x9440L)
+      if (parameterId == TM2AMI4LTConstants.Mode_ParameterId)
       {
         IFixedChoiceData parameterValue = value as IFixedChoiceData;
         if (parameterValue != null)
@@ -179,7 +179,7 @@ namespace Zallanex.Automation.OEM.TM2
               ChangeValue(it, TM2AMI4LTConstants.MinValue, it.SubElements[TM2AMI4LTConstants.MinValue].DefaultValue);
               ChangeValue(it, TM2AMI4LTConstants.MaxValue, it.SubElements[TM2AMI4LTConstants.MaxValue].DefaultValue);
 
-              if (parameterValue.Value == "2") //Temperature
+              if (parameterValue.Value == TM2AMI4LTConstants.ModeTemperature)
               {
                 ChangeValue(it, TM2AMI4LTConstants.LowerLimitValue, ComputeLowerLimit(it.Id));
                 ChangeValue(it, TM2AMI4LTConstants.UpperLimitValue, ComputeUpperLimit(it.Id));
@@ -215,7 +215,7 @@ namespace Zallanex.Automation.OEM.TM2
             {
               // A channel whose type is "15" gets scope "240" and default bounds. Min and max are
               // announced so their range labels and enabled state refresh.
-              ChangeValue(param, TM2AMI4LTConstants.ScopeEnum, "240");
+              ChangeValue(param, TM2AMI4LTConstants.ScopeEnum, TM2AMI4LTConstants.ScopeNotUsedValue);
               ChangeValue(param, TM2AMI4LTConstants.MinValue, param.SubElements[TM2AMI4LTConstants.MinValue].DefaultValue);
               ChangeValue(param, TM2AMI4LTConstants.MaxValue, param.SubElements[TM2AMI4LTConstants.MaxValue].DefaultValue);
 
@@ -226,7 +226,7 @@ namespace Zallanex.Automation.OEM.TM2
 
             // Any real type restarts at scope "0". The lists built by FilterChoiceData change with
             // the type, so an earlier scope may no longer be offered.
-            ChangeValue(param, TM2AMI4LTConstants.ScopeEnum, "0");
+            ChangeValue(param, TM2AMI4LTConstants.ScopeEnum, TM2AMI4LTConstants.ScopeNormalValue);
             return;
           }
 
@@ -346,16 +346,16 @@ namespace Zallanex.Automation.OEM.TM2
       // bound: 0 lower, 1 upper. If either value is unmapped, the field's default is kept.
       switch (type)
       {
-        case "3":
+        case TM2AMI4LTConstants.TypePT100Value:
           indexType = 0;
           break;
-        case "5":
+        case TM2AMI4LTConstants.TypePT1000Value:
           indexType = 1;
           break;
-        case "4":
+        case TM2AMI4LTConstants.TypeNI100Value:
           indexType = 2;
           break;
-        case "6":
+        case TM2AMI4LTConstants.TypeNI1000Value:
           indexType = 3;
           break;
       }
@@ -365,19 +365,19 @@ namespace Zallanex.Automation.OEM.TM2
 
       switch (scope)
       {
-        case "32":
+        case TM2AMI4LTConstants.ScopeResistanceValue:
           indexScope = 0;
           break;
-        case "48":
+        case TM2AMI4LTConstants.ScopeCelsiusValue:
           indexScope = 1;
           break;
-        case "64":
+        case TM2AMI4LTConstants.ScopeFahrenheitValue:
           indexScope = 2;
           break;
       }
       if (indexScope != -1 && indexType != -1)
       {
-        result = TM2AMI4LTConstants._defaultParameters[indexType, indexScope, 1];
+        result = TM2AMI4LTConstants._defaultParameters[indexType, indexScope, (int)TM2AMI4LTConstants.TableMiniMaxiEnum.Maximum];
       }
 
       return result.ToString();
@@ -392,16 +392,16 @@ namespace Zallanex.Automation.OEM.TM2
 
       switch (type)
       {
-        case "3":
+        case TM2AMI4LTConstants.TypePT100Value:
           indexType = 0;
           break;
-        case "5":
+        case TM2AMI4LTConstants.TypePT1000Value:
           indexType = 1;
           break;
-        case "4":
+        case TM2AMI4LTConstants.TypeNI100Value:
           indexType = 2;
           break;
-        case "6":
+        case TM2AMI4LTConstants.TypeNI1000Value:
           indexType = 3;
           break;
       }
@@ -411,19 +411,19 @@ namespace Zallanex.Automation.OEM.TM2
 
       switch (scope)
       {
-        case "32":
+        case TM2AMI4LTConstants.ScopeResistanceValue:
           indexScope = 0;
           break;
-        case "48":
+        case TM2AMI4LTConstants.ScopeCelsiusValue:
           indexScope = 1;
           break;
-        case "64":
+        case TM2AMI4LTConstants.ScopeFahrenheitValue:
           indexScope = 2;
           break;
       }
       if (indexScope != -1 && indexType != -1)
       {
-        result = TM2AMI4LTConstants._defaultParameters[indexType, indexScope, 0];
+        result = TM2AMI4LTConstants._defaultParameters[indexType, indexScope, (int)TM2AMI4LTConstants.TableMiniMaxiEnum.Minimum];
       }
 
       return result.ToString();
@@ -474,13 +474,13 @@ namespace Zallanex.Automation.OEM.TM2
     {
       IConnector _connector = this._connectorEditorFrame.GetConnector(this._connectorId, false);
       IParameter param = _connector.HostParameterSet.GetParameter(id);
-      return param.SubElements[TM2AMI4LTConstants.ScopeEnum].Value.Equals("16");
+      return param.SubElements[TM2AMI4LTConstants.ScopeEnum].Value.Equals(TM2AMI4LTConstants.ScopeCustomizedValue);
     }
     private Boolean IsTypeNotUsed(Int64 id)
     {
       IConnector _connector = this._connectorEditorFrame.GetConnector(this._connectorId, false);
       IParameter param = _connector.HostParameterSet.GetParameter(id);
-      return param.SubElements[TM2AMI4LTConstants.TypeEnum].Value.Equals("15");
+      return param.SubElements[TM2AMI4LTConstants.TypeEnum].Value.Equals(TM2AMI4LTConstants.TypeNotUsedValue);
     }
 
     private String GetTypeParameter(Int64 id)
@@ -501,22 +501,22 @@ namespace Zallanex.Automation.OEM.TM2
     private Boolean IsModeVoltage()
     {
       IConnector _connector = this._connectorEditorFrame.GetConnector(this._connectorId, false);
-      IParameter common = _connector.HostParameterSet.GetParameter(0x9440L);
-      return common.Value.Equals("0"); //Voltage
+      IParameter common = _connector.HostParameterSet.GetParameter(TM2AMI4LTConstants.Mode_ParameterId);
+      return common.Value.Equals(TM2AMI4LTConstants.ModeVoltage);
     }
 
     private Boolean IsModeCurrent()
     {
       IConnector _connector = this._connectorEditorFrame.GetConnector(this._connectorId, false);
-      IParameter common = _connector.HostParameterSet.GetParameter(0x9440L);
-      return common.Value.Equals("1"); //Current
+      IParameter common = _connector.HostParameterSet.GetParameter(TM2AMI4LTConstants.Mode_ParameterId);
+      return common.Value.Equals(TM2AMI4LTConstants.ModeCurrent);
     }
 
     private Boolean IsModeTemperature()
     {
       IConnector _connector = this._connectorEditorFrame.GetConnector(this._connectorId, false);
-      IParameter common = _connector.HostParameterSet.GetParameter(0x9440L);
-      return common.Value.Equals("2"); //Temperature
+      IParameter common = _connector.HostParameterSet.GetParameter(TM2AMI4LTConstants.Mode_ParameterId);
+      return common.Value.Equals(TM2AMI4LTConstants.ModeTemperature);
     }
 
     /// <summary>
@@ -528,9 +528,9 @@ namespace Zallanex.Automation.OEM.TM2
       IConnector _connector = this._connectorEditorFrame.GetConnector(this._connectorId, false);
       IParameter param = _connector.HostParameterSet.GetParameter(id);
       String scopeValue = param.SubElements[TM2AMI4LTConstants.ScopeEnum].Value;
-      return scopeValue.Equals("32")
-               || scopeValue.Equals("48")
-                || scopeValue.Equals("64");
+      return scopeValue.Equals(TM2AMI4LTConstants.ScopeResistanceValue)
+               || scopeValue.Equals(TM2AMI4LTConstants.ScopeCelsiusValue)
+                || scopeValue.Equals(TM2AMI4LTConstants.ScopeFahrenheitValue);
 
     }
 

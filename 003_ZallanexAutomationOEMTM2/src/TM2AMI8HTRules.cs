@@ -43,7 +43,7 @@ namespace Zallanex.Automation.OEM.TM2
 
                 // The lower bound is fixed at -32768 regardless of scope, so only the upper side
                 // depends on the stored limit.
-                if ((convertedValue < long.Parse("-32768")) || (convertedValue > maximum))
+                if ((convertedValue < long.Parse(TM2AMI8HTConstants.Min_minus32768)) || (convertedValue > maximum))
                     return false;
             }
             else if (fieldName == "maxValue")
@@ -59,7 +59,7 @@ namespace Zallanex.Automation.OEM.TM2
                 if (!long.TryParse(treeViewCellData.Value, out long convertedValue))
                     return false;
 
-                if ((convertedValue > long.Parse("32767")) || (convertedValue < minimum))
+                if ((convertedValue > long.Parse(TM2AMI8HTConstants.Max_32767)) || (convertedValue < minimum))
                     return false;
             }
 
@@ -91,7 +91,7 @@ namespace Zallanex.Automation.OEM.TM2
 
             // Parameter 0x9540 stores the chosen value on the parameter itself rather than on a
             // sub-element, whatever the field name.
-            if (parameterId == 0x9540)
+            if (parameterId == TM2AMI8HTConstants.TypeId)
             {
                 IFixedChoiceData choiceData = value as IFixedChoiceData;
                 if (choiceData != null)
@@ -146,8 +146,8 @@ namespace Zallanex.Automation.OEM.TM2
                                 // restores the defaults.
                                 if (IsScopeCustomized(parameterId)) //the min and max value need to be reinitialize in case of layout scope enum
                                 {
-                                    ChangeValue(parameter, "minValue", "-32768");
-                                    ChangeValue(parameter, "maxValue", "32767");
+                                    ChangeValue(parameter, "minValue", TM2AMI8HTConstants.Min_minus32768);
+                                    ChangeValue(parameter, "maxValue", TM2AMI8HTConstants.Max_32767);
                                 }
                                 else //the min and max value need to be reinitialize to default values
                                 {
@@ -197,7 +197,7 @@ namespace Zallanex.Automation.OEM.TM2
         {
             IParameter parameter = _connectorEditorFrame.GetConnector(_connectorId, false).HostParameterSet.GetParameter(id);
             // Scope "16" is the only value treated as customized.
-            return (parameter.SubElements["scope_enum"].Value.Equals("16"));
+            return (parameter.SubElements["scope_enum"].Value.Equals(TM2AMI8HTConstants.ScopeCustomizedValue));
         }
         #endregion
     }

@@ -102,10 +102,10 @@ namespace Zallanex.Automation.OEM.TM2
                             // forces scope "240", any other type resets it to "0".
                             if (fieldName.Contains("TypeEnum"))
                             {
-                                if (choiceData.Value.Equals("15"))
-                                    ChangeValue(parameter, "ScopeEnum", "240");
+                                if (choiceData.Value.Equals(TM2ARI8LRJConstants.TypeNotUsedValue))
+                                    ChangeValue(parameter, "ScopeEnum", TM2ARI8LRJConstants.ScopeNotUsedValue);
                                 else
-                                    ChangeValue(parameter, "ScopeEnum", "0");
+                                    ChangeValue(parameter, "ScopeEnum", TM2ARI8LRJConstants.ScopeNormalValue);
                             }
                             // Limits are recomputed after scope is set, because ComputeMinimum and
                             // ComputeMaximum read the new scope.
@@ -165,7 +165,7 @@ namespace Zallanex.Automation.OEM.TM2
         //Computes the maximum value when value change to be consistent with new scope
         private string ComputeMaximum(Int64 id)
         {
-            long maximumValue = long.Parse("32767");
+            long maximumValue = long.Parse(TM2ARI8LRJConstants.Max_32767);
             // Without a matching table entry, for example an unlisted type or scope, the full
             // 16-bit range is kept.
             if (!IsTypeNotUsed(id) && !IsScopeCustomized(id)) // if a type is used and scope is no customized, the value is not modifiable. Then we have to retrieve default value
@@ -179,10 +179,10 @@ namespace Zallanex.Automation.OEM.TM2
                 {
                     // Only types "3" and "5" map to table rows 0 and 1; scopes "0", "48" and "64"
                     // map to columns 0 to 2.
-                    case "3":
+                    case TM2ARI8LRJConstants.TypePT100Value:
                         typeIndex = 0;
                         break;
-                    case "5":
+                    case TM2ARI8LRJConstants.TypePT1000Value:
                         typeIndex = 1;
                         break;
                     default:
@@ -197,13 +197,13 @@ namespace Zallanex.Automation.OEM.TM2
 
                 switch (scopeValue)
                 {
-                    case "0":
+                    case TM2ARI8LRJConstants.ScopeNormalValue:
                         scopeIndex = 0;
                         break;
-                    case "48":
+                    case TM2ARI8LRJConstants.ScopeCelsiusValue:
                         scopeIndex = 1;
                         break;
-                    case "64":
+                    case TM2ARI8LRJConstants.ScopeFahrenheitValue:
                         scopeIndex = 2;
                         break;
                     default:
@@ -215,7 +215,7 @@ namespace Zallanex.Automation.OEM.TM2
                 // Non-short-circuit & is used, but both operands are plain comparisons, so the
                 // result is the same as with &&.
                 if (scopeIndex != -1 & typeIndex != -1)
-                    maximumValue = TM2ARI8LRJConstants._defaultParameters[typeIndex, scopeIndex, 1];
+                    maximumValue = TM2ARI8LRJConstants._defaultParameters[typeIndex, scopeIndex, (int)TM2ARI8LRJConstants.TableMiniMaxiEnum.Maximum];
             }
 
             return maximumValue.ToString();
@@ -223,7 +223,7 @@ namespace Zallanex.Automation.OEM.TM2
 
         private string ComputeMinimum(Int64 id)
         {
-            long minimumValue = long.Parse("-32768");
+            long minimumValue = long.Parse(TM2ARI8LRJConstants.Min_minus32768);
             if (!IsTypeNotUsed(id) && !IsScopeCustomized(id)) // if a type is used and scope is no customized, the value is not modifiable. Then we have to retrieve default value
             {
                 //Main index contains the type
@@ -233,10 +233,10 @@ namespace Zallanex.Automation.OEM.TM2
 
                 switch (typeValue)
                 {
-                    case "3":
+                    case TM2ARI8LRJConstants.TypePT100Value:
                         typeIndex = 0;
                         break;
-                    case "5":
+                    case TM2ARI8LRJConstants.TypePT1000Value:
                         typeIndex = 1;
                         break;
                     default:
@@ -251,13 +251,13 @@ namespace Zallanex.Automation.OEM.TM2
 
                 switch (scopeValue)
                 {
-                    case "0":
+                    case TM2ARI8LRJConstants.ScopeNormalValue:
                         scopeIndex = 0;
                         break;
-                    case "48":
+                    case TM2ARI8LRJConstants.ScopeCelsiusValue:
                         scopeIndex = 1;
                         break;
-                    case "64":
+                    case TM2ARI8LRJConstants.ScopeFahrenheitValue:
                         scopeIndex = 2;
                         break;
                     default:
@@ -266,7 +266,7 @@ namespace Zallanex.Automation.OEM.TM2
                 }
 
                 if (scopeIndex != -1 & typeIndex != -1)
-                    minimumValue = TM2ARI8LRJConstants._defaultParameters[typeIndex, scopeIndex, 0];
+                    minimumValue = TM2ARI8LRJConstants._defaultParameters[typeIndex, scopeIndex, (int)TM2ARI8LRJConstants.TableMiniMaxiEnum.Minimum];
             }
 
             return minimumValue.ToString();
@@ -288,19 +288,19 @@ namespace Zallanex.Automation.OEM.TM2
         private bool IsTypeNotUsed(long id)
         {
             string type = GetTypeParameter(id);
-            return type.Equals("15");
+            return type.Equals(TM2ARI8LRJConstants.TypeNotUsedValue);
         }
 
         private bool IsScopeCustomized(long id)
         {
             string scope = GetScopeParameter(id);
-            return scope.Equals("16");
+            return scope.Equals(TM2ARI8LRJConstants.ScopeCustomizedValue);
         }
 
         private bool IsScopeNormal(long id)
         {
             string scope = GetScopeParameter(id);
-            return scope.Equals("0");
+            return scope.Equals(TM2ARI8LRJConstants.ScopeNormalValue);
         }
 
         private string GetTypeParameter(long id)

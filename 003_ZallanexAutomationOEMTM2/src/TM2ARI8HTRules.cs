@@ -110,7 +110,7 @@ namespace Zallanex.Automation.OEM.TM2
 
                         // RValue is accepted from 1 to 65535. Because 0 is refused, the logarithm
                         // in the limit formulas always has a non-zero divisor.
-                        if ((valeurSaisie < 1) || (valeurSaisie > 65535))
+                        if ((valeurSaisie < TM2ARI8HTConstants.RMin) || (valeurSaisie > TM2ARI8HTConstants.RMax))
                         {
                             return false;
                         }
@@ -133,7 +133,7 @@ namespace Zallanex.Automation.OEM.TM2
 
                         // TValue is accepted from 1 to 65000, in hundredths of a kelvin: the limit
                         // formulas divide it by 100.
-                        if ((valeurSaisie < 1) || (valeurSaisie > 65000))
+                        if ((valeurSaisie < TM2ARI8HTConstants.TMin) || (valeurSaisie > TM2ARI8HTConstants.TMax))
                         {
                             return false;
                         }
@@ -156,7 +156,7 @@ namespace Zallanex.Automation.OEM.TM2
 
                         // BValue is accepted from 1 to 32767, so 1/B in the limit formulas never
                         // divides by zero.
-                        if ((valeurSaisie < 1) || (valeurSaisie > 32767))
+                        if ((valeurSaisie < TM2ARI8HTConstants.BMin) || (valeurSaisie > TM2ARI8HTConstants.BMax))
                         {
                             return false;
                         }
@@ -178,7 +178,7 @@ namespace Zallanex.Automation.OEM.TM2
                         }
 
                         // Activation and Reactivation share the range 100 to 10000.
-                        if ((valeurSaisie < 100) || (valeurSaisie > 10000))
+                        if ((valeurSaisie < TM2ARI8HTConstants.ActivationMin) || (valeurSaisie > TM2ARI8HTConstants.ActivationMax))
                         {
                             return false;
                         }
@@ -199,7 +199,7 @@ namespace Zallanex.Automation.OEM.TM2
                             return false;
                         }
 
-                        if ((valeurSaisie < 100) || (valeurSaisie > 10000))
+                        if ((valeurSaisie < TM2ARI8HTConstants.ReactivationMin) || (valeurSaisie > TM2ARI8HTConstants.ReactivationMax))
                         {
                             return false;
                         }
@@ -279,19 +279,19 @@ namespace Zallanex.Automation.OEM.TM2
                     {
                         // A channel marked not used is forced to scope code 240, and its limits go
                         // back to their defaults.
-                        ChangeValue(param, "scope_enum", "240");
+                        ChangeValue(param, "scope_enum", TM2ARI8HTConstants.ScopeNotUsedValue);
                         ChangeValue(param, "minValue", param.SubElements["minValue"].DefaultValue);
                         ChangeValue(param, "maxValue", param.SubElements["maxValue"].DefaultValue);
                         return;
                     }
                     if (IsTypePTC(parameterId))
                     {
-                        ChangeValue(param, "scope_enum", "32");
+                        ChangeValue(param, "scope_enum", TM2ARI8HTConstants.ScopeResistanceValue);
                         ChangeValue(param, "minValue", ComputeMinimum(parameterId));
                         ChangeValue(param, "maxValue", ComputeMaximum(parameterId));
                         return;
                     }
-                    ChangeValue(param, "scope_enum", "0");
+                    ChangeValue(param, "scope_enum", TM2ARI8HTConstants.ScopeNormalValue);
                     ChangeValue(param, "minValue", ComputeMinimum(parameterId));
                     ChangeValue(param, "maxValue", ComputeMaximum(parameterId));
                     return;
@@ -347,51 +347,51 @@ namespace Zallanex.Automation.OEM.TM2
 
             switch (GetTypeParameter(id))
             {
-                case "7" /*NTC*/:
+                case TM2ARI8HTConstants.TypeNTCValue:
                     double VALUE_B = long.Parse(GetBParameter(id));
                     double VALUE_R = long.Parse(GetRParameter(id));
                     // TValue is in hundredths of a kelvin. Example: 29815 gives 298.15.
                     double VALUE_T = long.Parse(GetTParameter(id)) / 100.0;
                     switch (GetScopeParameter(id))
                     {
-                        case "0":// -25 to 125 °C
-                            TemperatureMax = 1023;
+                        case TM2ARI8HTConstants.ScopeNormalValue:// -25 to 125 °C
+                            TemperatureMax = TM2ARI8HTConstants.MaxNormal;
                             break;
-                        case "16":// Customized
-                            TemperatureMax = 32767;
+                        case TM2ARI8HTConstants.ScopeCustomizedValue:// Customized
+                            TemperatureMax = TM2ARI8HTConstants.MaxInt;
                             break;
-                        case "32":// Resistance
-                            TemperatureMax = 10000;
+                        case TM2ARI8HTConstants.ScopeResistanceValue:// Resistance
+                            TemperatureMax = TM2ARI8HTConstants.MaxResistance;
                             break;
-                        case "48":// -40 to 200 °C
+                        case TM2ARI8HTConstants.ScopeCelsiusValue:// -40 to 200 °C
                             // Beta equation, 1/T = (1/B)·ln(R/R0) + 1/T0, solved at a fixed
                             // resistance of 100, then converted from kelvin to Celsius and scaled
                             // by 10. Example: B=3435, R=10000, T=29815 gives T0=298.15,
                             // ln(0.01)=-4.605, 1/T≈0.002013, T≈496.7 K, about 2235.
-                            TemperatureMax = ((1 / (((1 / VALUE_B) * Math.Log((double)100 / VALUE_R)) + (1 / VALUE_T)) - 273.15) * 10);
+                            TemperatureMax = ((1 / (((1 / VALUE_B) * Math.Log(TM2ARI8HTConstants.RthMax / VALUE_R)) + (1 / VALUE_T)) - 273.15) * 10);
                             break;
-                        case "64":// -40 to 392 °F
+                        case TM2ARI8HTConstants.ScopeFahrenheitValue:// -40 to 392 °F
                             // The same beta equation as the Celsius range, converted to Fahrenheit
                             // (×9/5 + 32) before scaling by 10.
-                            TemperatureMax = ((((1 / (((1 / VALUE_B) * Math.Log((double)100 / VALUE_R)) + (1 / VALUE_T)) - 273.15) * 9) / 5) + 32) * 10;
+                            TemperatureMax = ((((1 / (((1 / VALUE_B) * Math.Log(TM2ARI8HTConstants.RthMax / VALUE_R)) + (1 / VALUE_T)) - 273.15) * 9) / 5) + 32) * 10;
                             break;
                     }
                     break;
-                case "8" /*PTC*/:
-                    TemperatureMax = 10000;
+                case TM2ARI8HTConstants.TypePTCValue:
+                    TemperatureMax = TM2ARI8HTConstants.MaxResistance;
                     break;
             }
 
             // The result is clamped to the signed 16-bit range before truncation. A computed value
             // outside it, or an infinity from a zero B or T, ends up as 32767 or -32768.
-            if (TemperatureMax > 32767)
+            if (TemperatureMax > TM2ARI8HTConstants.MaxInt)
             {
-                TemperatureMax = 32767;
+                TemperatureMax = TM2ARI8HTConstants.MaxInt;
             }
 
-            if (TemperatureMax < -32768)
+            if (TemperatureMax < TM2ARI8HTConstants.MinInt)
             {
-                TemperatureMax = -32768;
+                TemperatureMax = TM2ARI8HTConstants.MinInt;
             }
 
             // Math.Truncate rounds toward zero, so -12.7 becomes -12 and 12.7 becomes 12.
@@ -406,47 +406,47 @@ namespace Zallanex.Automation.OEM.TM2
 
             switch (GetTypeParameter(id))
             {
-                case "7" /*NTC*/:
+                case TM2ARI8HTConstants.TypeNTCValue:
                     double VALUE_B = long.Parse(GetBParameter(id));
                     double VALUE_R = long.Parse(GetRParameter(id));
                     double VALUE_T = long.Parse(GetTParameter(id)) / 100.0;
                     switch (GetScopeParameter(id))
                     {
-                        case "0":// -25 to 125 °C
-                            TemperatureMin = 0;
+                        case TM2ARI8HTConstants.ScopeNormalValue:// -25 to 125 °C
+                            TemperatureMin = TM2ARI8HTConstants.MinNormal;
                             break;
-                        case "16":// Customized
-                            TemperatureMin = -32768;
+                        case TM2ARI8HTConstants.ScopeCustomizedValue:// Customized
+                            TemperatureMin = TM2ARI8HTConstants.MinInt;
                             break;
-                        case "32":// Resistance
-                            TemperatureMin = 100;
+                        case TM2ARI8HTConstants.ScopeResistanceValue:// Resistance
+                            TemperatureMin = TM2ARI8HTConstants.MinResistance;
                             break;
-                        case "48":// -40 to 200 °C
+                        case TM2ARI8HTConstants.ScopeCelsiusValue:// -40 to 200 °C
                             // The minimum uses the beta equation at a fixed resistance of 200000.
                             // The ratio to R is larger there, so the resulting temperature is
                             // lower than the one the maximum uses at 100.
-                            TemperatureMin = ((1 / (((1 / VALUE_B) * Math.Log((double)200000 / VALUE_R)) + (1 / VALUE_T)) - 273.15) * 10);
+                            TemperatureMin = ((1 / (((1 / VALUE_B) * Math.Log(TM2ARI8HTConstants.RthMin / VALUE_R)) + (1 / VALUE_T)) - 273.15) * 10);
                             break;
-                        case "64":// -40 to 392 °F
-                            TemperatureMin = ((((1 / (((1 / VALUE_B) * Math.Log((double)200000 / VALUE_R)) + (1 / VALUE_T)) - 273.15) * 9) / 5) + 32) * 10;
+                        case TM2ARI8HTConstants.ScopeFahrenheitValue:// -40 to 392 °F
+                            TemperatureMin = ((((1 / (((1 / VALUE_B) * Math.Log(TM2ARI8HTConstants.RthMin / VALUE_R)) + (1 / VALUE_T)) - 273.15) * 9) / 5) + 32) * 10;
                             break;
                     }
                     break;
-                case "8" /*PTC*/:
-                    TemperatureMin = 100;
+                case TM2ARI8HTConstants.TypePTCValue:
+                    TemperatureMin = TM2ARI8HTConstants.MinResistance;
                     break;
             }
 
             // The clamp runs before the int cast so that the string handed back always fits the
             // signed 16-bit range.
-            if (TemperatureMin < -32768)
+            if (TemperatureMin < TM2ARI8HTConstants.MinInt)
             {
-                TemperatureMin = -32768;
+                TemperatureMin = TM2ARI8HTConstants.MinInt;
             }
 
-            if (TemperatureMin > 32767)
+            if (TemperatureMin > TM2ARI8HTConstants.MaxInt)
             {
-                TemperatureMin = 32767;
+                TemperatureMin = TM2ARI8HTConstants.MaxInt;
             }
 
             int TemperatureMinInt = (int)(Math.Truncate(TemperatureMin));
@@ -472,35 +472,35 @@ namespace Zallanex.Automation.OEM.TM2
         {
             // Get parameter
             IParameter param = _connectorEditorFrame.GetConnector(_connectorId, false).HostParameterSet.GetParameter(id);
-            return param.SubElements["scope_enum"].Value.Equals("16");
+            return param.SubElements["scope_enum"].Value.Equals(TM2ARI8HTConstants.ScopeCustomizedValue);
         }
 
         private bool IsScopeResistance(long id)
         {
             // Get parameter
             IParameter param = _connectorEditorFrame.GetConnector(_connectorId, false).HostParameterSet.GetParameter(id);
-            return param.SubElements["scope_enum"].Value.Equals("32");
+            return param.SubElements["scope_enum"].Value.Equals(TM2ARI8HTConstants.ScopeResistanceValue);
         }
 
         private bool IsTypeNotUsed(long id)
         {
             // Get parameter
             IParameter param = _connectorEditorFrame.GetConnector(_connectorId, false).HostParameterSet.GetParameter(id);
-            return param.SubElements["type_enum"].Value.Equals("15");
+            return param.SubElements["type_enum"].Value.Equals(TM2ARI8HTConstants.TypeNotUsedValue);
         }
 
         private bool IsTypeNTC(long id)
         {
             // Get parameter
             IParameter param = _connectorEditorFrame.GetConnector(_connectorId, false).HostParameterSet.GetParameter(id);
-            return param.SubElements["type_enum"].Value.Equals("7");
+            return param.SubElements["type_enum"].Value.Equals(TM2ARI8HTConstants.TypeNTCValue);
         }
 
         private bool IsTypePTC(long id)
         {
             // Get parameter
             IParameter param = _connectorEditorFrame.GetConnector(_connectorId, false).HostParameterSet.GetParameter(id);
-            return param.SubElements["type_enum"].Value.Equals("8");
+            return param.SubElements["type_enum"].Value.Equals(TM2ARI8HTConstants.TypePTCValue);
         }
 
         private string GetTypeParameter(long id)

@@ -263,8 +263,8 @@ namespace Zallanex.Automation.OEM.TM2
                     // These indices must follow the row order of _defaultParameters: K, J, T,
                     // PT100.
                     int indexType = -1;
-                    string t = GetTypeParameter(id, output);
-                    switch (t)
+                    string typeValue = GetTypeParameter(id, output);
+                    switch (typeValue)
                     {
                         case TM2ALM3LTConstants.TypeThermocoupeKValue:
                             indexType = 0;
@@ -286,8 +286,8 @@ namespace Zallanex.Automation.OEM.TM2
                     // Scope indices match the column order of the table: normal, Celsius,
                     // Fahrenheit.
                     int indexScope = -1;
-                    string s = GetScopeParameter(id, output);
-                    switch (s)
+                    string scopeValue = GetScopeParameter(id, output);
+                    switch (scopeValue)
                     {
                         case TM2ALM3LTConstants.ScopeNormalValue:
                             indexScope = 0;
@@ -330,8 +330,8 @@ namespace Zallanex.Automation.OEM.TM2
                 else
                 {
                     int indexType = -1;
-                    string t = GetTypeParameter(id, output);
-                    switch (t)
+                    string typeValue = GetTypeParameter(id, output);
+                    switch (typeValue)
                     {
                         case TM2ALM3LTConstants.TypeThermocoupeKValue:
                             indexType = 0;
@@ -351,8 +351,8 @@ namespace Zallanex.Automation.OEM.TM2
                     }
 
                     int indexScope = -1;
-                    string s = GetScopeParameter(id, output);
-                    switch (s)
+                    string scopeValue = GetScopeParameter(id, output);
+                    switch (scopeValue)
                     {
                         case TM2ALM3LTConstants.ScopeNormalValue:
                             indexScope = 0;

@@ -182,10 +182,10 @@ namespace Zallanex.Automation.OEM.TM2
             else
             {
                 int type = -1;
-                string str = GetTypeParameter(id);
+                string typeValue = GetTypeParameter(id);
                 // Maps type "2", "3", "4" to table rows 0..2; e.g. type "3" with scope "32" reads
                 // _defaultParameters[1, 1, 1].
-                switch (str)
+                switch (typeValue)
                 {
                     case TM2AMI2LTConstants.TypeThermocoupeKValue:
                         type = 0;
@@ -202,10 +202,10 @@ namespace Zallanex.Automation.OEM.TM2
                 }
 
                 int dataScope = -1;
-                string str2 = GetScopeParameter(id);
+                string scopeValue = GetScopeParameter(id);
                 // Maps scope "0", "32", "48" to table columns 0..2; "240" and "16" fall to -1 and
                 // keep the default.
-                switch (str2)
+                switch (scopeValue)
                 {
                     case TM2AMI2LTConstants.ScopeNormalValue:
                         dataScope = 0;
@@ -239,8 +239,8 @@ namespace Zallanex.Automation.OEM.TM2
             else
             {
                 int type = -1;
-                string str = GetTypeParameter(id);
-                switch (str)
+                string typeValue = GetTypeParameter(id);
+                switch (typeValue)
                 {
                     case TM2AMI2LTConstants.TypeThermocoupeKValue:
                         type = 0;
@@ -257,8 +257,8 @@ namespace Zallanex.Automation.OEM.TM2
                 }
 
                 int dataScope = -1;
-                string str2 = GetScopeParameter(id);
-                switch (str2)
+                string scopeValue = GetScopeParameter(id);
+                switch (scopeValue)
                 {
                     case TM2AMI2LTConstants.ScopeNormalValue:
                         dataScope = 0;

@@ -48,11 +48,11 @@ namespace Zallanex.Automation.OEM.TM2
 
           Range32CellTreeTableViewCellData valueMin = value as Range32CellTreeTableViewCellData;
           Int64 maxValue = GetMaximumParameter(id);
-          if (!Int64.TryParse(valueMin.Value, out Int64 currentMiniMini)) return false;
+          if (!Int64.TryParse(valueMin.Value, out Int64 parsedMin)) return false;
 
-          if (currentMiniMini < Int64.Parse(TM2AMI4LTConstants.Min_minus32768)) return false;
+          if (parsedMin < Int64.Parse(TM2AMI4LTConstants.Min_minus32768)) return false;
 
-          if (currentMiniMini > maxValue) return false;
+          if (parsedMin > maxValue) return false;
 
           break;
 
@@ -60,11 +60,11 @@ namespace Zallanex.Automation.OEM.TM2
 
           Range32CellTreeTableViewCellData valueMax = value as Range32CellTreeTableViewCellData;
           Int64 minValue = GetMinimumParameter(id);
-          if (!Int64.TryParse(valueMax.Value, out Int64 currentMiniMax)) return false;
+          if (!Int64.TryParse(valueMax.Value, out Int64 parsedMax)) return false;
 
-          if (currentMiniMax > Int64.Parse(TM2AMI4LTConstants.Max_32767)) return false;
+          if (parsedMax > Int64.Parse(TM2AMI4LTConstants.Max_32767)) return false;
 
-          if (currentMiniMax < minValue) return false;
+          if (parsedMax < minValue) return false;
 
           break;
 
@@ -73,22 +73,22 @@ namespace Zallanex.Automation.OEM.TM2
         case TM2AMI4LTConstants.LowerLimitValue:
           Range32CellTreeTableViewCellData valueLower = value as Range32CellTreeTableViewCellData;
           Int64 upperLimiteValue = GetUpperLimitParameter(id);
-          if (!Int64.TryParse(valueLower.Value, out Int64 parsedMiniMaxi)) return false;
+          if (!Int64.TryParse(valueLower.Value, out Int64 parsedLower)) return false;
 
-          if (parsedMiniMaxi < Int64.Parse(TM2AMI4LTConstants.Min_minus32768)) return false;
+          if (parsedLower < Int64.Parse(TM2AMI4LTConstants.Min_minus32768)) return false;
 
-          if (parsedMiniMaxi >= upperLimiteValue) return false;
+          if (parsedLower >= upperLimiteValue) return false;
 
           break;
 
         case TM2AMI4LTConstants.UpperLimitValue:
           Range32CellTreeTableViewCellData valueUpper = value as Range32CellTreeTableViewCellData;
           Int64 lowerLimiteValue = GetLowerLimitParameter(id);
-          if (!Int64.TryParse(valueUpper.Value, out Int64 parsedMiniMax)) return false;
+          if (!Int64.TryParse(valueUpper.Value, out Int64 parsedUpper)) return false;
 
-          if (parsedMiniMax > Int64.Parse(TM2AMI4LTConstants.Max_32767)) return false;
+          if (parsedUpper > Int64.Parse(TM2AMI4LTConstants.Max_32767)) return false;
 
-          if (parsedMiniMax <= lowerLimiteValue) return false;
+          if (parsedUpper <= lowerLimiteValue) return false;
 
           break;
       }
@@ -320,8 +320,8 @@ namespace Zallanex.Automation.OEM.TM2
       }
 
       IConnector _connector = this._connectorEditorFrame.GetConnector(this._connectorId, false);
-      IParameter paramSet = _connector.HostParameterSet.GetParameter(id);
-      return paramSet.SubElements[TM2AMI4LTConstants.MaxValue].DefaultValue;
+      IParameter param = _connector.HostParameterSet.GetParameter(id);
+      return param.SubElements[TM2AMI4LTConstants.MaxValue].DefaultValue;
     }
     private String ComputeMinimum(Int64 id)
     {
@@ -331,8 +331,8 @@ namespace Zallanex.Automation.OEM.TM2
       }
 
       IConnector _connector = this._connectorEditorFrame.GetConnector(this._connectorId, false);
-      IParameter paramSet = _connector.HostParameterSet.GetParameter(id);
-      return paramSet.SubElements[TM2AMI4LTConstants.MinValue].DefaultValue;
+      IParameter param = _connector.HostParameterSet.GetParameter(id);
+      return param.SubElements[TM2AMI4LTConstants.MinValue].DefaultValue;
     }
     private String ComputeUpperLimit(Int64 id)
     {
@@ -433,38 +433,38 @@ namespace Zallanex.Automation.OEM.TM2
     private Int64 GetMaximumParameter(Int64 id)
     {
       IConnector _connector = this._connectorEditorFrame.GetConnector(this._connectorId, false);
-      IParameter paramSet = _connector.HostParameterSet.GetParameter(id);
-      return Int64.Parse(paramSet.SubElements[TM2AMI4LTConstants.MaxValue].Value);
+      IParameter param = _connector.HostParameterSet.GetParameter(id);
+      return Int64.Parse(param.SubElements[TM2AMI4LTConstants.MaxValue].Value);
     }
     private String GetUpperParameterDefault(Int64 id)
     {
       IConnector _connector = this._connectorEditorFrame.GetConnector(this._connectorId, false);
-      IParameter paramSet = _connector.HostParameterSet.GetParameter(id);
-      return paramSet.SubElements[TM2AMI4LTConstants.UpperLimitValue].DefaultValue;
+      IParameter param = _connector.HostParameterSet.GetParameter(id);
+      return param.SubElements[TM2AMI4LTConstants.UpperLimitValue].DefaultValue;
     }
     private Int64 GetMinimumParameter(Int64 id)
     {
       IConnector _connector = this._connectorEditorFrame.GetConnector(this._connectorId, false);
-      IParameter paramSet = _connector.HostParameterSet.GetParameter(id);
-      return Int64.Parse(paramSet.SubElements[TM2AMI4LTConstants.MinValue].Value);
+      IParameter param = _connector.HostParameterSet.GetParameter(id);
+      return Int64.Parse(param.SubElements[TM2AMI4LTConstants.MinValue].Value);
     }
     private Int64 GetUpperLimitParameter(Int64 id)
     {
       IConnector _connector = this._connectorEditorFrame.GetConnector(this._connectorId, false);
-      IParameter paramSet = _connector.HostParameterSet.GetParameter(id);
-      return Int64.Parse(paramSet.SubElements[TM2AMI4LTConstants.UpperLimitValue].Value);
+      IParameter param = _connector.HostParameterSet.GetParameter(id);
+      return Int64.Parse(param.SubElements[TM2AMI4LTConstants.UpperLimitValue].Value);
     }
     private Int64 GetLowerLimitParameter(Int64 id)
     {
       IConnector _connector = this._connectorEditorFrame.GetConnector(this._connectorId, false);
-      IParameter paramSet = _connector.HostParameterSet.GetParameter(id);
-      return Int64.Parse(paramSet.SubElements[TM2AMI4LTConstants.LowerLimitValue].Value);
+      IParameter param = _connector.HostParameterSet.GetParameter(id);
+      return Int64.Parse(param.SubElements[TM2AMI4LTConstants.LowerLimitValue].Value);
     }
     private String GetLowerParameterDefault(Int64 id)
     {
       IConnector _connector = this._connectorEditorFrame.GetConnector(this._connectorId, false);
-      IParameter paramSet = _connector.HostParameterSet.GetParameter(id);
-      return paramSet.SubElements[TM2AMI4LTConstants.LowerLimitValue].DefaultValue;
+      IParameter param = _connector.HostParameterSet.GetParameter(id);
+      return param.SubElements[TM2AMI4LTConstants.LowerLimitValue].DefaultValue;
     }
 
     /// <summary>

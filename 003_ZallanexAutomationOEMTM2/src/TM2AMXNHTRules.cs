@@ -111,12 +111,12 @@ namespace Zallanex.Automation.OEM.TM2
 					ChangeValue(param, "maxValue", param.SubElements["maxValue"].DefaultValue);
 					return;
 				case "scope_enum":
-					IFixedChoiceData val2 = value as IFixedChoiceData;
-					if (val2 == null)
+					IFixedChoiceData scopeVal = value as IFixedChoiceData;
+					if (scopeVal == null)
 					{
 						return;
 					}
-					param.SubElements[fieldName].Value = val2.Value;
+					param.SubElements[fieldName].Value = scopeVal.Value;
 					if (IsScopeCustomized(parameterId))
 					{
 						// A customized scope starts from the widest allowed range, -32768..32767.

@@ -122,12 +122,12 @@ namespace Zallanex.Automation.OEM.TM2
                     }
                     return;
                 case "scope_enum":
-					IFixedChoiceData val2 = value as IFixedChoiceData;
-					if (val2 == null)
+					IFixedChoiceData scopeVal = value as IFixedChoiceData;
+					if (scopeVal == null)
 					{
 						return;
 					}
-					param.SubElements[fieldName].Value = val2.Value;
+					param.SubElements[fieldName].Value = scopeVal.Value;
                     // Checks the scope just written; customized opens the full -32768..32767
                     // range, any other scope restores the defaults.
                     if (IsScopeCustomized(parameterId))

@@ -102,11 +102,11 @@ namespace Zallanex.Automation.OEM.TM2
                             return;
                         }
 
-                        IDeviceObject devTm2 = meta.Object as IDeviceObject;
-                        if (devTm2 != null)
+                        IDeviceObject parentDevice = meta.Object as IDeviceObject;
+                        if (parentDevice != null)
                         {
                             IConnector connectorReferenceRack = null;
-                            foreach (IConnector connector in devTm2.Connectors)
+                            foreach (IConnector connector in parentDevice.Connectors)
                             {
                                 if (connector.Interface.Equals(Constants.MxxxRack))
                                 {

@@ -525,19 +525,17 @@ namespace Zallanex.Automation.OEM.TM2
                 IConnector connector = this._connectorEditorFrame.GetConnector(this._connectorId, false);
                 IParameter param = connector.HostParameterSet.GetParameter(parameterId);
 
-                string s = string.Format("{0} ({1}...{2})", type, ComputeMinimum(parameterId, isOutput),
+                return string.Format("{0} ({1}...{2})", type, ComputeMinimum(parameterId, isOutput),
                                          isOutput ? param.SubElements[TM2ALM3LTConstants.OutputMaxValue].Value : param.SubElements["maxValue"].Value);
-                return s;
             }
             else if (fieldName.Equals(TM2ALM3LTConstants.MaxValue) ||
                      fieldName.Equals(TM2ALM3LTConstants.Output + TM2ALM3LTConstants.MaxValue))
             {
                 IConnector connector = this._connectorEditorFrame.GetConnector(this._connectorId, false);
                 IParameter param = connector.HostParameterSet.GetParameter(parameterId);
-                string s = string.Format("{0} ({1}...{2})", type,
+                return string.Format("{0} ({1}...{2})", type,
                                          isOutput ? param.SubElements[TM2ALM3LTConstants.OutputMinValue].Value : param.SubElements["minValue"].Value, 
                                          ComputeMaximum(parameterId, isOutput));
-                return s;
             }
             else
             {

@@ -368,15 +368,13 @@ namespace Zallanex.Automation.OEM.TM2
                     IConnector swConnectorMin = _connectorEditorFrame.GetConnector(_connectorId, false);
                     IParameter swParameterMin = swConnectorMin.HostParameterSet.GetParameter(parameterId);
 
-                    string filteredType = string.Format("{0} ({1}...{2})", type, ComputeMinimum(parameterId), swParameterMin.SubElements["maxValue"].Value);
-                    return filteredType;
+                    return string.Format("{0} ({1}...{2})", type, ComputeMinimum(parameterId), swParameterMin.SubElements["maxValue"].Value);
 
                 case "maxValue":
                     IConnector swConnectorMax = _connectorEditorFrame.GetConnector(_connectorId, false);
                     IParameter swParameterMax = swConnectorMax.HostParameterSet.GetParameter(parameterId);
 
-                    string filteredTypeMax = string.Format("{0} ({1}...{2})", type, swParameterMax.SubElements["minValue"].Value, ComputeMaximum(parameterId));
-                    return filteredTypeMax;
+                    return string.Format("{0} ({1}...{2})", type, swParameterMax.SubElements["minValue"].Value, ComputeMaximum(parameterId));
             }
 
             return type;

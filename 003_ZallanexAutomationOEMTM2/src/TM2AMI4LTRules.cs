@@ -660,45 +660,37 @@ namespace Zallanex.Automation.OEM.TM2
           IConnector currentConnector = this._connectorEditorFrame.GetConnector(this._connectorId, false);
           IParameter param = currentConnector.HostParameterSet.GetParameter(parameterId);
 
-          String typeMin = String.Format("{0} ({1}...{2})",
+          return String.Format("{0} ({1}...{2})",
                                   type,
                                   ComputeMinimum(parameterId),
                                   param.SubElements[TM2AMI4LTConstants.MaxValue].Value);
-
-          return typeMin;
 
         case TM2AMI4LTConstants.MaxValue:
           IConnector connectorMax = this._connectorEditorFrame.GetConnector(this._connectorId, false);
           IParameter paramMax = connectorMax.HostParameterSet.GetParameter(parameterId);
 
-          String typeMax = String.Format("{0} ({1}...{2})",
+          return String.Format("{0} ({1}...{2})",
                                   type,
                                   paramMax.SubElements[TM2AMI4LTConstants.MinValue].Value,
                                   ComputeMaximum(parameterId));
-
-          return typeMax;
 
         case TM2AMI4LTConstants.LowerLimitValue:
           IConnector connectorLower = this._connectorEditorFrame.GetConnector(this._connectorId, false);
           IParameter paramLower = connectorLower.HostParameterSet.GetParameter(parameterId);
 
-          String typeLower = String.Format("{0} ({1}...{2})",
+          return String.Format("{0} ({1}...{2})",
                                   type,
                                   ComputeLowerLimit(parameterId),
                                   paramLower.SubElements[TM2AMI4LTConstants.UpperLimitValue].Value);
-
-          return typeLower;
 
         case TM2AMI4LTConstants.UpperLimitValue:
           IConnector connectorUpper = this._connectorEditorFrame.GetConnector(this._connectorId, false);
           IParameter paramUpper = connectorUpper.HostParameterSet.GetParameter(parameterId);
 
-          String typeUpper = String.Format("{0} ({1}...{2})",
+          return String.Format("{0} ({1}...{2})",
                                   type,
                                   paramUpper.SubElements[TM2AMI4LTConstants.LowerLimitValue].Value,
                                   ComputeUpperLimit(parameterId));
-
-          return typeUpper;
       }
 
       return type;

@@ -378,15 +378,13 @@ namespace Zallanex.Automation.OEM.TM2
                         IParameter parameter = currentConnector.HostParameterSet.GetParameter(parameterId);
                         // Displays the allowed range, for example "INT (-32768...100)" when the
                         // stored maximum is 100.
-                        string finalType = string.Format("{0} ({1}...{2})", type, ComputeMinimum(parameterId), parameter.SubElements["MaxValue"].Value);
-                        return finalType;
+                        return string.Format("{0} ({1}...{2})", type, ComputeMinimum(parameterId), parameter.SubElements["MaxValue"].Value);
                     }
                 case "MaxValue":
                     {
                         IConnector currentConnector = _connectorEditorFrame.GetConnector(_connectorId, false);
                         IParameter parameter = currentConnector.HostParameterSet.GetParameter(parameterId);
-                        string finalType = string.Format("{0} ({1}...{2})", type, parameter.SubElements["MinValue"].Value, ComputeMaximum(parameterId));
-                        return finalType;
+                        return string.Format("{0} ({1}...{2})", type, parameter.SubElements["MinValue"].Value, ComputeMaximum(parameterId));
                     }
             }
             return type;

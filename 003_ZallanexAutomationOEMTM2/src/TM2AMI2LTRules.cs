@@ -89,7 +89,7 @@ namespace Zallanex.Automation.OEM.TM2
                 case "maxValue":
                     // The limits are editable only when the channel is used and the scope is
                     // customized ("16"); otherwise they are derived.
-                    return (!isTypeNotUsed ? isScopeCustomized : false);
+                    return !isTypeNotUsed && isScopeCustomized;
             }
             return true;
         }
